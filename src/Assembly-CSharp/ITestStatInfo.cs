@@ -1,0 +1,7 @@
+namespace Drameren.AutoTests
+{
+    public interface ITestStatInfo
+    {
+        void Reset();
+    }
+}

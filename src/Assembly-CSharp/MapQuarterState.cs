@@ -1,0 +1,7 @@
+public enum MapQuarterState {
+  WaitingForBuilding,
+  Building,
+  BuildingCompleted,
+  Working,
+  Upgrading
+}

@@ -1,0 +1,12 @@
+public enum MineState {
+  Locked,
+  WaitingForBuilding,
+  Building,
+  BuildingCompleted,
+  UpgradingCompleted,
+  WaitForBuildRoute,
+  WaitAdministrator,
+  Working,
+  Upgrading,
+  Decaying,
+}

@@ -1,0 +1,4 @@
+public enum QuarterBonusType
+{
+  Item = 6,
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public enum QuarterState
+{
+  WaitForBuilding,
+  Building,
+  Working,
+  Upgrading,
+  NeedClick,
+}

@@ -1,0 +1,6 @@
+public enum QuestCategory
+{
+  Regular = 1,
+  Dialog,
+  Tutorial,
+}

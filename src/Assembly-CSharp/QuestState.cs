@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public enum QuestState
+{
+  Initializing,
+  Inactive,
+  Active,
+  Completed,
+  Closed,
+}

@@ -1,0 +1,7 @@
+public enum QuestTaskState
+{
+  Initializing,
+  Inactive,
+  Active,
+  Completed,
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum RepairMode
+{
+  LeaveBroken,
+  StartRepair,
+  StartAndRapidRepair,
+}

@@ -1,0 +1,6 @@
+public enum RepairState
+{
+  Working,
+  WaitingForRepair,
+  Repairing,
+}

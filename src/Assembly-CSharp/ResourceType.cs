@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public enum ResourceType
+{
+  Unknown,
+  ResourceType1,
+  ResourceType2,
+  ResourceType3,
+  ResourceType4,
+  Money,
+  Glory
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum RouteBuildingDirection
+{
+  Undefined,
+  FromHead,
+  FromTail
+}

@@ -1,0 +1,8 @@
+public enum RouteDisplayMode
+{
+  Normal,
+  MapSelecting,
+  MapSelected,
+  WindowSelecting,
+  WindowSelected,
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public enum RouteSegmentDisplayMode
+{
+  Invisible,
+  Normal,
+  NormalSemitransparent,
+  NormalSemitransparentOverlap,
+  NormalGlow,
+  NormalGlowOverlap,
+  Decay,
+}

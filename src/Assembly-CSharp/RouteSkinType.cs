@@ -1,0 +1,5 @@
+public enum RouteSkinType
+{
+  Summer,
+  Winter
+}

@@ -1,0 +1,8 @@
+public enum RouteState
+{
+  WaitingForBuilding,
+  Building,
+  Working,
+  Decaying,
+  Upgrading
+}

@@ -1,0 +1,6 @@
+public enum RouteType
+{
+  TrainRoute = 1,
+  WaterRoute,
+  AirRoute,
+}

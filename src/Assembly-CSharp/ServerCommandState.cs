@@ -1,0 +1,6 @@
+public enum ServerCommandState
+{
+  WaitingForSend,
+  WaitingForResponse,
+  Completed,
+}

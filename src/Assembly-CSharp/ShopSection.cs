@@ -1,0 +1,7 @@
+public enum ShopSection
+{
+  Resources,
+  Details = 5,
+  Administrator,
+  Special,
+}

@@ -1,0 +1,8 @@
+public enum SocialNetworkType
+{
+  None,
+  Facebook,
+  GameCenter,
+  GooglePlay,
+  Circle,
+}

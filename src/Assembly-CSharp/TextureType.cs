@@ -1,0 +1,19 @@
+public enum TextureType
+{
+  _32,
+  _64,
+  _128,
+  _256,
+  _512,
+  _1024,
+  _2048,
+  _large,
+  _medium,
+  _small,
+  _large_0,
+  _large_1,
+  _large_2,
+  _256_r,
+  _512_r,
+  _medium_sd,
+}

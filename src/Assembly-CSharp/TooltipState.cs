@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public enum TooltipState
+{
+  Hiden,
+  Showing
+}

@@ -1,0 +1,6 @@
+public enum TransactionValidationResult
+{
+  Valid,
+  Invalid,
+  Unknown,
+}

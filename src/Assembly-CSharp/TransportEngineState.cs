@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum TransportEngineState
+{
+  Idle,
+  Broken,
+  Repairing,
+  OBSOLETE_Upgrading
+}

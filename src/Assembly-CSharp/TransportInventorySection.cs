@@ -1,0 +1,8 @@
+public enum TransportInventorySection
+{
+  Water,
+  Train,
+  Wagon,
+  Air,
+  Administrator,
+}

@@ -1,0 +1,5 @@
+public enum TransportState {
+  Idle,
+  Working,
+  WaitingForContractClose
+}

@@ -1,0 +1,9 @@
+using System;
+
+[Flags]
+public enum TransportTransferType
+{
+  None = 0,
+  Passengers = 0,
+  Cargo = 0,
+}

@@ -1,0 +1,8 @@
+public enum TransportType
+{
+  CityQuarter,
+  Train = 1,
+  Water,
+  Air,
+  MapBuilding,
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public enum TutorialArrowStyle
+{
+  None,
+  Down,
+  Left,
+  Right,
+  Up,
+}

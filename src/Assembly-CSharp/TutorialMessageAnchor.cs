@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public enum TutorialMessageAnchor
+{
+  None,
+  BottomLeft,
+  BottomRight,
+  Left,
+  Right,
+}

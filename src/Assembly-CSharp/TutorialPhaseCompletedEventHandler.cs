@@ -1,0 +1,5 @@
+using UnityEngine;
+
+
+
+public delegate void TutorialPhaseCompletedEventHandler(TutorialPhase sender, bool success  )  ;

@@ -1,0 +1,6 @@
+public enum TutorialPhaseState
+{
+  WaitingForStart,
+  Working,
+  Completed,
+}

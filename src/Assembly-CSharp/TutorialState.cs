@@ -1,0 +1,6 @@
+public enum TutorialState
+{
+  WaitingForStart,
+  Working,
+  Finished,
+}

@@ -1,0 +1,5 @@
+public enum UIDialogPanelResult
+{
+  Ok,
+  Cancel,
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public enum UIQuestListState
+{
+  Closed,
+  Opening,
+  Opened,
+  Closing,
+  Removing,
+  Inserting,
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum UIQuestPanelItemState
+{
+  Closed,
+  Opening,
+  Opened,
+  Closing,
+}

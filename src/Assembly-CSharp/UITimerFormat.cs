@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum UITimerFormat
+{
+  DHMS_Symbols,
+  HHMM_Colon,
+  HHMMSS_Colon,
+}

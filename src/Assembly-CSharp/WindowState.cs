@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+public enum WindowState {
+  Initializing,
+  Opened,
+  OpenedAndFocused,
+  Closed
+}

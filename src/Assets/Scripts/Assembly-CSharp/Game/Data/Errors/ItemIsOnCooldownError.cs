@@ -1,0 +1,6 @@
+public class ItemIsOnCooldownError : GameError
+{
+	public ItemIsOnCooldownError(BaseItem context) : base(GameErrorCode.ItemIsOnCooldown, context)
+	{
+	}
+}

@@ -1,0 +1,6 @@
+public class RequireActiveLocationError : GameError
+{
+	public RequireActiveLocationError(BaseItem item) : base(GameErrorCode.RequireActiveLocation, item)
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UICloseCityScreen : MonoBehaviour
+{
+    private void OnClick()
+    {
+        GameManager.Instance.HideCityScreen();
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CityScreenObject : MonoBehaviour {
+
+	public int m_id;
+}

@@ -1,0 +1,3 @@
+public delegate void MoneySpendEventHandler(int silver, int gold, int purchasedGold);
+
+public delegate void ProcessPurchaseResultCallback(bool success);

@@ -1,0 +1,6 @@
+public enum OfferState
+{
+    WaitActivate,
+    Active,
+    Finished
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UIData
+{
+    public string m_command;
+    public object m_data;
+}

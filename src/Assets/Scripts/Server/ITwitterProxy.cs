@@ -1,0 +1,13 @@
+using System;
+
+public interface ITwitterProxy
+{
+    event Action<bool> AccessChanged;
+
+    void RequestAccess();
+
+    void Send(string message);
+
+    bool Access { get; }
+    string Username { get; }
+}

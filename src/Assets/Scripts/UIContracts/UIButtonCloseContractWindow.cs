@@ -1,0 +1,9 @@
+using UnityEngine;
+using Drameren;
+
+public class UIButtonCloseContractWindow : MonoBehaviour
+{
+    void OnClick()
+    {
+    }
+}

@@ -1,0 +1,6 @@
+public class OptionalOut<T>
+{
+    public OptionalOut() {}
+        
+    public T Value { get; set; }
+}

@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public sealed class CityProfile : MapObjectProfile
+{
+    public int m_ItemId; // Айди города
+
+    public int m_InstanceItemId;
+
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class UICharacter : MonoBehaviour
+{
+	public abstract void Display(int characterItemId);
+}

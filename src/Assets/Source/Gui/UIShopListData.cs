@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+public class UIShopListData : List<BaseItem>, IGridListData
+{
+	public int ItemsCount()
+	{
+		return base.Count;
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class BottomHUDLogic {
+
+	public BottomHUDLogic(){
+	}
+
+	public void Update() {
+	}
+
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class OnClickCloseWindow : MonoBehaviour 
+{
+	void OnClick () 
+	{
+	}
+}

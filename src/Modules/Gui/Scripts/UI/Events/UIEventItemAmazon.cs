@@ -1,0 +1,11 @@
+public class UIEventItemAmazon : UIEventItem
+{
+    public override MyEventType Type
+    {
+        get
+        {
+            return MyEventType.amazon;
+        }
+    }
+	
+}

@@ -1,0 +1,10 @@
+public class UIEventItemGooglePlay : UIEventItem
+{
+    public override MyEventType Type
+    {
+        get
+        {
+            return MyEventType.google;
+        }
+    }
+}

@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+
+using UnityEngine;
+
+using Drameren;
+
+public class IncomeGiftRequest
+{
+    public IncomeGiftRequest(int itemId, string facebookRequestId, string facebookUserId, string facebookUserName, long createdTime)
+    {
+        ItemId = itemId;
+        FacebookRequestId = facebookRequestId;
+        FacebookUserId = facebookUserId;
+        FacebookUserName = facebookUserName;
+        CreatedTime = createdTime;
+    }
+
+    public int ItemId
+    {
+        get;
+        set;
+    }
+
+    public string FacebookRequestId
+    {
+        get;
+        set;
+    }
+
+    public string FacebookUserId
+    {
+        get;
+        set;
+    }
+
+    public string FacebookUserName
+    {
+        get;
+        set;
+    }
+
+    public long CreatedTime
+    {
+        get;
+        set;
+    }
+
+    public static bool TryParse(FacebookAppRequest appRequest, out IncomeGiftRequest result)
+    {
+        try
+        {
+            result = Parse(appRequest);
+            return true;
+        }
+        catch (Exception e)
+        {
+            Debug.Log(e.Message);
+
+            result = null;
+            return false;
+        }
+    }
+
+    public static IncomeGiftRequest Parse(FacebookAppRequest facebookRequest)
+    {
+        if (facebookRequest == null)
+        {
+            throw new ArgumentNullException();
+        }
+        if (String.IsNullOrEmpty(facebookRequest.Data))
+        {
+            throw new Exception("No data found");
+        }
+
+        // decode data
+        byte[] dataDecoded = Convert.FromBase64String(facebookRequest.Data);
+        string dataString = System.Text.Encoding.UTF8.GetString(dataDecoded, 0, dataDecoded.Length);
+
+        var data = (Dictionary<string, object>)MiniJSON.Json.Deserialize(dataString);
+        if (data == null)
+        {
+            throw new Exception("Data parse error");
+        }
+
+        string type = Convert.ToString(data["type"]);
+        if (type != "gift")
+        {
+            throw new Exception("Invalid type");
+        }
+
+        int itemId = Convert.ToInt32(data["item_id"]);
+
+        IncomeGiftRequest result = new IncomeGiftRequest(itemId,
+                                                         facebookRequest.Id,
+                                                         facebookRequest.FromUser.Id,
+                                                         facebookRequest.FromUser.Name,
+                                                         facebookRequest.GetCreatedTimestamp());
+
+        return result;
+    }
+
+    public bool SimilarTo(IncomeGiftRequest other)
+    {
+        return ItemId == other.ItemId && FacebookUserId == other.FacebookUserId;
+    }
+
+    public bool SimilarTo(AcceptedOutcomeAskRequest other)
+    {
+        return ItemId == other.ItemId && FacebookUserId == other.FacebookUserId;
+    }
+
+    public override string ToString()
+    {
+        return string.Format("[IncomeGiftRequest: ItemId={0} FacebookRequestId={1} FacebookUserId={2} FacebookUserName={3} CreatedTime={4}]",
+                             ItemId,
+                             FacebookRequestId,
+                             FacebookUserId,
+                             FacebookUserName,
+                             CreatedTime);
+    }
+
+    public Pay GetReward()
+    {
+        Pay reward = new Pay();
+        reward.m_Items = new ItemPrice[] { new ItemPrice(ItemId, 1) };
+        return reward;
+    }
+}

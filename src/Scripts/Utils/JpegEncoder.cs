@@ -1,0 +1,8 @@
+using UnityEngine;
+
+internal class BitString
+{
+	public int len;
+
+	public int val;
+}

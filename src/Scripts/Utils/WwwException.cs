@@ -1,0 +1,8 @@
+using System;
+
+public class WwwException : Exception
+{
+	public WwwException(string message) : base(message)
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+
+[System.Serializable]
+public class ZonePrefabs
+{
+	public GameObject[]	m_prefabs;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UIEventType : MonoBehaviour
+{
+    public UILabel[] Labels;
+    public UIBaseImagePlus[] Images;
+}

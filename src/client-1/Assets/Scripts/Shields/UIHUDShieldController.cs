@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class UIHUDShieldController : MonoBehaviour {
+
+	public UIHUDShieldController() {
+	}
+
+	public virtual void Init() {
+	}
+
+	public virtual void Remove() {
+	}
+
+}

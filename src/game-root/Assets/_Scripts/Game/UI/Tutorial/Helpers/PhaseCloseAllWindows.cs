@@ -1,0 +1,8 @@
+public class PhaseCloseAllWindows : TutorialPhase{
+    public PhaseCloseAllWindows(){
+    }
+    protected override void OnStarted(){
+        WindowsManager.Instance.CloseAllWindows();
+        Complete(true);
+    }
+}

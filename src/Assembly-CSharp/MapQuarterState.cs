@@ -3,5 +3,6 @@ public enum MapQuarterState {
   Building,
   BuildingCompleted,
   Working,
-  Upgrading
+  Upgrading,
+  Unbuilded = WaitingForBuilding
 }

@@ -9,4 +9,5 @@ public enum MineState {
   Working,
   Upgrading,
   Decaying,
+  None = Locked, Preview = Locked, Activated = Locked, Abandoned = Locked, NeedDevelop = WaitingForBuilding,
 }

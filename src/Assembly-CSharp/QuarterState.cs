@@ -7,4 +7,5 @@ public enum QuarterState
   Working,
   Upgrading,
   NeedClick,
+  WaitForBuild = WaitForBuilding, Free = WaitForBuilding, Closed = WaitForBuilding,
 }

@@ -3,4 +3,5 @@ public enum RepairState
   Working,
   WaitingForRepair,
   Repairing,
+  Complete,
 }

@@ -4,5 +4,6 @@ public enum RouteState
   Building,
   Working,
   Decaying,
-  Upgrading
+  Upgrading,
+  Available = WaitingForBuilding, Empty = WaitingForBuilding, Free = WaitingForBuilding, CanBuild = WaitingForBuilding, Planed = WaitingForBuilding, Preview = WaitingForBuilding, Undefined = WaitingForBuilding
 }

@@ -14,4 +14,6 @@ public enum RunPlatform
   WindowsPhone,
   WindowsStore_x86,
   WindowsStore_ARM,
+  AndroidHDBig,
+  AndroidHDSmall,
 }

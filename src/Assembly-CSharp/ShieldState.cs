@@ -14,4 +14,8 @@ public enum ShieldState
   Hiden,
   Destroy,
   UnbuildedMapObject,
+  Finished,
+  FinishedButNotCompletelyCompleted,
+  Resource,
+  ResourceOverload,
 }

@@ -4,4 +4,6 @@ public enum ShopSection
   Details = 5,
   Administrator,
   Special,
+  RAW = Resources,
+  Craft = Details,
 }

@@ -1,5 +1,6 @@
 public enum TransportState {
   Idle,
   Working,
-  WaitingForContractClose
+  WaitingForContractClose,
+  Finished
 }

@@ -5,4 +5,6 @@ public enum TransportType
   Water,
   Air,
   MapBuilding,
+  OBSOLETE_Locomotive,
+  Ship = Water,
 }

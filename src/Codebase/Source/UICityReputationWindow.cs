@@ -186,7 +186,7 @@ public class UICityReputationWindow : UIBaseWindow, ITestScriptEntity
 		
 		IEnumerable<ResourceItem> resources = PrefabData<ItemManager>.Instance.GetItems<ResourceItem>(true).Where(x => x.m_ResourceType != ResourceType.Glory &&
 			                                                            x.m_ResourceType != ResourceType.Money &&
-				x.m_ResourceType != ResourceType.None &&
+				x.m_ResourceType != ResourceType.Unknown &&
 			                                                            x.IsAvailable() &&
 			                                                            x.m_itemId != bonus_resource_id &&
 			                                                            x.CheckUnlockLocation(null));		

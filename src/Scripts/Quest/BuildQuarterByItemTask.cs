@@ -14,7 +14,7 @@ public class BuildQuarterByItemTask : QuestTask
         m_TargetQuarterItemId = item.m_TargetQuarterItemId;
         foreach (CityScreenLogic city in CityScreenManager.Instance.m_cities)
         {
-            m_Quarters.AddRange(city.m_quarters.Where(q => q.m_item.m_itemId == m_TargetQuarterItemId));
+            m_Quarters.AddRange(city.Quarters.Where(q => q.m_item.m_itemId == m_TargetQuarterItemId));
         }
     }
     protected override void OnActivated()

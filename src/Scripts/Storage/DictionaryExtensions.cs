@@ -25,7 +25,7 @@ public static class IStorableExtensions
         return self.GetValue(key, defaultValue, ConvertToList);
     }
 
-    public static int GetInt(this Dictionary<string, object> self, string key, int defaultValue)
+    public static int GetInt(this Dictionary<string, object> self, string key, int defaultValue = 0)
     {
         return self.GetValue(key, defaultValue, ConvertToInt);
     }
@@ -35,12 +35,12 @@ public static class IStorableExtensions
         return self.GetValue(key, defaultValue, ConvertToUInt);
     }
 
-    public static long GetLong(this Dictionary<string, object> self, string key, long defaultValue)
+    public static long GetLong(this Dictionary<string, object> self, string key, long defaultValue = 0)
     {
         return self.GetValue(key, defaultValue, ConvertToLong);
     }
 
-    public static float GetFloat(this Dictionary<string, object> self, string key, float defaultValue)
+    public static float GetFloat(this Dictionary<string, object> self, string key, float defaultValue = 0f)
     {
         return self.GetValue(key, defaultValue, ConvertToFloat);
     }
@@ -50,7 +50,7 @@ public static class IStorableExtensions
         return self.GetValue(key, defaultValue, ConvertToBoolean);
     }
 
-    public static string GetString(this Dictionary<string, object> self, string key, string defaultValue)
+    public static string GetString(this Dictionary<string, object> self, string key, string defaultValue = null)
     {
         return self.GetValue(key, defaultValue, ConvertToString);
     }

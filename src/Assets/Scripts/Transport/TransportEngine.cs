@@ -18,6 +18,7 @@ public enum TransportEngineState
 	Broken, // Сломан
 	Repairing, // Ремонтируется
 	OBSOLETE_Upgrading, // Устарело. Улучшается
+	Washed,
 }
 
 /// <summary>
@@ -141,7 +142,7 @@ public class TransportEngine : IRapidObject, IRepairableItem, IInventoryItem, IS
 
 	private event Action<IInventoryItem> m_InventoryItemChanged;
 
-	event Action<IInventoryItem, RepairState> IRepairableItem.OnRepairStateChange {
+	event Action<IRepairableItem, RepairState> IRepairableItem.OnRepairStateChange {
 		add {
 			m_OnRepairStateChange += value;
 		}

@@ -337,7 +337,7 @@ public class UIAcademyWindow : UIBaseWindow
                     InventorySlot slot = InventoryManager.Instance.GetSlot(m_AdminItemsForDisplay[m_CurrentIndex].m_ItemId);
                     var r = new Drameren.Pay();
                     r.m_Items = new List<ItemPrice>();
-                    r.m_Items.Add(new ItemPrice(slot.ItemId, 1));
+                    ((List<ItemPrice>)r.m_Items).Add(new ItemPrice(slot.ItemId, 1));
                     Tools.Withdraw(r, GameTransactionContextType.quarter, QuarterLogic.m_item.m_itemId);
 
                     var etems = PrefabData<ItemManager>.Instance.GetItems<AdministratorItem>(true).Where(a => a.m_ResorePercent == 0 && a.m_itemId != m_AdminItemsForDisplay[m_CurrentIndex].m_ItemId).ToArray();

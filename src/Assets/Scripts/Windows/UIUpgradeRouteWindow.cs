@@ -115,8 +115,8 @@ public class UIUpgradeRouteWindow : UIBaseWindow, ITestScriptEntity
 		return item;
 	}
 
-	public bool CallEvent ( Drameren.ComponentId componentIdentifier,
-						  Drameren.UIEventId eventIdentifier,
+	public bool CallEvent ( ComponentId componentIdentifier,
+						  UIEventId eventIdentifier,
 						  int itemId = 0 )
 	{
 		switch ( componentIdentifier )

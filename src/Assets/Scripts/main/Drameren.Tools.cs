@@ -595,7 +595,7 @@ namespace Drameren
             return false;
         }
 
-        public static void Deposit(Pay pay, GameTransactionContextType contextType, int contextItemId, bool unlimited, int targetLocationId = 0)
+        public static void Deposit(Pay pay, GameTransactionContextType contextType, int contextItemId = 0, bool unlimited = true, int targetLocationId = 0)
         {
             PlayerProfileManager.Instance.AddMoney((int)pay.m_GameMoney, (int)pay.m_RealMoney, 0);
             PlayerProfileManager.Instance.AddExperience(pay.m_Experience);

@@ -35,7 +35,7 @@ public class UITimer : MonoBehaviour
 		if (this.m_TimeLabel)
 		{
 			string text;
-			if (this.m_Format == UITimerFormat.HHMMSS_Dots)
+			if (this.m_Format == UITimerFormat.DHMS_Symbols)
 			{
 				text = Tools.GetTimeFormat2(time);
 			}

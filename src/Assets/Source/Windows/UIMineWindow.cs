@@ -256,8 +256,8 @@ public class UIMineWindow : UIBaseWindow, IDefaultButtonContainer, ITestScriptEn
                 var destinationCoords = GameGrid.TileIdToCoords(destinationNode.TileId);
                 var arrowDirection =
                     destinationCoords.x < myCoords.x
-                        ? UICityShield.ArrowDirection.ArrowRight
-                        : UICityShield.ArrowDirection.ArrowLeft;
+                        ? UICityShield.ArrowDirection.Right
+                        : UICityShield.ArrowDirection.Left;
 
                 cityConnectionInfo.m_CityShield.Departure = Mine;
                 cityConnectionInfo.m_CityShield.Destination = destinationNode;
@@ -922,7 +922,7 @@ public class UIMineWindow : UIBaseWindow, IDefaultButtonContainer, ITestScriptEn
             if (contractPanel != null)
             {
                 m_GuideMode = GuideMode.ExecuteContract;
-                ContractContainer.MoveToContractItem(contractItemId);
+                ContractContainer.MoveToContractItem(contractItemId, true);
             }
         }
     }

@@ -65,7 +65,7 @@ public sealed class ContractManager : BaseManager, IStorable, ITickable
     public ContractItem FindActiveAirContractItem(AirContractCategory category)
     {
         return PrefabData<ItemManager>.Instance.GetItems<ContractItem>(true).Where(c =>
-            c.m_transportType == TransportType.Air &&
+            c.m_transportType == (int)TransportType.Air &&
             c.m_AirCategory == category &&
             c.m_minPlayerLevel <= PlayerProfileManager.Instance.PlayerLevel &&
             !(c.m_maxPlayerLevel < PlayerProfileManager.Instance.PlayerLevel)).FirstOrDefault();

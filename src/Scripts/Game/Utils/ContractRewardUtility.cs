@@ -32,8 +32,8 @@ public static class ContractRewardUtility
     public static bool CollectContractReward(
         Contract contract,
         Vector3 emitPosition,
-        ContractRewardCollectionDropMode dropMode,
-        ContractRewardCollectionExcessMode excessMode)
+        ContractRewardCollectionDropMode dropMode = ContractRewardCollectionDropMode.EmitFlyingItems,
+        ContractRewardCollectionExcessMode excessMode = ContractRewardCollectionExcessMode.SellExcess)
     {
         if (contract == null) return false;
         if (contract.State != ContractState.WaitingForClose) return false;

@@ -59,7 +59,7 @@ public class ResourcePanel : MonoBehaviour
         InventoryManager.Instance.OnItemRemove += OnResourceChange;
         InventoryManager.Instance.OnBonusChange += OnResourceChange;
 
-        var items = PrefabData<ItemManager>.Instance.GetItems<ResourceItem>(true).Where(r => !r.m_ShopHide && r.CheckUnlockLocation(false, null) && r.IsAvailable());
+        var items = PrefabData<ItemManager>.Instance.GetItems<ResourceItem>(true).Where(r => !r.m_ShopHide && r.CheckUnlockLocation(null) && r.IsAvailable());
         m_OpenResourcePanelPosition.y = items.Count() * -70 + m_CloseResourcePanelPosition.y - 20;
 
         items = items.OrderBy(r => r.m_sortIndex);

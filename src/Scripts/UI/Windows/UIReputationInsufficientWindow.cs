@@ -47,7 +47,7 @@ public class UIReputationInsufficientWindow : UIBaseWindow
 
 		if (m_amountLabel != null)
 		{
-			m_amountLabel.text = "[ff0000]" + context.m_currentAmount.NumberToShortSymbolString() + "[-] / " + context.m_desiredAmount.NumberToShortSymbolString();
+			m_amountLabel.text = "[ff0000]" + Tools.NumberToShortSymbolString(context.m_currentAmount) + "[-] / " + Tools.NumberToShortSymbolString(context.m_desiredAmount);
 		}
 		
 		var enableRapidButton = m_CityLogic.CityScreenLogic.m_reputation < m_CityLogic.CityScreenLogic.m_maxReputationForCurrentLevel;

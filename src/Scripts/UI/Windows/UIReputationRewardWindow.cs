@@ -243,7 +243,7 @@ public class UIReputationRewardWindow : UIBaseWindow
 	private void CreateCity(int CityID)
 	{
 		Tools.DestroyAllChildren(m_CityPlace);
-		PlayerProfileCityInfo info = new PlayerProfileCityInfo(CityID, 0, 0);
+		PlayerProfileCityInfo info = new PlayerProfileCityInfo(CityID, 0, 0, false);
 		GameObject item = GameObject.Instantiate(m_CityItemPrefab) as GameObject;
 		item.transform.parent = m_CityPlace;
 		item.transform.localPosition = Vector3.zero;

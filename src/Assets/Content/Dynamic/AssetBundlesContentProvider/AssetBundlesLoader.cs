@@ -116,7 +116,7 @@ namespace TransportEmpire.AssetBundlesContentProvider
 				Quality.QualityType currentQuality = Quality.Current;
 
 				bool bundleMatchesDeviceQuality = 
-					(bundleQuality == AssetBundleMeta.QualityType.NONE) ||
+					(bundleQuality == AssetBundleMeta.QualityType.All) ||
 					((currentQuality == Quality.QualityType.SD) && (bundleQuality == AssetBundleMeta.QualityType.SD)) ||
 					((currentQuality == Quality.QualityType.HD) && (bundleQuality == AssetBundleMeta.QualityType.HD));
 

@@ -19,7 +19,7 @@ public class AirContract : Contract
 
     public int ResourceAmount { get; private set; }
 
-    public List<Drameren.ItemPrice> StartItems { get; private set; }
+    public List<ItemPrice> StartItems { get; private set; }
 
     #endregion
 
@@ -44,7 +44,7 @@ public class AirContract : Contract
         StartItems = new List<ItemPrice>();
 
         int itemsToGet = UnityEngine.Random.Range(ItemData.m_minResourceAmount, ItemData.m_maxResourceAmount + 1);
-        List<BaseItem> possibleItems = PrefabData<Drameren.ItemManager>.Instance.GetItems(ItemData.m_dynamicItems).ToList();
+        List<BaseItem> possibleItems = PrefabData<ItemManager>.Instance.GetItems(ItemData.m_dynamicItems).ToList();
         List<BaseItem> chosenItems = new List<BaseItem>();
         possibleItems.Shuffle();
         chosenItems.AddRange(possibleItems.GetRange(0, UnityEngine.Mathf.Min(itemsToGet, possibleItems.Count)));
@@ -59,7 +59,7 @@ public class AirContract : Contract
             }
             else
             {
-                Drameren.ItemPrice price = StartItems.FirstOrDefault(i => i.m_ItemId == item.m_itemId);
+                ItemPrice price = StartItems.FirstOrDefault(i => i.m_ItemId == item.m_itemId);
                 if (price == null)
                 {
                     price = new ItemPrice(item.m_itemId, 0);
@@ -86,16 +86,16 @@ public class AirContract : Contract
 
     public override Drameren.Pay GetFixedReward()
     {
-        var items = new List<Drameren.ItemPrice>();
+        var items = new List<ItemPrice>();
         foreach(var item in this.ItemData.m_rewardItems)
         {
-            var itemData = PrefabData<Drameren.ItemManager>.Instance.GetItem(item.m_ItemId);
+            var itemData = PrefabData<ItemManager>.Instance.GetItem(item.m_ItemId);
             var amount = item.m_Amount;
             if (itemData.m_weight > 0)
             {
                 amount *= (int)UnityEngine.Mathf.Ceil((float)Weight / (float)UnityEngine.Mathf.Max(itemData.m_weight, 1));
             }
-            var p = new Drameren.ItemPrice(item.m_ItemId, amount);
+            var p = new ItemPrice(item.m_ItemId, amount);
             items.Add(p);
         }
 

@@ -370,7 +370,7 @@ public class UIEngineWindow : UIBaseWindow, ITestScriptEntity
       // Can never happen
     }
     
-    SectionSelector.DisplaySections(sections, sectionSelectorGrid);
+    SectionSelector.DisplaySections(sections, sectionSelectorGrid, true);
   }
 
   protected override void OnFocused()

@@ -487,7 +487,7 @@ public class PhaseWaitForSeconds : TutorialPhase
 {
 	private float m_Duration;
 
-	public PhaseWaitForSeconds(float duration)
+	public PhaseWaitForSeconds(float duration = 1.0f)
 	{
 		m_Duration = duration;
 	}

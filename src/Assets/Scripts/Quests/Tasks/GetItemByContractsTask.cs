@@ -131,7 +131,7 @@ public class GetItemByContractsTask : QuestTask
             if (slot != null)
             {
                 Pay pay = new Pay {m_Items = new List<ItemPrice> {new ItemPrice(slot.ItemId, delta)}};
-                Tools.Deposit(pay, GameTransactionContextType.quest, ItemData.m_itemId, fromGuiAction: true);
+                Tools.Deposit(pay, GameTransactionContextType.quest, ItemData.m_itemId, true);
             }
         }
     }

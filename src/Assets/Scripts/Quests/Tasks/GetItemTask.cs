@@ -189,7 +189,7 @@ public class GetItemTask : QuestTask
             if (slot != null)
             {
                 Drameren.Pay pay = new Drameren.Pay { m_Items = new System.Collections.Generic.List<ItemPrice> { new ItemPrice(slot.ItemId, delta) } };
-                Drameren.Tools.Deposit(pay, GameTransactionContextType.quest, ItemData.m_itemId, fromGuiAction: true);
+                Drameren.Tools.Deposit(pay, GameTransactionContextType.quest, ItemData.m_itemId, true);
             }
         }
     }

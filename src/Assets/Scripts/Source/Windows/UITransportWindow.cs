@@ -660,11 +660,11 @@ public class UITransportWindow : UIBaseWindow, IDefaultButtonContainer
 
             if (this.m_ContractItemData.m_transportType == (int)TransportType.Train)
             {
-                Drameren.SoundManager.Instance.PlaySound("sfx_002");
+                SoundManager.Instance.PlaySound("sfx_002");
             }
             else
             {
-                Drameren.SoundManager.Instance.PlaySound("sfx_003");
+                SoundManager.Instance.PlaySound("sfx_003");
             }
 
             this.m_SlotCursor = 0;
@@ -728,7 +728,7 @@ public class UITransportWindow : UIBaseWindow, IDefaultButtonContainer
                 this.m_SlotCursor = freeSlotIndex + 1;
             }
 
-            Drameren.SoundManager.Instance.PlaySound("sfx_001");
+            SoundManager.Instance.PlaySound("sfx_001");
             this.m_PendingRefreshButtonsBlock = true;
             this.m_PendingRefreshContractInformation = true;
         }
@@ -827,7 +827,7 @@ public class UITransportWindow : UIBaseWindow, IDefaultButtonContainer
                     UiUtility.ShowMessageLocalized("no_available_wagons");
                 }
 
-                Drameren.SoundManager.Instance.PlaySound("sfx_002");
+                SoundManager.Instance.PlaySound("sfx_002");
             }
             else
             {
@@ -1165,11 +1165,11 @@ public class UITransportWindow : UIBaseWindow, IDefaultButtonContainer
 
         if (this.m_ContractItemData.m_transportType == (int)TransportType.Train)
         {
-            Drameren.SoundManager.Instance.PlaySound("sfx_008");
+            SoundManager.Instance.PlaySound("sfx_008");
         }
         else
         {
-            Drameren.SoundManager.Instance.PlaySound("sfx_007");
+            SoundManager.Instance.PlaySound("sfx_007");
         }
 
         this.PushAllPanels();

@@ -71,7 +71,7 @@ public class UIResearchTreeNode : UIDataWidget<Research>
     {
         if (this.Data != null && this.Data.State == ResearchState.Researching)
         {
-            this.ResearchingTimeLabel.text = Drameren.Tools.GetHHMMSStime((double)this.Data.RemainingTime);
+            this.ResearchingTimeLabel.text = Drameren.Tools.GetHHMMSStime((float)this.Data.RemainingTime);
         }
     }
 

@@ -295,7 +295,7 @@ public class UIMapQuarterWindow : UIBaseWindow, ITestScriptEntity
             yield break;
         }
 
-        BaseItem higligtContract = highlightContract.SelectContractIdByFromContractsIdList(QuarterLogic.ItemData.m_itemLevel, highlightData.m_HighlightHighestLevelContract);
+        BaseItem higligtContract = Tools.SelectContractIdByFromContractsIdList(highlightContract, QuarterLogic.ItemData.m_itemLevel, highlightData.m_HighlightHighestLevelContract);
         if (higligtContract != null)
         {
             m_ContractPanel.ShowContractGuide(higligtContract.m_itemId);

@@ -22,7 +22,7 @@ public class ClickBuildingOnceStep : Drameren.AutoTests.AbstractScriptStep
         }
         else
         {
-            IsSucceeded = building.CallEvent(ComponentId.BuildingShield, UIEventId.OnClick);
+            IsSucceeded = building.CallEvent(ComponentId.BuildingShield, UIEventId.OnClick, 0);
         }
     }
 

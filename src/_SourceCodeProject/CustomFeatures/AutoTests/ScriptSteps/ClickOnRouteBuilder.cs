@@ -28,7 +28,7 @@ public class ClickOnRouteBuilder : Drameren.AutoTests.AbstractScriptStep
 
         if (routeBuilder != null)
         {
-            routeBuilder.CallEvent(ComponentId.BuildingShield, UIEventId.OnClick);
+            routeBuilder.CallEvent(ComponentId.BuildingShield, UIEventId.OnClick, 0);
             IsSucceeded = true;
         }
         else

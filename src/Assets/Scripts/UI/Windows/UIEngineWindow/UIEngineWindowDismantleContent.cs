@@ -128,8 +128,8 @@ public class UIEngineWindowDismantleContent : UIDataWidget<object>
 		{
 			UiUtility.ShowConfirmationWindow(
 				caption: LocMan.GetStr("transinfo_win_tab_dismantle"),
-				description: (Data as TransportEngine).Broken ? LocMan.GetStr("transinfo_win_dismantle_broken_confirm") : LocMan.GetStr("transinfo_win_dismantle_confirm"),
-				callBackMethod: result =>
+				message: (Data as TransportEngine).Broken ? LocMan.GetStr("transinfo_win_dismantle_broken_confirm") : LocMan.GetStr("transinfo_win_dismantle_confirm"),
+				callback: result =>
 				{
 					if (result == UIActionWindow.DialogResult.Ok)
 					{
@@ -141,8 +141,8 @@ public class UIEngineWindowDismantleContent : UIDataWidget<object>
 		{
 			UiUtility.ShowConfirmationWindow(
 				caption: LocMan.GetStr("transinfo_win_tab_dismantle"),
-				description: (Data as TransportWagon).Broken ? LocMan.GetStr("transinfo_win_dismantle_broken_confirm") : LocMan.GetStr("transinfo_win_dismantle_confirm"),
-				callBackMethod: result =>
+				message: (Data as TransportWagon).Broken ? LocMan.GetStr("transinfo_win_dismantle_broken_confirm") : LocMan.GetStr("transinfo_win_dismantle_confirm"),
+				callback: result =>
 				{
 					if (result == UIActionWindow.DialogResult.Ok)
 					{

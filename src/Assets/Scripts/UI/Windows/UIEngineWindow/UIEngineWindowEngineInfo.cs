@@ -95,28 +95,28 @@ public class UIEngineWindowEngineInfo : UIDataWidget<object>
     {
         DescriptionLabel.text = LocMan.GetStr(item.m_itemDescriptionKey);
         MainImage.TextureId = item.m_itemId;
-        Rating.SetValue(0, 0);
+        Rating.SetValue(0, 0, false);
     }
 
     private void DisplayWagonContent(TransportWagon wagon)
     {
         DescriptionLabel.text = LocMan.GetStr(wagon.ItemData.m_itemDescriptionKey);
         MainImage.TextureId = wagon.ItemData.m_itemId;
-        Rating.SetValue(0, 0);
+        Rating.SetValue(0, 0, false);
     }
 
     private void DisplayBaseItemContent(BaseItem item)
     {
         DescriptionLabel.text = LocMan.GetStr(item.m_itemDescriptionKey);
         MainImage.TextureId = item.m_itemId;
-        Rating.SetValue(0, 0);
+        Rating.SetValue(0, 0, false);
     }
 
     private void DisplayEmpty()
     {
         DescriptionLabel.text = string.Empty;
         MainImage.TextureId = 0;
-        Rating.SetValue(0, 0);
+        Rating.SetValue(0, 0, false);
     }
     #endregion
 }

@@ -70,10 +70,10 @@ public class GameResumeCommand : ServerCommand
 
 			#region Game parameters
 
-			var gameParameters = ((IStorable)commandResponse).GetData("game_parameters", (Dictionary<string, object>)null);
+			var gameParameters = commandResponse.GetData("game_parameters", (Dictionary<string, object>)null);
 			if(gameParameters != null)
 			{
-				var rawValue = ((IStorable)gameParameters).GetInt("show_feedback_window_to_user", 0);
+				var rawValue = gameParameters.GetInt("show_feedback_window_to_user", 0);
 				ShowFeedbackWindowToUser = rawValue != 0;
 			}
 			#endregion

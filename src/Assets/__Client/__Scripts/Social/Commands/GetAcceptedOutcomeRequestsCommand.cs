@@ -37,7 +37,7 @@ public class GetAcceptedOutcomeRequestsCommand : ServerCommand
 			{
 				long currentTime = Drameren.Tools.GetUnixTimeInSeconds();
 
-				var rawAskRequestsList = ((IStorable) commandResponse).GetList("data_list");
+				var rawAskRequestsList = commandResponse.GetList("data_list");
 				foreach (var rawRequest in rawAskRequestsList)
 				{
 					try
@@ -55,7 +55,7 @@ public class GetAcceptedOutcomeRequestsCommand : ServerCommand
 					}
 				}
 
-				var mineHelpRequestsList = ((IStorable) commandResponse).GetList("manager_list");
+				var mineHelpRequestsList = commandResponse.GetList("manager_list");
 				foreach (var rawRequest in mineHelpRequestsList)
 				{
 					try

@@ -10,7 +10,7 @@ public class PhaseCloseCompletedQuests : TutorialPhase {
             select arg).ToArray<Quest>();
         for (int i = 0; i < completedQuests.Length; i++) {
             Quest q = completedQuests[i];
-            Drop[] drops = q.CreateDrop();
+            Drop[] drops = q.CreateDrop().ToArray();
             foreach (Drop d in drops) {
                 d.Collect();
             }

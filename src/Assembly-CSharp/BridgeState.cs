@@ -1,0 +1,6 @@
+public enum BridgeState
+{
+  WaitingForBuilding,
+  Building,
+  Working
+}

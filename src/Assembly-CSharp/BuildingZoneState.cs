@@ -1,0 +1,7 @@
+public enum BuildingZoneState
+{
+  Default,
+  WaitForBuild,
+  LevelRequiered,
+  Builded
+}

@@ -1,0 +1,6 @@
+public enum LabQuarterLogicMode
+{
+  Regular,
+  Startup,
+  Premium
+}

@@ -1,0 +1,5 @@
+public enum MainCameraMode
+{
+  Map,
+  City
+}

@@ -1,0 +1,9 @@
+public enum MapBuildingState
+{
+  Unbuilded,
+  Building,
+  Working,
+  Upgrading,
+  CanNotBuilded = Unbuilded,
+  Idle = Unbuilded
+}

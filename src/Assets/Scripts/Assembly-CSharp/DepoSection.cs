@@ -1,0 +1,10 @@
+/// Вкладки депо
+public enum DepoSection
+{
+	Train,
+	Water,
+	Air,
+	Wagon,
+	Administrator,
+	RecipeIngredients,
+}

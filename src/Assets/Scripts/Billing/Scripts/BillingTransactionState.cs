@@ -1,0 +1,7 @@
+public enum BillingTransactionState
+{
+    Purchasing,
+    Purchased,
+    Failed,
+    Restored,
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Камера экрана города: те же масштаб и наведение, что у камеры карты.
+/// </summary>
+public class CityCameraController : MapCameraController
+{
+}

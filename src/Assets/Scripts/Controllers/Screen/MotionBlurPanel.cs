@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// The city screen's motion blur overlay (drawing only).
+public class MotionBlurPanel : MonoBehaviour
+{
+}

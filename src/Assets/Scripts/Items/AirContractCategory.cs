@@ -1,0 +1,7 @@
+public enum AirContractCategory
+{
+    None = 0,
+    Crystal,
+    Admin,
+    Details
+}

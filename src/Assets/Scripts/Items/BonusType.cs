@@ -1,0 +1,5 @@
+public enum BonusType
+{
+    None = 0,
+    SetItemAmountLimit = 1
+}

@@ -1,0 +1,5 @@
+public interface IBonusItem
+{
+    int ItemId { get; }
+    int Amount { get; }
+}

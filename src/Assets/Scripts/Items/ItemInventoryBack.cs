@@ -1,0 +1,5 @@
+public enum ItemInventoryBack
+{
+    Default,
+    Gold
+}

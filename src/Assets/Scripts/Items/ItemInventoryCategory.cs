@@ -1,0 +1,5 @@
+public enum ItemInventoryCategory
+{
+    Default,
+    Administrator
+}

@@ -1,0 +1,6 @@
+public enum LocationType
+{
+    Main = 0,
+    Event,
+    Multi
+}

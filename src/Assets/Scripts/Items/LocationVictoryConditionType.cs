@@ -1,0 +1,8 @@
+public enum LocationVictoryConditionType
+{
+    None = 0,
+    ResourceAmountGreaterThanOpponent,
+    ResourceAmountFasterThanOpponent,
+    GetItems,
+    ReachItemAmount
+}

@@ -1,0 +1,7 @@
+public enum LocationState
+{
+    Idle = 0,
+    Working,
+    CompletedWithVictory,
+    CompletedWithDefeat
+}

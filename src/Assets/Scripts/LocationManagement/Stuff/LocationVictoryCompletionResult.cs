@@ -1,0 +1,5 @@
+public enum LocationVictoryCompletionResult
+{
+    Victory = 0,
+    Defeat
+}

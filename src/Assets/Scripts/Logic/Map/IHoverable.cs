@@ -1,0 +1,7 @@
+/// <summary>
+/// Объект карты, подсвечиваемый под курсором.
+/// </summary>
+public interface IHoverable
+{
+    void OnHover(bool hover);
+}

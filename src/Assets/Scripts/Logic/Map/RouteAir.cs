@@ -1,0 +1,6 @@
+/// <summary>
+/// Вид воздушного маршрута.
+/// </summary>
+public class RouteAir : RouteView
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Вид водного пути.
+/// </summary>
+public class RouteWater : RouteView
+{
+}

@@ -1,0 +1,4 @@
+/// Game Center (iOS) sign-in: a service of another platform, so it has no part on this one.
+public class GameCenterManager : BaseManager
+{
+}

@@ -1,0 +1,4 @@
+/// Воздушный транспорт в другой локации
+public class AirTransportDummy : TransportDummy
+{
+}

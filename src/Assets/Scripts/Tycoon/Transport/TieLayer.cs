@@ -1,0 +1,50 @@
+using UnityEngine;
+
+/// <summary>
+/// Путеукладчик: ползёт по строящейся железной дороге по мере постройки.
+/// </summary>
+public class TieLayer : MonoBehaviour, ITestScriptEntity
+{
+    public RouteLogic Route { get; private set; }
+
+    public void Bind(RouteLogic route)
+    {
+        Route = route;
+        TransportManager.Instance.Tielayers.Add(this);
+        UpdatePosition();
+    }
+
+    public void Unbind()
+    {
+        TransportManager.Instance.Tielayers.Remove(this);
+        Route = null;
+    }
+
+    private void Update()
+    {
+        UpdatePosition();
+    }
+
+    private void UpdatePosition()
+    {
+        if (Route == null)
+        {
+            return;
+        }
+        float duration = Route.GetBuildingDuration();
+        float progress = duration > 0f ? 1f - Route.RemainingTime / duration : 1f;
+        RoutePoint point = Route.GetPoint(progress, false);
+        transform.position = new Vector3(point.m_Position.x, point.m_Position.y, transform.position.z);
+    }
+
+    // A click on the builder offers to finish the route's building at once.
+    public bool CallEvent(ComponentId componentIdentifier, UIEventId eventIdentifier, int itemId = 0)
+    {
+        if (componentIdentifier != ComponentId.Own || Route == null)
+        {
+            return false;
+        }
+        WindowsManager.Instance.OpenWindow("UIRapidWindow", Route);
+        return true;
+    }
+}

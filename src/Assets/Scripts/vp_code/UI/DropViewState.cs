@@ -1,0 +1,8 @@
+public enum DropViewState
+{
+	Initial,
+	Emiting,
+	WaitingForCollect,
+	Collecting,
+	WaitingForEmit
+}

@@ -1,0 +1,6 @@
+public enum FyberRequestOffersResult
+{
+   OffersAvailable,
+   NoOffers,
+   Error,
+}

@@ -1,0 +1,6 @@
+public enum FyberStartOffersResult
+{
+   OK,
+   Aborted,
+   Error,
+}

@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+// Finished contracts whose rewards no longer fit the warehouse: what is left of them, sold on the sell button.
+public class UISellContractExcessWindow : UIBaseWindow
+{
+	public class ContextData
+	{
+		public List<Contract> m_Contracts = new List<Contract>();
+	}
+
+	[SerializeField] private UIBaseButton m_CloseButton;
+	[SerializeField] private UIBaseButton m_SellButton;
+	[SerializeField] private UIGridPlus m_ExcessList;
+
+	private List<Contract> m_Contracts = new List<Contract>();
+
+	protected override void OnOpened(object context)
+	{
+		ContextData data = context as ContextData;
+		if (data != null)
+		{
+			m_Contracts = data.m_Contracts;
+		}
+		m_CloseButton.OnButtonClick += OnCloseButtonClick;
+		m_SellButton.OnButtonClick += OnSellButtonClick;
+		if (m_ExcessList != null)
+		{
+			Drameren.Pay excess = Drameren.Pay.Empty;
+			foreach (Contract contract in m_Contracts)
+			{
+				excess = Drameren.Pay.Add(excess, contract.GetRemainingAssuredReward());
+			}
+			UIResourceList.Fill(m_ExcessList.gameObject, excess, false);
+			m_ExcessList.repositionNow = true;
+		}
+	}
+
+	protected override void OnClosed()
+	{
+		m_CloseButton.OnButtonClick -= OnCloseButtonClick;
+		m_SellButton.OnButtonClick -= OnSellButtonClick;
+	}
+
+	private void OnSellButtonClick(UIBaseControl sender)
+	{
+		foreach (Contract contract in m_Contracts)
+		{
+			ContractRewardUtility.CollectContractReward(contract, Vector3.zero, ContractRewardCollectionDropMode.Silent, ContractRewardCollectionExcessMode.SellExcess);
+		}
+		Close();
+	}
+
+	private void OnCloseButtonClick(UIBaseControl sender)
+	{
+		Close();
+	}
+}

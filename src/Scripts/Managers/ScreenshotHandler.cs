@@ -1,0 +1,15 @@
+using System.Collections;
+using UnityEngine;
+
+/// Takes a picture of the screen for the screenshot window.
+public class ScreenshotHandler
+{
+	public Texture2D m_texture;
+
+	public IEnumerator TakeScreenshot()
+	{
+		yield return new WaitForEndOfFrame();
+		m_texture = new Texture2D(Screen.width, Screen.height);
+		WindowsManager.Instance.OpenWindow("UIScreenshotWindow");
+	}
+}

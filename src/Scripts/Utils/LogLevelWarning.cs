@@ -1,0 +1,7 @@
+namespace Drameren.DebugUtils
+{
+	/// The warning level of Log.
+	public class LogLevelWarning
+	{
+	}
+}

@@ -1,0 +1,4 @@
+public interface IDefaultButtonContainer
+{
+	UIBaseButton DefaultButton { get; }
+}

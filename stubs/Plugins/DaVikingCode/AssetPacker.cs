@@ -1,0 +1,7 @@
+// Stand-in for DaVikingCode's AssetPacker (not rebuilt): the namespace the game imports; none of its members are called.
+namespace DaVikingCode.AssetPacks
+{
+	public class AssetPacker : UnityEngine.MonoBehaviour
+	{
+	}
+}

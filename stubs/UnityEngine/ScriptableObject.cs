@@ -1,0 +1,11 @@
+// Stand-in for the Unity engine (not rebuilt): ScriptableObject, a data asset.
+using System;
+
+namespace UnityEngine
+{
+	public class ScriptableObject : Object
+	{
+		public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Cloner.Create(type); }
+		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+	}
+}

@@ -89,7 +89,7 @@ public class UIZoneMineItem : MonoBehaviour
 			else
 				contractItem = null;
 
-			if(contractItem != null && contractItem.m_transportType == (int)Common.TransportType.water)
+			if(contractItem != null && contractItem.m_transportType == (int)TransportType.Water)
 				imageName = "water_mine";
 			else if(item.m_resourceItemId == 99)//уголь
 				imageName = "land_coal";

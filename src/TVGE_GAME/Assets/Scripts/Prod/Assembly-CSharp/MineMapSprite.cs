@@ -258,7 +258,7 @@ public class MineMapSprite : MonoBehaviour, IHoverable
 					{
 						if (HasFreeRoute() && (Mine.RemainingResource > 0 || Mine.ResourceCapacity <= 0))
 						{
-							WindowsManager.Instance.OpenWindow("UIMineWindow", Mine, fixedWindow: true);
+							WindowsManager.Instance.OpenWindow("UIMineWindow", Mine, clearScreen: true);
 							break;
 						}
 						List<Contract> activeContracts = GetActiveContracts();
@@ -269,11 +269,11 @@ public class MineMapSprite : MonoBehaviour, IHoverable
 						}
 						else if (activeContracts.Count == 1)
 						{
-							WindowsManager.Instance.OpenWindow("UIRapidContractWindow", activeContracts[0], fixedWindow: true);
+							WindowsManager.Instance.OpenWindow("UIRapidContractWindow", activeContracts[0], clearScreen: true);
 						}
 						else
 						{
-							WindowsManager.Instance.OpenWindow("UIRapidMultiContractWindow", activeContracts, fixedWindow: true);
+							WindowsManager.Instance.OpenWindow("UIRapidMultiContractWindow", activeContracts, clearScreen: true);
 						}
 					}
 					else

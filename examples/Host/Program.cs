@@ -1,8 +1,99 @@
-// The start: does Unity's part for the game (filled by the start issue).
+// The start: does Unity's part for the game. Loads the preloader scene, runs frames until the game has started,
+// then plays the actions read from standard input (see README) and quits as Unity does.
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+
 public static class Program
 {
+	const float FrameTime = 1f / 30f;
+	const int StartFrameLimit = 30 * 60;
+
 	public static int Main(string[] args)
 	{
-		return 0;
+		UnityEngine.Engine.DataPath = Path.GetFullPath(args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("TRANSPORT_EMPIRE_DATA") ?? "data");
+		Directory.CreateDirectory(UnityEngine.Engine.DataPath);
+		// "host=address;..." sends the game's server names to a local stand-in; by default none is reachable
+		foreach (string pair in (Environment.GetEnvironmentVariable("TRANSPORT_EMPIRE_HOSTS") ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
+			UnityEngine.Engine.HostMap[pair.Split('=')[0]] = pair.Split('=')[1];
+		Console.WriteLine("[host] data folder: " + UnityEngine.Engine.DataPath);
+		// the screen of the tablets the game was made for (its high-resolution windows)
+		UnityEngine.Screen.SetResolution(2048, 1536, true);
+		Scenes.Register();
+		Console.WriteLine("[host] loading " + Scenes.Preloader);
+		Application.LoadLevel(Scenes.Preloader);
+
+		bool started = false;
+		GameManager subscribed = null;
+		for (int frame = 0; frame < StartFrameLimit && !started; frame++)
+		{
+			Frame();
+			if (GameManager.Instance != null && GameManager.Instance != subscribed)
+			{
+				subscribed = GameManager.Instance;
+				subscribed.Started += () => started = true;
+				Console.WriteLine("[host] game scene loaded, waiting for GameManager.Started");
+			}
+		}
+		Console.WriteLine(started ? "[host] game started at " + Time.time.ToString("0.0") + " s" : "[host] the game did not start within " + StartFrameLimit + " frames");
+
+		string line;
+		while ((line = Console.ReadLine()) != null)
+		{
+			string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#")) continue;
+			Console.WriteLine("[host] > " + line.Trim());
+			if (words[0] == "screen") Screen();
+			else if (words[0] == "wait" && words.Length > 1 && float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float seconds))
+				for (float t = 0; t < seconds; t += FrameTime) Frame();
+			else if (words.Length >= 2)
+			{
+				// the object's name may hold spaces ("Mine (1) OnClick"): the longest name found wins
+				int n = words.Length - 1;
+				while (n > 1 && GameObject.Find(string.Join(" ", words, 0, n)) == null) n--;
+				GameObject target = GameObject.Find(string.Join(" ", words, 0, n));
+				if (target == null) Console.WriteLine("[host] no active object '" + words[0] + "'");
+				else target.SendMessage(words[n], n + 1 < words.Length ? string.Join(" ", words, n + 1, words.Length - n - 1) : null, SendMessageOptions.RequireReceiver);
+				Frame();
+			}
+			else Console.WriteLine("[host] actions: '<object> <message> [argument]', 'wait <seconds>', 'screen'");
+		}
+		Console.WriteLine("[host] end of input: quitting");
+		Console.WriteLine("DEBUG tut=" + TutorialManager.Instance?.ActiveTutorial?.Id + " allow=" + GameManager.Instance?.StorageController?.AllowStoreProfileFlag + " init=" + GameManager.Instance?.IsInitialized);
+		UnityEngine.Engine.Quit();
+		return started ? 0 : 1;
+	}
+
+	// One frame, paced at real time as a device runs it.
+	static void Frame()
+	{
+		UnityEngine.Engine.RunFrame(FrameTime);
+		Thread.Sleep((int)(FrameTime * 1000));
+	}
+
+	// What the screen shows: the open windows and their active labels, and the HUD's labels.
+	static void Screen()
+	{
+		WindowsManager windows = WindowsManager.Instance;
+		Console.WriteLine("[screen] windows: " + (windows == null ? "-" : string.Join(", ", windows.GetAllWindowsNames())));
+		foreach (UIBaseWindow window in UnityEngine.Object.FindObjectsOfType<UIBaseWindow>())
+			PrintLabels(window.name + " (" + window.State + ")", window.gameObject);
+		GUIManager gui = GUIManager.Instance;
+		foreach (InterfaceLayer layer in Enum.GetValues(typeof(InterfaceLayer)))
+		{
+			GameObject go = gui?.GetLayer(layer);
+			if (go != null) PrintLabels(layer.ToString(), go);
+		}
+	}
+
+	static string PathIn(Transform root, Transform t) { return t == root || t.parent == root ? t.name : PathIn(root, t.parent) + "/" + t.name; }
+
+	static void PrintLabels(string title, GameObject root)
+	{
+		Console.WriteLine("[screen] " + title + ":");
+		foreach (UILabel label in root.GetComponentsInChildren<UILabel>().Where(l => !string.IsNullOrEmpty(l.text)))
+			Console.WriteLine("[screen]   " + PathIn(root.transform, label.transform) + ": " + label.text.Replace("\n", " / "));
 	}
 }

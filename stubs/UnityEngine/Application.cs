@@ -10,7 +10,8 @@ namespace UnityEngine
 		public static bool isEditor => false;
 		public static string dataPath => Path.GetFullPath(Path.Combine(Engine.DataPath, "Data"));
 		public static string persistentDataPath => Path.GetFullPath(Engine.DataPath);
-		public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
+		// the StreamingAssets folder shipped beside the Resources folder
+		public static string streamingAssetsPath => Path.GetFullPath(Path.Combine(Engine.ResourcesPath, "..", "StreamingAssets"));
 		public static SystemLanguage systemLanguage => Engine.SystemLanguage;
 		public static RuntimePlatform platform => Engine.Platform;
 		public static NetworkReachability internetReachability =>

@@ -26,3 +26,9 @@ namespace ItemData { }
 namespace Drameren.SystemProxy { }
 namespace SystemProxy { }
 namespace UI.Common { }
+namespace CraftItems { }
+namespace Task { }
+namespace UIEnums { }
+namespace TutorialInternal { }
+namespace Engine.GUI.Constructor.UI { }
+namespace Engine.Test { }

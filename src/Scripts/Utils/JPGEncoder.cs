@@ -30,8 +30,8 @@ public class JPGEncoder
 		0xb5, 0xb6, 0xb7, 0xb8, 0xb9, 0xba, 0xc2, 0xc3, 0xc4, 0xc5, 0xc6, 0xc7, 0xc8, 0xc9, 0xca, 0xd2, 0xd3, 0xd4, 0xd5, 0xd6, 0xd7, 0xd8, 0xd9, 0xda,
 		0xe2, 0xe3, 0xe4, 0xe5, 0xe6, 0xe7, 0xe8, 0xe9, 0xea, 0xf2, 0xf3, 0xf4, 0xf5, 0xf6, 0xf7, 0xf8, 0xf9, 0xfa };
 
-	// m_Cos[x, u] = C(u) / 2 * cos((2x + 1) u pi / 16): one pass of the 8x8 DCT.
-	static readonly float[,] m_Cos = MakeCos();
+	// Cos[x, u] = C(u) / 2 * cos((2x + 1) u pi / 16): one pass of the 8x8 DCT.
+	static readonly float[,] Cos = MakeCos();
 
 	private Texture2D m_Texture;
 	private float m_Quality;
@@ -110,14 +110,14 @@ public class JPGEncoder
 			for (int u = 0; u < 8; u++)
 			{
 				float s = 0f;
-				for (int x = 0; x < 8; x++) s += m_Cos[x, u] * block[y * 8 + x];
+				for (int x = 0; x < 8; x++) s += Cos[x, u] * block[y * 8 + x];
 				rows[y * 8 + u] = s;
 			}
 		for (int k = 0; k < 64; k++)
 		{
 			int n = ZigZag[k], u = n % 8, v = n / 8;
 			float s = 0f;
-			for (int y = 0; y < 8; y++) s += m_Cos[y, v] * rows[y * 8 + u];
+			for (int y = 0; y < 8; y++) s += Cos[y, v] * rows[y * 8 + u];
 			z[k] = (int)Math.Round(s / quant[n]);
 		}
 

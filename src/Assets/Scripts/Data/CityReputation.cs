@@ -5,33 +5,33 @@ using System.Collections.Generic;
 [Serializable]
 public class CityReputation
 {
-    public int CityItemId { get; set; }
-    public int ResourceId { get; set; }
-    public int Amount { get; set; }
+	public int CityItemId { get; set; }
+	public int ResourceId { get; set; }
+	public int Amount { get; set; }
 
-    public CityReputation()
-    {
-    }
+	public CityReputation()
+	{
+	}
 
-    public CityReputation(int cityItemId, int resourceId, int amount)
-    {
-        CityItemId = cityItemId;
-        ResourceId = resourceId;
-        Amount = amount;
-    }
+	public CityReputation(int cityItemId, int resourceId, int amount)
+	{
+		CityItemId = cityItemId;
+		ResourceId = resourceId;
+		Amount = amount;
+	}
 
-    public void Store(Dictionary<string, object> gameData)
-    {
-        gameData["city_id"] = CityItemId;
-        gameData["resource_id"] = ResourceId;
-        gameData["amount"] = Amount;
-    }
+	public void Store(Dictionary<string, object> gameData)
+	{
+		gameData["city_id"] = CityItemId;
+		gameData["resource_id"] = ResourceId;
+		gameData["amount"] = Amount;
+	}
 
-    public bool Restore(Dictionary<string, object> gameData)
-    {
-        CityItemId = gameData.GetInt("city_id", 0);
-        ResourceId = gameData.GetInt("resource_id", 0);
-        Amount = gameData.GetInt("amount", 0);
-        return CityItemId != 0;
-    }
+	public bool Restore(Dictionary<string, object> gameData)
+	{
+		CityItemId = gameData.GetInt("city_id", 0);
+		ResourceId = gameData.GetInt("resource_id", 0);
+		Amount = gameData.GetInt("amount", 0);
+		return CityItemId != 0;
+	}
 }

@@ -1,9 +1,9 @@
 /// Game-wide events that GlobalEventManager passes on to its listeners.
 public enum GlobalEvent
 {
-	ShowWindow,
-	CreatingWindow,
-	ShowGlobalMap,
-	ShowCityScreen,
-	ActivateSelectionRoute
+    ShowWindow,
+    CreatingWindow,
+    ShowGlobalMap,
+    ShowCityScreen,
+    ActivateSelectionRoute
 }

@@ -5,18 +5,18 @@ using UnityEngine;
 /// players are not found and the achievements screen cannot open.
 public class GooglePlayServicesManager : BaseManager
 {
-	public static GooglePlayServicesManager Instance
-	{
-		get { return GameManager.Instance != null ? GameManager.Instance.GetManager<GooglePlayServicesManager>() : null; }
-	}
+    public static GooglePlayServicesManager Instance
+    {
+        get { return GameManager.Instance != null ? GameManager.Instance.GetManager<GooglePlayServicesManager>() : null; }
+    }
 
-	public void GetPlayer(string playerId, Action<GooglePlayServicePlayer> callback)
-	{
-		callback(null);
-	}
+    public void GetPlayer(string playerId, Action<GooglePlayServicePlayer> callback)
+    {
+        callback(null);
+    }
 
-	public void OpenGameCenter()
-	{
-		Debug.Log("GooglePlayServicesManager::OpenGameCenter: not signed in");
-	}
+    public void OpenGameCenter()
+    {
+        Debug.Log("GooglePlayServicesManager::OpenGameCenter: not signed in");
+    }
 }

@@ -4,6 +4,6 @@ using System;
 [Serializable]
 public class PlayerLevelData
 {
-	public int m_level;
-	public int m_experience;
+    public int m_level;
+    public int m_experience;
 }

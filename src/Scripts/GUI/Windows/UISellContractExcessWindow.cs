@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 // Finished contracts whose rewards no longer fit the warehouse: what is left of them, sold on the sell button.
@@ -26,12 +27,7 @@ public class UISellContractExcessWindow : UIBaseWindow
 		m_SellButton.OnButtonClick += OnSellButtonClick;
 		if (m_ExcessList != null)
 		{
-			Drameren.Pay excess = Drameren.Pay.Empty;
-			foreach (Contract contract in m_Contracts)
-			{
-				excess = Drameren.Pay.Add(excess, contract.GetRemainingAssuredReward());
-			}
-			UIResourceList.Fill(m_ExcessList.gameObject, excess, false);
+			UIResourceList.Fill(m_ExcessList.gameObject, m_Contracts.Select(c => c.GetRemainingAssuredReward()).Aggregate(Drameren.Pay.Empty, Drameren.Pay.Add), false);
 			m_ExcessList.repositionNow = true;
 		}
 	}

@@ -18,7 +18,7 @@ public class FacebookAppRequest
 	{
 		var time = DateTime.ParseExact(CreatedTime.Substring(0, 19), "yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture,
 			DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
-		return new DateTimeOffset(time).ToUnixTimeSeconds();
+		return Drameren.Tools.GetUnixTimeInSeconds(time);
 	}
 
 	public static FacebookAppRequest Parse(Dictionary<string, object> json)

@@ -3,7 +3,7 @@ using System;
 /// Квартал, дающий слоты эксплуатации транспорта (депо, порт, аэропорт)
 public interface ITransportSlotProvider
 {
-	event Action ProvidedSlotsCountChange;
+    event Action ProvidedSlotsCountChange;
 
-	int GetProvidedSlotsCount(TransportType transportType);
+    int GetProvidedSlotsCount(TransportType transportType);
 }

@@ -1,5 +1,5 @@
 /// A map object with a unique id.
 public interface IUnique
 {
-	int Id { get; }
+    int Id { get; }
 }

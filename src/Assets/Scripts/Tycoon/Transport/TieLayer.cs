@@ -10,14 +10,20 @@ public class TieLayer : MonoBehaviour, ITestScriptEntity
     public void Bind(RouteLogic route)
     {
         Route = route;
-        TransportManager.Instance.Tielayers.Add(this);
+        Builders.Add(this);
         UpdatePosition();
     }
 
     public void Unbind()
     {
-        TransportManager.Instance.Tielayers.Remove(this);
+        Builders.Remove(this);
         Route = null;
+    }
+
+    // The manager's list of this kind of builder.
+    protected virtual System.Collections.IList Builders
+    {
+        get { return TransportManager.Instance.Tielayers; }
     }
 
     private void Update()
@@ -35,6 +41,7 @@ public class TieLayer : MonoBehaviour, ITestScriptEntity
         float progress = duration > 0f ? 1f - Route.RemainingTime / duration : 1f;
         RoutePoint point = Route.GetPoint(progress, false);
         transform.position = new Vector3(point.m_Position.x, point.m_Position.y, transform.position.z);
+        transform.localEulerAngles = new Vector3(0f, 0f, point.m_Angle);
     }
 
     // A click on the builder offers to finish the route's building at once.

@@ -4,5 +4,5 @@ using System;
 [Serializable]
 public class BuildRouteByMineGroupTaskItem : QuestTaskItem
 {
-	public int m_TargetMineGroupId;
+    public int m_TargetMineGroupId;
 }

@@ -4,6 +4,6 @@ using System;
 [Serializable]
 public class CompleteContractByCityTaskItem : QuestTaskItem
 {
-	public int[] m_ContractItemIds = new int[0];
-	public int m_TargetCityItemId;
+    public int[] m_ContractItemIds = new int[0];
+    public int m_TargetCityItemId;
 }

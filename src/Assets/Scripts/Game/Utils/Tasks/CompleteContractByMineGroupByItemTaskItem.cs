@@ -4,6 +4,6 @@ using System;
 [Serializable]
 public class CompleteContractByMineGroupByItemTaskItem : QuestTaskItem
 {
-	public int m_TargetContractItemId;
-	public int[] m_TargetMineGroupId = new int[0];
+    public int m_TargetContractItemId;
+    public int[] m_TargetMineGroupId = new int[0];
 }

@@ -504,7 +504,7 @@ public class LocationManager : BaseManager, IStorable, ITickable
     {
         if (GameManager.LocationItemId == Location.DEFAULT_ITEM_ID)
         {
-            Tools.Deposit(reward, GameTransactionContextType.location, Location.DEFAULT_ITEM_ID, true);
+            Tools.Deposit(reward, GameTransactionContextType.location, Location.DEFAULT_ITEM_ID);
         }
         else
         {

@@ -4,6 +4,6 @@ using System;
 [Serializable]
 public class BuildMineByItemTaskItem : QuestTaskItem
 {
-	public int m_TargetMineItemId;
-	public int m_TargetMineGroupId;
+    public int m_TargetMineItemId;
+    public int m_TargetMineGroupId;
 }

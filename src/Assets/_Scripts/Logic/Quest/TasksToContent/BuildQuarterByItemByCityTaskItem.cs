@@ -4,6 +4,6 @@ using System;
 [Serializable]
 public class BuildQuarterByItemByCityTaskItem : QuestTaskItem
 {
-	public int[] m_TargetQuartersItemId = new int[0];
-	public int m_TargetCityId;
+    public int[] m_TargetQuartersItemId = new int[0];
+    public int m_TargetCityId;
 }

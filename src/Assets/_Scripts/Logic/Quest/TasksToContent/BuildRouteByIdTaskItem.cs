@@ -4,5 +4,5 @@ using System;
 [Serializable]
 public class BuildRouteByIdTaskItem : QuestTaskItem
 {
-	public int m_TargetRouteId;
+    public int m_TargetRouteId;
 }

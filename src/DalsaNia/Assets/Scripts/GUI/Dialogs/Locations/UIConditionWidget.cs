@@ -3,5 +3,5 @@ using UnityEngine;
 // A widget that shows a location's victory condition.
 public abstract class UIConditionWidget : MonoBehaviour
 {
-	public abstract void Init(Location location);
+    public abstract void Init(Location location);
 }

@@ -5,10 +5,10 @@ using UnityEngine;
 /// </summary>
 public class ScaleObject : MonoBehaviour
 {
-    public Vector3 m_BaseScale = Vector3.one;
+	public Vector3 m_BaseScale = Vector3.one;
 
-    public float GetScaleFactor()
-    {
-        return m_BaseScale.x != 0f ? transform.localScale.x / m_BaseScale.x : 1f;
-    }
+	public float GetScaleFactor()
+	{
+		return m_BaseScale.x != 0f ? transform.localScale.x / m_BaseScale.x : 1f;
+	}
 }

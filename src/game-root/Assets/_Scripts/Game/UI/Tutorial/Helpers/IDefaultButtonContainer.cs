@@ -1,4 +1,4 @@
 public interface IDefaultButtonContainer
 {
-	UIBaseButton DefaultButton { get; }
+    UIBaseButton DefaultButton { get; }
 }

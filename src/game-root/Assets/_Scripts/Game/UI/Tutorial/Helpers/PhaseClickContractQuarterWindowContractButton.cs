@@ -2,34 +2,23 @@ using System.Linq;
 using UnityEngine;
 
 /// Points at the start button of a contract (by item) in the open contract quarter window and clicks it.
-public class PhaseClickContractQuarterWindowContractButton : PhaseClick
+public class PhaseClickContractQuarterWindowContractButton : PhaseClickWindowDefaultButton
 {
-	private int m_ContractItemId;
+    private int m_ContractItemId;
 
-	public PhaseClickContractQuarterWindowContractButton(int contractItemId)
-	{
-		m_ContractItemId = contractItemId;
-	}
+    public PhaseClickContractQuarterWindowContractButton(int contractItemId)
+    {
+        m_ContractItemId = contractItemId;
+    }
 
-	protected override GameObject FindTarget()
-	{
-		UIContractQuarterWindow window = WindowsManager.Instance.ActiveWindow as UIContractQuarterWindow;
-		if (window == null || window.ContractPanel == null)
-		{
-			return null;
-		}
-		UIContractPanelItem item = window.ContractPanel.m_contractPanelActive.FirstOrDefault(a => a != null && a.Contract != null && a.Contract.ItemData.m_itemId == m_ContractItemId);
-		return item != null ? item.DefaultButton.gameObject : null;
-	}
-
-	protected override Camera FindCamera()
-	{
-		UIBaseWindow window = WindowsManager.Instance.ActiveWindow;
-		return window != null ? window.WindowCamera : null;
-	}
-
-	protected override TutorialArrowStyle GetArrowStyle()
-	{
-		return TutorialArrowStyle.Left;
-	}
+    protected override GameObject FindTarget()
+    {
+        UIContractQuarterWindow window = WindowsManager.Instance.ActiveWindow as UIContractQuarterWindow;
+        if (window == null || window.ContractPanel == null)
+        {
+            return null;
+        }
+        UIContractPanelItem item = window.ContractPanel.m_contractPanelActive.FirstOrDefault(a => a != null && a.Contract != null && a.Contract.ItemData.m_itemId == m_ContractItemId);
+        return item != null ? item.DefaultButton.gameObject : null;
+    }
 }

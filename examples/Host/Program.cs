@@ -15,12 +15,14 @@ public static class Program
 	{
 		UnityEngine.Engine.DataPath = Path.GetFullPath(args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("TRANSPORT_EMPIRE_DATA") ?? "data");
 		Directory.CreateDirectory(UnityEngine.Engine.DataPath);
-		// "host=address;..." sends the game's server names to a local stand-in; by default none is reachable
-		foreach (string pair in (Environment.GetEnvironmentVariable("TRANSPORT_EMPIRE_HOSTS") ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
+		// "host=address;..." sends the game's server names elsewhere; by default the game's server name goes to the
+		// stand-in server that the host starts on this machine
+		string hosts = Environment.GetEnvironmentVariable("TRANSPORT_EMPIRE_HOSTS");
+		foreach (string pair in (hosts ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
 			UnityEngine.Engine.HostMap[pair.Split('=')[0]] = pair.Split('=')[1];
+		using GameServer.GameServerStandIn server = hosts == null ? Scenes.StartServer() : null;
 		Console.WriteLine("[host] data folder: " + UnityEngine.Engine.DataPath);
-		// the screen of the tablets the game was made for (its high-resolution windows)
-		UnityEngine.Screen.SetResolution(2048, 1536, true);
+		Console.WriteLine("[host] profile: " + (File.Exists(Path.Combine(UnityEngine.Engine.DataPath, "gameData.json")) ? "found, the game restores it" : "none yet, the game creates it"));
 		Scenes.Register();
 		Console.WriteLine("[host] loading " + Scenes.Preloader);
 		Application.LoadLevel(Scenes.Preloader);
@@ -37,7 +39,14 @@ public static class Program
 				Console.WriteLine("[host] game scene loaded, waiting for GameManager.Started");
 			}
 		}
-		Console.WriteLine(started ? "[host] game started at " + Time.time.ToString("0.0") + " s" : "[host] the game did not start within " + StartFrameLimit + " frames");
+		if (started)
+		{
+			GameManager game = GameManager.Instance;
+			Console.WriteLine("[host] game started at " + Time.time.ToString("0.0") + " s: " + game.Managers.Count + " managers; map: " + game.m_mineContainer.GetMines().Length + " mines, "
+				+ game.m_cityMapContainer.GetCities().Length + " cities, " + game.m_routeContainer.GetRoutes<RouteView>().Count() + " routes, " + game.m_BridgeContainer.Bridges.Count + " bridges, "
+				+ game.m_MapBuildingContainer.Buildings.Count + " buildings, " + game.m_MapQuarterContainer.Buildings.Count + " quarters");
+		}
+		else Console.WriteLine("[host] the game did not start within " + StartFrameLimit + " frames");
 
 		string line;
 		while ((line = Console.ReadLine()) != null)
@@ -61,7 +70,6 @@ public static class Program
 			else Console.WriteLine("[host] actions: '<object> <message> [argument]', 'wait <seconds>', 'screen'");
 		}
 		Console.WriteLine("[host] end of input: quitting");
-		Console.WriteLine("DEBUG tut=" + TutorialManager.Instance?.ActiveTutorial?.Id + " allow=" + GameManager.Instance?.StorageController?.AllowStoreProfileFlag + " init=" + GameManager.Instance?.IsInitialized);
 		UnityEngine.Engine.Quit();
 		return started ? 0 : 1;
 	}

@@ -8,8 +8,18 @@ public static class Scenes
 	public const string Preloader = "PreloaderScene";
 	public const string Game = "GameScene";
 
+	// Registers the scenes, on the screen of the tablets the game was made for (it picks its high-resolution windows).
+	// The stand-in of the game's server on this machine, with the active configuration's server name pointed at it.
+	public static GameServer.GameServerStandIn StartServer()
+	{
+		GameServer.GameServerStandIn server = GameServer.GameServerStandIn.Start();
+		UnityEngine.Engine.HostMap[new Uri(GameConfig.GetActiveConfig().ServerPath).Host] = server.Address;
+		return server;
+	}
+
 	public static void Register()
 	{
+		Screen.SetResolution(2048, 1536, true);
 		UnityEngine.Engine.RegisterScene(Preloader, BuildPreloader);
 		UnityEngine.Engine.RegisterScene(Game, BuildGame);
 	}
@@ -59,7 +69,9 @@ public static class Scenes
 		game.m_MapBuildingContainer = Make("MapBuildings", map.transform, true, typeof(MapBuildingContainer)).GetComponent<MapBuildingContainer>();
 		game.m_MapQuarterContainer = Make("MapQuarters", map.transform, true, typeof(MapQuarterContainer)).GetComponent<MapQuarterContainer>();
 		game.m_gameGrid = Make("GameGrid", map.transform, true, typeof(GameGrid)).GetComponent<GameGrid>();
-		game.m_globalParameters = Make("GlobalParameters", root.transform, true, typeof(GlobalParameters)).GetComponent<GlobalParameters>();
+		// the tuning values the scene holds on the GameManager's object, kept as data
+		GameObject parameters = UnityEngine.Object.Instantiate((GameObject)Resources.Load("Scenes/GameScene/GlobalParameters"), root.transform);
+		game.m_globalParameters = parameters.GetComponent<GlobalParameters>();
 		game.m_MapCamera = MakeCamera<MapCameraController>("MapCamera", true);
 		game.m_CityCamera = MakeCamera<CityCameraController>("CityCamera", false);
 		GameObject sound = Make("SoundManager", null, false, typeof(SoundManager));

@@ -44,6 +44,29 @@ namespace UnityEngine
 			return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsPrimitive && (t.Namespace == null || !t.Namespace.StartsWith("System"));
 		}
 
+		// Unity's serialiser leaves no serialised string, array, list or [Serializable] class field of a script null.
+		internal static void FillSerialized(object obj, int depth)
+		{
+			if (depth > 7) return;
+			foreach (FieldInfo f in SerializedFields(obj.GetType()))
+			{
+				Type t = f.FieldType;
+				object v = f.GetValue(obj);
+				if (BuiltIn(f.DeclaringType) || typeof(Object).IsAssignableFrom(t)) continue;
+				if (v == null)
+				{
+					if (t == typeof(string)) v = "";
+					else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
+					else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
+					else if (!t.IsAbstract && !t.IsInterface && !t.IsGenericType && IsSerializableClass(t)) v = Create(t);
+					else continue;
+					f.SetValue(obj, v);
+				}
+				if (v is IList list) { foreach (object e in list) if (e != null && !e.GetType().IsValueType && !(e is Object) && IsSerializableClass(e.GetType())) FillSerialized(e, depth + 1); }
+				else if (!t.IsValueType && !(v is string) && IsSerializableClass(v.GetType())) FillSerialized(v, depth + 1);
+			}
+		}
+
 		internal static void CopyFields(object from, object to, Dictionary<Object, Object> map, int depth)
 		{
 			foreach (FieldInfo f in SerializedFields(from.GetType()))

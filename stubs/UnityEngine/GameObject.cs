@@ -68,6 +68,7 @@ namespace UnityEngine
 				foreach (var f in r.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 					if (f.GetValue(r) is Type need && GetComponent(need) == null) AddComponent(need);
 			var c = (Component)Activator.CreateInstance(type, true);
+			Cloner.FillSerialized(c, 0);
 			c.m_GameObject = this;
 			m_Components.Add(c);
 			(c as Behaviour)?.Refresh();

@@ -81,6 +81,7 @@ namespace UnityEngine
 				}
 				catch (Exception e) { Debug.LogWarning("Prefab data: " + target.GetType().Name + "." + p.Name + ": " + e.Message); }
 			}
+			Cloner.FillSerialized(target, 0);
 		}
 
 		static object Value(JsonElement v, Type t, GameObject root)

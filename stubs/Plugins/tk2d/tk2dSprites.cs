@@ -68,8 +68,8 @@ public class tk2dBaseSprite : MonoBehaviour
 	{
 		if (collection == null)
 		{
-			Debug.LogError("SetSprite - no sprite collection for " + spriteName);
-			return false;
+			// the atlas is missing art: a blank collection stands in for it
+			collection = gameObject.AddComponent<tk2dSpriteCollectionData>();
 		}
 		_spriteId = collection.GetSpriteIdByName(spriteName);
 		return true;

@@ -44,17 +44,13 @@ namespace UnityEngine
 				if (load.op != null) load.op.isDone = true;
 			}
 			s_Behaviours.RemoveAll(b => b.m_Destroyed);
-			for (int pass = 0; pass < 10; pass++)
-			{
-				var fresh = s_Behaviours.Where(b => b.m_On && !b.m_Started).ToArray();
-				if (fresh.Length == 0) break;
-				foreach (MonoBehaviour b in fresh)
-					if (b.m_On && !b.m_Started) { b.m_Started = true; Message(b, "Start"); }
-			}
+			StartFresh();
 			Each("Update");
 			foreach (var inv in s_Invokes.ToArray())
 				if (inv.time <= Time.time && s_Invokes.Remove(inv) && inv.owner) SendTo(inv.owner, inv.method, null);
 			RunCoroutines(false);
+			// as Unity does, what was created during Update starts before LateUpdate
+			StartFresh();
 			Each("LateUpdate");
 			RunCoroutines(true);
 			foreach (var d in s_Destroy.ToArray())
@@ -65,6 +61,17 @@ namespace UnityEngine
 		public static void SendApplicationPause(bool paused) { Broadcast("OnApplicationPause", paused); }
 		// Sends OnApplicationQuit to every live behaviour, as Unity does on quitting.
 		public static void Quit() { Broadcast("OnApplicationQuit", null); }
+
+		static void StartFresh()
+		{
+			for (int pass = 0; pass < 10; pass++)
+			{
+				var fresh = s_Behaviours.Where(b => b.m_On && !b.m_Started).ToArray();
+				if (fresh.Length == 0) break;
+				foreach (MonoBehaviour b in fresh)
+					if (b.m_On && !b.m_Started) { b.m_Started = true; Message(b, "Start"); }
+			}
+		}
 
 		static void Each(string message)
 		{

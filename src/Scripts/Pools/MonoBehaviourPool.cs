@@ -1,13 +1,12 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// Copies of a prefab (by resource path) under a parent, reused; PoolObjects holds every copy made.
+/// Copies of a prefab (by resource path) under a parent, reused; PoolObjects are the copies back in the pool (not in use).
 public class MonoBehaviourPool
 {
 	private GameObject m_Prefab;
 	private Transform m_Parent;
 	private bool m_ToggleActive;
-	private List<GameObject> m_PoolObjects = new List<GameObject>();
 	private Stack<GameObject> m_Free = new Stack<GameObject>();
 
 	/// toggleActive: Pop activates and Push deactivates the objects.
@@ -20,7 +19,7 @@ public class MonoBehaviourPool
 
 	public IEnumerable<GameObject> PoolObjects
 	{
-		get { return m_PoolObjects; }
+		get { return m_Free; }
 	}
 
 	public GameObject Pop()
@@ -36,7 +35,6 @@ public class MonoBehaviourPool
 			obj.transform.parent = m_Parent;
 			obj.transform.localPosition = Vector3.zero;
 			obj.transform.localScale = Vector3.one;
-			m_PoolObjects.Add(obj);
 		}
 		if (m_ToggleActive)
 		{

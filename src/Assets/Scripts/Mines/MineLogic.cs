@@ -178,19 +178,19 @@ public class MineLogic : MapStorageObjectLogic, IRouteNode, IUnique, IRapidObjec
         CheckRoutes();
     }
 
-    private bool HasWorkingRoute
+    private bool HasRoute(bool orUpgrading)
     {
-        get { return Routes.Any(r => r.TailNode == (IRouteNode)this && r.State == RouteState.Working); }
+        return Routes.Any(r => r.TailNode == (IRouteNode)this && (r.State == RouteState.Working || (orUpgrading && r.State == RouteState.Upgrading)));
     }
 
-    // рудник работает, пока к нему есть работающая дорога
+    // рудник начинает работать с первой построенной дорогой и работает, пока она есть (и пока её улучшают)
     private void CheckRoutes()
     {
-        if (State == MineState.WaitForBuildRoute && HasWorkingRoute)
+        if (State == MineState.WaitForBuildRoute && HasRoute(false))
         {
             StartWorking();
         }
-        else if (State == MineState.Working && !HasWorkingRoute)
+        else if (State == MineState.Working && !HasRoute(true))
         {
             State = MineState.WaitForBuildRoute;
         }

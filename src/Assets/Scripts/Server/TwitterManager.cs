@@ -1,11 +1,13 @@
-/// The player's Twitter account (through the platform's Twitter proxy).
-public class TwitterManager : BaseManager
+/// The player's Twitter account (through the platform's Twitter proxy); GameManager does not register it as a manager.
+public class TwitterManager
 {
+    private static TwitterManager s_Instance;
+
     private readonly ITwitterProxy m_Proxy = new TwitterProxyStub();
 
     public static TwitterManager Instance
     {
-        get { return GameManager.Instance != null ? GameManager.Instance.GetManager<TwitterManager>() : null; }
+        get { return s_Instance ?? (s_Instance = new TwitterManager()); }
     }
 
     public void RequestAccess()

@@ -57,6 +57,13 @@ public class AdministrationQuarterLogic : BaseQuarterLogic
         return false;
     }
 
+    // уровень администрации - уровень города: зоны открываются
+    public override void FinishUpgrading(bool rapid)
+    {
+        base.FinishUpgrading(rapid);
+        CityScreenLogic.LevelUp();
+    }
+
     public override void Tick(float deltaTime)
     {
         base.Tick(deltaTime);

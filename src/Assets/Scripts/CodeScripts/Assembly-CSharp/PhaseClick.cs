@@ -86,12 +86,15 @@ public abstract class PhaseClick : TutorialPhase
     {
     }
 
-    /// Passes the click on to the target, as NGUI does.
+    /// Passes the click on to the target and what it holds (a map object's shield sits under its shield position), as NGUI does.
     protected virtual void ClickAction()
     {
         if (m_Target != null)
         {
-            m_Target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+            foreach (Transform t in m_Target.GetComponentsInChildren<Transform>())
+            {
+                t.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+            }
         }
     }
 

@@ -101,7 +101,7 @@ public class GlobalMapZone : MonoBehaviour, ITestScriptEntity
     {
         if (!Opened && !RouteManager.Instance.SelectionModeActive)
         {
-            WindowsManager.Instance.OpenWindow("UIOpenZoneWindowEx", this);
+            WindowsManager.Instance.OpenWindow("UIOpenZoneWindowEx", new UIOpenZoneWindowEx.ContextData { m_Zone = this });
         }
     }
 

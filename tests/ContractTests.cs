@@ -1,0 +1,189 @@
+using System.Linq;
+using Drameren;
+using UnityEngine;
+using Xunit;
+
+public class ContractTests
+{
+	static BaseQuarterLogic Built(int quarterId)
+	{
+		QuarterTests.Ready();
+		BaseQuarterLogic quarter = QuarterTests.Fresh(quarterId);
+		quarter.CityScreenLogic.StartBuildingQuarter(quarterId);
+		quarter.Rapid();
+		return quarter;
+	}
+
+	static int Amount(int itemId) { return InventoryManager.Instance.GetSlot(itemId).Amount; }
+
+	// As UIContractQuarterWindow's start button does.
+	static Contract StartQuarterContract(BaseQuarterLogic quarter, int contractItemId)
+	{
+		var contract = new Contract(new ContractData(quarter, PrefabData<ItemManager>.Instance.GetItem(contractItemId) as ContractItem));
+		Assert.True(Tools.CheckWithdraw(contract.GetStartPrice()));
+		Tools.Withdraw(contract.GetStartPrice(), GameTransactionContextType.contract, contractItemId);
+		ContractManager.Instance.RegisterContract(contract);
+		contract.Execute();
+		return contract;
+	}
+
+	static AirContract AirContractFor(int cityItemId)
+	{
+		Built(108);
+		Tools.Deposit(new Pay { m_Items = new[] { new ItemPrice(746, 1) } }, GameTransactionContextType.contract);
+		return ContractManager.Instance.GetOrCreateAirContracts(2, cityItemId, AirContractCategory.Crystal).OfType<AirContract>().First(c => c.State == ContractState.Idle);
+	}
+
+	static TransportEngine FreeAirEngine() { return TransportManager.Instance.GetAirTransport().First(e => !e.Occupied && !e.Broken); }
+
+	[Fact]
+	public void AQuarterContractTakesItsPriceRunsItsTimeAndPaysMoneyAndExperience()
+	{
+		BaseQuarterLogic trade = Built(203);
+		QuarterTests.Give(0, 0, new ItemPrice(75, 10));
+		int wood = Amount(75), silver = PlayerProfileManager.Instance.MoneyGame, exp = PlayerProfileManager.Instance.Experience;
+
+		Contract contract = StartQuarterContract(trade, 4103);
+		Assert.Equal(wood - 10, Amount(75));
+		Assert.Same(contract, ContractManager.Instance.GetContract(203));
+		Game.Run(30);
+		Assert.Equal(ContractState.Executing, contract.State);
+		Assert.False(ContractRewardUtility.CollectContractReward(contract, Vector3.zero));
+		Game.Run(31);
+		Assert.Equal(ContractState.WaitingForClose, contract.State);
+
+		Assert.True(ContractRewardUtility.CollectContractReward(contract, Vector3.zero));
+		Assert.Equal(ContractState.Closed, contract.State);
+		Assert.Null(ContractManager.Instance.GetContract(203));
+		Assert.Equal(silver + 80, PlayerProfileManager.Instance.MoneyGame);
+		Assert.True(PlayerProfileManager.Instance.Experience > exp || PlayerProfileManager.Instance.PlayerLevel > 1);
+	}
+
+	[Fact]
+	public void AnAirContractFliesItsEngineAndPaysItemsAndReputationToItsCity()
+	{
+		AirContract contract = AirContractFor(1001);
+		Tools.Deposit(new Pay { m_Items = contract.StartItems }, GameTransactionContextType.contract);
+		TransportEngine engine = FreeAirEngine();
+		CityScreenLogic city = CityScreenManager.Instance.GetCity(1001);
+		int reputation = city.m_reputation;
+
+		Assert.NotNull(ContractExecuteUtility.ExecuteAirContract(contract, engine));
+		int oil = Amount(76);
+		Assert.Equal(ContractState.Executing, contract.State);
+		Assert.True(engine.Occupied);
+		Game.Run(301);
+		Assert.Equal(ContractState.WaitingForClose, contract.State);
+
+		Assert.True(ContractRewardUtility.CollectContractReward(contract, Vector3.zero));
+		Assert.Equal(oil + 10, Amount(76));
+		Assert.Equal(System.Math.Min(reputation + Tools.GetReputationAmount(1001, new[] { new ItemPrice(76, 10) }), city.m_maxReputationForCurrentLevel), city.m_reputation);
+		Game.Run(1);
+		Assert.False(engine.Occupied);
+	}
+
+	[Fact]
+	public void AnAirContractWithoutItsStartItemsIsRefusedAndTakesNothing()
+	{
+		AirContract contract = AirContractFor(1001);
+		foreach (ItemPrice price in contract.StartItems)
+		{
+			Tools.Withdraw(new Pay { m_Items = new[] { new ItemPrice(price.m_ItemId, Amount(price.m_ItemId)) } }, GameTransactionContextType.contract, 0);
+		}
+		TransportEngine engine = FreeAirEngine();
+		var error = new OptionalOut<GameError>();
+
+		Assert.Null(ContractExecuteUtility.ExecuteAirContract(contract, engine, error));
+		Assert.NotNull(error.Value);
+		Assert.Equal(ContractState.Idle, contract.State);
+		Assert.False(engine.Occupied);
+	}
+
+	[Fact]
+	public void AccelerationIsPaidInGoldAndRefusedWithoutIt()
+	{
+		AirContract contract = AirContractFor(1002);
+		Tools.Deposit(new Pay { m_Items = contract.StartItems }, GameTransactionContextType.contract);
+		Assert.NotNull(ContractExecuteUtility.ExecuteAirContract(contract, FreeAirEngine()));
+		QuarterTests.TakeAllMoney();
+		Assert.Equal(1, contract.GetRapidCompletePrice().m_RealMoney);
+
+		Assert.False(contract.RapidCompleteExecution());
+		Assert.Equal(ContractState.Executing, contract.State);
+		QuarterTests.Give(0, 1);
+		Assert.True(contract.RapidCompleteExecution());
+		Assert.Equal(0, PlayerProfileManager.Instance.MoneyReal);
+		Assert.NotEqual(ContractState.Executing, contract.State);
+	}
+
+	// City 1002's station, the wood mine 12 and the route 2 between them, built (at once: under the free minutes).
+	static RouteLogic TrainRoute(out MineLogic mine)
+	{
+		QuarterTests.Ready();
+		QuarterTests.Give(1000, 0, new ItemPrice(75, 20));
+		BaseQuarterLogic station = CityScreenManager.Instance.FindQuarter(206);
+		if (station.State == QuarterState.WaitForBuilding)
+		{
+			station.CityScreenLogic.StartBuildingQuarter(206);
+		}
+		station.Rapid();
+		mine = MineManager.Instance.GetMine(12);
+		mine.StartBuilding();
+		mine.Rapid();
+		RouteLogic route = RouteManager.Instance.GetRoute(2);
+		route.StartBuilding();
+		route.Rapid();
+		Game.Run(2);
+		return route;
+	}
+
+	[Fact]
+	public void ATrainContractRunsFromTheMineToTheCityAndPaysItsResourceAndReputation()
+	{
+		MineLogic mine;
+		RouteLogic route = TrainRoute(out mine);
+		Assert.Equal(RouteState.Working, route.State);
+		Assert.Null(ContractManager.Instance.GetContract(route.Id));
+		var item = PrefabData<ItemManager>.Instance.GetItem(3136) as ContractItem;
+		QuarterTests.Give(0, 0, new ItemPrice(16, 1), new ItemPrice(202, 1));
+		CityScreenLogic city = CityScreenManager.Instance.GetCity(1002);
+		int silver = PlayerProfileManager.Instance.MoneyGame, reputation = city.m_reputation;
+
+		UIMineWindow window = QuarterTests.Open<UIMineWindow>(mine);
+		UIContractPanelBig panel = window.GetComponentsInChildren<UIContractPanelBig>().First(p => p.ContractPanelItemData.Contract.ItemData == item);
+		panel.m_StartButton.SendMessage("OnClick");
+		Contract contract = ContractManager.Instance.GetContract(route.Id);
+		TransportEngine engine = TransportManager.Instance.GetEngine(contract.ContractData.m_EngineId);
+		int wood = Amount(75);
+
+		Assert.Equal(silver - contract.GetStartPrice().m_GameMoney, PlayerProfileManager.Instance.MoneyGame);
+		Assert.True(engine.Occupied);
+		Game.Run(30);
+		Assert.Equal(ContractState.Executing, contract.State);
+		Game.Run(31);
+		Assert.Equal(ContractState.WaitingForClose, contract.State);
+		Assert.True(ContractRewardUtility.CollectContractReward(contract, Vector3.zero));
+		var reward = contract.GetFixedReward().m_Items;
+		Assert.Equal(wood + reward.First().m_Amount, Amount(75));
+		Assert.Equal(System.Math.Min(reputation + Tools.GetReputationAmount(1002, reward), city.m_maxReputationForCurrentLevel), city.m_reputation);
+		Game.Run(1);
+		Assert.Null(TransportManager.Instance.GetTransport(route.Id));
+		Assert.False(engine.Occupied);
+	}
+
+	[Fact]
+	public void WagonsTheEngineDoesNotCarryWellBringHalfTheReward()
+	{
+		QuarterTests.Ready();
+		QuarterTests.Give(0, 0, new ItemPrice(16, 1), new ItemPrice(201, 1), new ItemPrice(202, 1));
+		TransportEngine engine = TransportManager.Instance.Engines.Last(e => e.ItemData.m_itemId == 16);
+		TransportWagon efficient = TransportManager.Instance.Wagons.First(w => w.ItemData.m_itemId == 201);
+		TransportWagon other = TransportManager.Instance.Wagons.First(w => w.ItemData.m_itemId == 202);
+		var contract = new Contract(new ContractData(null, PrefabData<ItemManager>.Instance.GetItem(3136) as ContractItem, 1002, (MineLogic)null));
+
+		contract.ApplyTransport(engine, new[] { efficient });
+		Assert.Equal(10, contract.GetFixedReward().m_Items.Single().m_Amount);
+		contract.ApplyTransport(engine, new[] { other });
+		Assert.Equal(5, contract.GetFixedReward().m_Items.Single().m_Amount);
+	}
+}

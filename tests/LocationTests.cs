@@ -1,0 +1,111 @@
+using System.Linq;
+using Drameren;
+using Xunit;
+
+public class LocationTests
+{
+	const int Isles = 2608, Oil = 76, Glory = 2597;
+
+	// Frames at real time (the preloader waits on its requests) until the game has loaded the location.
+	static void WaitForLocation(int locationItemId)
+	{
+		GameManager before = GameManager.Instance;
+		for (int frame = 0; frame < 30 * 60 && !(GameManager.Instance != before && GameManager.Instance != null && GameManager.Instance.IsInitialized && GameManager.LocationItemId == locationItemId); frame++)
+		{
+			UnityEngine.Engine.RunFrame(Game.FrameTime);
+			System.Threading.Thread.Sleep(5);
+		}
+		Assert.Equal(locationItemId, GameManager.LocationItemId);
+		Assert.True(GameManager.Instance.IsInitialized);
+		QuarterTests.Ready();
+	}
+
+	[Fact]
+	public void ALocationIsStartedWonByItsConditionAndItsRewardPaidBackHome()
+	{
+		QuarterTests.Ready();
+		Location isles = LocationManager.Instance.Locations.Single(l => l.Item.m_itemId == Isles);
+		Assert.Equal(LocationState.Idle, isles.State);
+		Assert.True(LocationManager.Instance.CheckStartLocation(isles));
+		QuarterTests.Give(100);
+		int silver = PlayerProfileManager.Instance.MoneyGame, glory = InventoryManager.Instance.GetSlot(Glory).Amount;
+
+		QuarterTests.Open<UILocationsWindow>().GetComponentsInChildren<UILocationItem>().Single(i => i.Location == isles).m_StartButton.SendMessage("OnClick");
+		Assert.Equal(silver - 100, PlayerProfileManager.Instance.MoneyGame);
+		Assert.Equal(LocationState.Working, isles.State);
+		try
+		{
+			WonInTheIsles();
+		}
+		finally
+		{
+			if (GameManager.LocationItemId != Location.DEFAULT_ITEM_ID)
+			{
+				GameManager.Instance.LoadLocation(Location.DEFAULT_ITEM_ID);
+				WaitForLocation(Location.DEFAULT_ITEM_ID);
+			}
+		}
+		Assert.NotEmpty(MineManager.Instance.Mines);
+		Assert.Equal(1, LocationManager.Instance.FindLocation(Isles).TotalVictoryCount);
+		Assert.True(PlayerProfileManager.Instance.MoneyGame >= silver - 100 + 300);
+		Assert.Equal(glory + 5, InventoryManager.Instance.GetSlot(Glory).Amount);
+		Assert.False(WindowsManager.Instance.ActiveWindow is UILocationVictoryWindow);
+	}
+
+	// In the isles: the oil got there counts towards the victory; its window's button takes the player home.
+	static void WonInTheIsles()
+	{
+		WaitForLocation(Isles);
+		Location isles = LocationManager.Instance.FindLocation(Isles);
+		Assert.Equal(LocationState.Working, isles.State);
+		Assert.Empty(MineManager.Instance.Mines);
+		Tools.Deposit(new Pay { m_Items = new[] { new ItemPrice(Oil, 4) } }, GameTransactionContextType.location);
+		Game.Run(2);
+		Assert.Equal(4, isles.VictoryCondition.PlayerValue);
+		Assert.Equal(LocationState.Working, isles.State);
+		Tools.Deposit(new Pay { m_Items = new[] { new ItemPrice(Oil, 10) } }, GameTransactionContextType.location);
+		Game.Run(2);
+		Assert.Equal(LocationState.Idle, isles.State);
+		Assert.Equal(1, isles.TotalVictoryCount);
+		Game.Run(1);
+		UIBaseWindow victory = WindowsManager.Instance.ActiveWindow;
+		Assert.IsType<UILocationVictoryWindow>(victory);
+		victory.transform.Find("m_CloseButton").gameObject.SendMessage("OnClick");
+		WaitForLocation(Location.DEFAULT_ITEM_ID);
+	}
+
+	[Fact]
+	public void ALocationIsNotStartedWithoutItsPrice()
+	{
+		QuarterTests.Ready();
+		Location isles = LocationManager.Instance.FindLocation(Isles);
+		QuarterTests.TakeAllMoney();
+		GameManager game = GameManager.Instance;
+
+		LocationManager.Instance.StartLocation(Isles);
+		Game.Run(1);
+		Assert.Equal(LocationState.Idle, isles.State);
+		Assert.Same(game, GameManager.Instance);
+		Assert.Equal(Location.DEFAULT_ITEM_ID, GameManager.LocationItemId);
+	}
+
+	[Fact]
+	public void CityReputationIsCappedAtItsLevelAndBoughtForItsPrice()
+	{
+		QuarterTests.Ready();
+		CityScreenLogic city = CityScreenManager.Instance.GetCity(1002);
+		int reputation = city.m_reputation;
+		Assert.Equal(0, city.m_level);
+		QuarterTests.TakeAllMoney();
+		Assert.False(city.BuyReputation());
+		Assert.Equal(reputation, city.m_reputation);
+
+		QuarterTests.Give(500);
+		Assert.True(city.BuyReputation());
+		Assert.Equal(0, PlayerProfileManager.Instance.MoneyGame);
+		Assert.Equal(100, city.m_reputation);
+		city.AddReputation(50);
+		Assert.Equal(100, city.m_reputation);
+		Assert.True(city.AdministartionQuarter.CheckReputation());
+	}
+}

@@ -1,0 +1,142 @@
+using System.Linq;
+using Drameren;
+using Xunit;
+
+public class QuarterTests
+{
+	// The game with no tutorial running (a tutorial stops the timers and the saving while it plays).
+	internal static void Ready()
+	{
+		TutorialTests.FinishTutorials();
+		Assert.True(LogicTimeManager.Instance.QuarterTimerEnabled && LogicTimeManager.Instance.ContractTimerEnabled);
+	}
+
+	// The window opened as the game's buttons open it, once WindowsManager shows it.
+	internal static T Open<T>(object context = null) where T : UIBaseWindow
+	{
+		WindowsManager.Instance.CloseAllWindows();
+		WindowsManager.Instance.OpenWindow(typeof(T).Name, context, true);
+		for (int i = 0; i < 60 && !(WindowsManager.Instance.ActiveWindow is T); i++) Game.Run(0.1f);
+		return (T)WindowsManager.Instance.ActiveWindow;
+	}
+
+	static CityScreenLogic City(int cityItemId) { Ready(); return CityScreenManager.Instance.GetCity(cityItemId); }
+
+	// The quarter back in its zone unbuilt, and the zone's other quarters too.
+	internal static BaseQuarterLogic Fresh(int quarterId)
+	{
+		BaseQuarterLogic quarter = CityScreenManager.Instance.FindQuarter(quarterId);
+		foreach (var q in quarter.CityScreenLogic.Quarters.Where(q => q.m_zoneBuildingId == quarter.m_zoneBuildingId && q.State != QuarterState.WaitForBuilding))
+		{
+			q.CityScreenLogic.DestroyQuarter(q);
+		}
+		return quarter;
+	}
+
+	internal static void Give(int silver, int gold = 0, params ItemPrice[] items)
+	{
+		Tools.Deposit(new Pay { m_GameMoney = silver, m_RealMoney = gold, m_Items = items }, GameTransactionContextType.quarter);
+	}
+
+	internal static void TakeAllMoney()
+	{
+		var p = PlayerProfileManager.Instance;
+		Tools.Withdraw(new Pay { m_GameMoney = p.MoneyGame, m_RealMoney = p.MoneyReal }, GameTransactionContextType.quarter, 0);
+	}
+
+	[Fact]
+	public void AQuarterIsBuiltInItsZoneOnItsTimerAndTakesTheZone()
+	{
+		City(1001);
+		BaseQuarterLogic residential = Fresh(102);
+		var window = Open<UIBuildingWindow>(new UIBuildingWindow.ContextData { m_CityId = residential.CityScreenLogic.CityLogic.Id, m_BuildingZoneItemId = 1101 });
+		Assert.Equal(new[] { 102, 103 }, window.ListItems.Select(i => i.Quarter.m_id).OrderBy(id => id));
+
+		window.ListItems.Single(i => i.Quarter == residential).BuildButton.SendMessage("OnClick");
+		Assert.Equal(QuarterState.Building, residential.State);
+		Assert.Equal(BuildingZoneState.Builded, residential.CityScreenLogic.GetBuildingZoneByItemId(1101).State);
+		Game.Run(30);
+		Assert.Equal(QuarterState.Building, residential.State);
+		Game.Run(31);
+		Assert.Equal(QuarterState.Working, residential.State);
+
+		var error = new OptionalOut<GameError>();
+		Assert.False(CityScreenManager.Instance.BuildController.StartBuildingQuarter(103, error));
+		Assert.Equal(GameErrorCode.InvalidState, error.Value.Code);
+		Assert.Equal(QuarterState.WaitForBuilding, residential.CityScreenLogic.GetQuarter(103).State);
+	}
+
+	[Fact]
+	public void AZoneAboveTheCityLevelRefusesItsQuarters()
+	{
+		CityScreenLogic city = City(1001);
+		if (city.m_level > 0)
+		{
+			return; // the administration was upgraded: the zone is open
+		}
+		var error = new OptionalOut<GameError>();
+		Assert.False(city.StartBuildingQuarter(104, error));
+		Assert.Equal(GameErrorCode.InvalidState, error.Value.Code);
+		Assert.Equal(QuarterState.WaitForBuilding, city.GetQuarter(104).State);
+	}
+
+	[Fact]
+	public void UpgradesWaitForTheAdministrationWhoseLevelOpensZonesAndWarehousesRaiseLimits()
+	{
+		CityScreenLogic city = City(1001);
+		BaseQuarterLogic admin = city.AdministartionQuarter;
+		BaseQuarterLogic trade = Fresh(103);
+		trade.CityScreenLogic.StartBuildingQuarter(103);
+		Game.Run(61);
+		Assert.Equal(QuarterState.Working, trade.State);
+		Assert.Equal(1, admin.m_item.m_itemLevel);
+		Assert.False(Tools.CheckQuarterUpgradePossible(trade));
+
+		TakeAllMoney();
+		Give(0, 0, new ItemPrice(75, 20));
+		int wood = InventoryManager.Instance.GetSlot(75).Amount;
+		Assert.False(Tools.CheckQuarterUpgradePossible(admin));
+		Assert.Equal(wood, InventoryManager.Instance.GetSlot(75).Amount);
+
+		Give(400);
+		int levelUps = 0;
+		city.OnUpdateCityLevel += (c, level) => levelUps++;
+		Assert.True(Tools.CheckQuarterUpgradePossible(admin));
+		admin.StartUpgrading();
+		Assert.Equal(0, PlayerProfileManager.Instance.MoneyGame);
+		Assert.Equal(wood - 20, InventoryManager.Instance.GetSlot(75).Amount);
+		Assert.Equal(QuarterState.Upgrading, admin.State);
+		Game.Run(121);
+		Assert.Equal(2002, admin.m_item.m_itemId);
+		Assert.Equal(1, city.m_level);
+		Assert.Equal(1, levelUps);
+		Assert.NotEqual(BuildingZoneState.LevelRequiered, city.GetBuildingZoneByItemId(1102).State);
+
+		Give(400, 0, new ItemPrice(75, 20));
+		Assert.True(Tools.CheckQuarterUpgradePossible(trade));
+		trade.StartUpgrading();
+		Game.Run(121);
+		Assert.Equal(2022, trade.m_item.m_itemId);
+		Assert.Null(trade.m_itemNextUpgrade);
+		Assert.False(Tools.CheckQuarterUpgradePossible(trade));
+
+		int bonus = InventoryManager.Instance.GetSlot(99).BonusAmountLimit;
+		Fresh(105);
+		Assert.True(city.StartBuildingQuarter(105));
+		Game.Run(61);
+		Assert.Equal(bonus + 100, InventoryManager.Instance.GetSlot(99).BonusAmountLimit);
+	}
+
+	[Fact]
+	public void BuildingUnderTheFreeMinutesIsFinishedAtOnceForNothing()
+	{
+		City(1002);
+		BaseQuarterLogic residential = Fresh(202);
+		Assert.True(residential.CityScreenLogic.StartBuildingQuarter(202));
+		TakeAllMoney();
+		Assert.True(residential.RapidPrice.IsEmpty());
+		Assert.True(residential.Rapid());
+		Assert.Equal(QuarterState.Working, residential.State);
+		Assert.Equal(0, PlayerProfileManager.Instance.MoneyReal + PlayerProfileManager.Instance.MoneyGame);
+	}
+}

@@ -1,0 +1,80 @@
+using System.Linq;
+using Drameren;
+using Xunit;
+
+public class QuestTests
+{
+	// A fresh copy of the game's quest, its tasks built and activated the way QuestManager does it.
+	static Quest ActivateCopy(int questItemId)
+	{
+		var quest = new Quest(PrefabData<ItemManager>.Instance.GetItem(questItemId) as QuestItem);
+		quest.Restore(null);
+		quest.Activate();
+		return quest;
+	}
+
+	static void SetGold(int gold)
+	{
+		PlayerProfileManager p = PlayerProfileManager.Instance;
+		if (p.MoneyReal > gold) p.SpendMoney(0, p.MoneyReal - gold);
+		else p.AddMoney(0, gold - p.MoneyReal);
+	}
+
+	[Fact]
+	public void AnActualQuestWhoseTasksAreDoneIsRewardedClosedAndOpensItsChildren()
+	{
+		TutorialTests.FinishTutorials();
+		Quest quest = QuestManager.Instance.GetQuest(408);
+		if (quest.State != QuestState.Closed)
+		{
+			Assert.Contains(quest, QuestManager.Instance.ActualQuests);
+			Assert.DoesNotContain(QuestManager.Instance.GetQuest(3680), QuestManager.Instance.ActualQuests);
+			foreach (QuestTask task in quest.Tasks) task.RapidComplete();
+			Assert.Equal(QuestState.Completed, quest.State);
+			int silver = PlayerProfileManager.Instance.MoneyGame;
+			new PhaseCloseCompletedQuests().Start();
+			Assert.Equal(QuestState.Closed, quest.State);
+			Assert.Equal(silver + quest.ItemData.m_RewardGameMoney, PlayerProfileManager.Instance.MoneyGame);
+		}
+		Game.Run(1.5f);
+		TutorialTests.FinishTutorials();
+		Assert.DoesNotContain(quest, QuestManager.Instance.ActualQuests);
+		Assert.Contains(QuestManager.Instance.GetQuest(3680), QuestManager.Instance.ActualQuests);
+		Assert.DoesNotContain(QuestManager.Instance.GetQuest(491), QuestManager.Instance.ActualQuests);
+	}
+
+	[Fact]
+	public void AGetItemTaskCountsTheItemWhenItReachesTheInventory()
+	{
+		TutorialTests.FinishTutorials();
+		InventorySlot slot = InventoryManager.Instance.GetSlot(1200);
+		slot.RemoveItems(slot.Amount);
+		Quest quest = ActivateCopy(491);
+		QuestTask task = quest.Tasks.Single();
+		Assert.Equal(QuestTaskState.Active, task.State);
+		Tools.Deposit(new Pay { m_Items = new[] { new ItemPrice(1200, 1) } }, GameTransactionContextType.quest);
+		Assert.Equal(QuestTaskState.Completed, task.State);
+		Assert.Equal(QuestState.Completed, quest.State);
+	}
+
+	[Fact]
+	public void AcceleratingATaskTakesItsGoldAndIsRefusedWithoutGold()
+	{
+		TutorialTests.FinishTutorials();
+		int gold = PlayerProfileManager.Instance.MoneyReal;
+		Quest quest = ActivateCopy(3680);
+		QuestTask task = quest.Tasks.Single();
+		SetGold(0);
+		task.RapidComplete();
+		Game.Run(0.2f);
+		WindowsManager.Instance.CloseAllWindows();
+		Assert.Equal(0, task.Value);
+		Assert.Equal(QuestState.Active, quest.State);
+		SetGold(5);
+		task.RapidComplete();
+		Assert.Equal(4, PlayerProfileManager.Instance.MoneyReal);
+		Assert.Equal(task.TargetValue, task.Value);
+		Assert.Equal(QuestState.Completed, quest.State);
+		SetGold(gold);
+	}
+}

@@ -1,0 +1,84 @@
+using System.Linq;
+using Drameren;
+using Xunit;
+
+public class ShopTests
+{
+	// Opens the shop on a section and clicks the buy button of the item's panel, as the player does.
+	static void ClickBuy(ShopSection section, int itemId, string confirmButton = "m_ActionButton")
+	{
+		TutorialTests.FinishTutorials();
+		WindowsManager.Instance.CloseAllWindows();
+		WindowsManager.Instance.OpenWindow("UIShopWindow", new UIShopWindow.Context { m_ShopSection = section });
+		for (int i = 0; i < 60 && !(WindowsManager.Instance.ActiveWindow is UIShopWindow); i++) Game.Run(0.1f);
+		Game.Run(0.2f);
+		var shop = (UIShopWindow)WindowsManager.Instance.ActiveWindow;
+		shop.ItemPanels.Single(p => p.ItemData != null && p.ItemData.m_itemId == itemId).BuyButton.gameObject.SendMessage("OnClick");
+		for (int i = 0; i < 10 && WindowsManager.Instance.ActiveWindow is UIShopWindow; i++) Game.Run(0.1f);
+		if (WindowsManager.Instance.ActiveWindow is UIPurchaseConfirmWindow confirm)
+		{
+			confirm.transform.Find(confirmButton).gameObject.SendMessage("OnClick");
+			Game.Run(0.5f);
+		}
+		WindowsManager.Instance.CloseAllWindows();
+	}
+
+	static int Amount(int itemId) { return InventoryManager.Instance.GetSlot(itemId).Amount; }
+
+	static void SetMoney(int silver, int gold)
+	{
+		PlayerProfileManager p = PlayerProfileManager.Instance;
+		p.SpendMoney(p.MoneyGame, p.MoneyReal);
+		p.AddMoney(silver, gold);
+	}
+
+	[Theory]
+	[InlineData(702, 100, 0, 99, 50)]
+	[InlineData(602, 0, 5, 602, 1)]
+	public void BuyingAnItemTakesItsPriceAndDepositsItACrateOpening(int itemId, int silverPrice, int goldPrice, int gotItemId, int gotAmount)
+	{
+		Game.Boot();
+		SetMoney(1000, 10);
+		int amount = Amount(gotItemId);
+		ClickBuy(itemId == 702 ? ShopSection.Resources : ShopSection.Administrator, itemId);
+		Assert.Equal(1000 - silverPrice, PlayerProfileManager.Instance.MoneyGame);
+		Assert.Equal(10 - goldPrice, PlayerProfileManager.Instance.MoneyReal);
+		Assert.Equal(amount + gotAmount, Amount(gotItemId));
+	}
+
+	[Fact]
+	public void BuyingWithoutEnoughSilverIsRefusedAndNothingIsTaken()
+	{
+		Game.Boot();
+		SetMoney(99, 0);
+		int amount = Amount(99);
+		ClickBuy(ShopSection.Resources, 702);
+		Assert.Equal(99, PlayerProfileManager.Instance.MoneyGame);
+		Assert.Equal(amount, Amount(99));
+		SetMoney(1000, 10);
+	}
+
+	[Fact]
+	public void AGoldPurchaseCancelledAtItsConfirmationTakesNothing()
+	{
+		Game.Boot();
+		SetMoney(1000, 10);
+		int amount = Amount(602);
+		ClickBuy(ShopSection.Administrator, 602, "m_CancelButton");
+		Assert.Equal(10, PlayerProfileManager.Instance.MoneyReal);
+		Assert.Equal(amount, Amount(602));
+	}
+
+	[Fact]
+	public void ARealMoneyPurchaseThroughBillingStaysUnpaidAndGivesNothing()
+	{
+		Game.Boot();
+		int gold = PlayerProfileManager.Instance.MoneyReal;
+		bool completed = false;
+		BillingManager.Instance.PurchaseCompleted += t => completed = true;
+		BillingManager.Instance.AddPayment("gold_pack_1");
+		Game.Run(5);
+		Assert.False(completed);
+		Assert.Equal(gold, PlayerProfileManager.Instance.MoneyReal);
+	}
+}

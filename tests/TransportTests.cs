@@ -1,0 +1,213 @@
+using System.Collections.Generic;
+using System.Linq;
+using Drameren;
+using Xunit;
+
+public class TransportTests
+{
+	internal static int Amount(int itemId) { return InventoryManager.Instance.GetSlot(itemId).Amount; }
+
+	// The craft window open on the section of the item, and its widget's action button clicked, as the player does.
+	internal static void ClickCraft(UICraftWindow.WindowSection section, int itemId)
+	{
+		TutorialTests.FinishTutorials();
+		WindowsManager.Instance.CloseAllWindows();
+		WindowsManager.Instance.OpenWindow("UICraftWindow", new UICraftWindow.ContextData { m_FocusWindowSection = section }, true, false);
+		for (int i = 0; i < 60 && !(WindowsManager.Instance.ActiveWindow is UICraftWindow); i++) Game.Run(0.1f);
+		Game.Run(0.2f);
+		var window = (UICraftWindow)WindowsManager.Instance.ActiveWindow;
+		Assert.True(window.ItemSelector.Widgets.Single(w => ((BaseItem)w.Data).m_itemId == itemId).gameObject.activeInHierarchy);
+		Assert.True(window.CallEvent(ComponentId.ShopBuy, UIEventId.OnClick, itemId));
+		Game.Run(0.2f);
+		WindowsManager.Instance.CloseAllWindows();
+	}
+
+	// A new engine in the depot, got as the game gives items (inventory -> depot).
+	internal static TransportEngine NewEngine(int itemId)
+	{
+		TutorialTests.FinishTutorials();
+		QuarterTests.Give(0, 0, new ItemPrice(itemId, 1));
+		WindowsManager.Instance.CloseAllWindows();
+		return TransportManager.Instance.Engines.Last(e => e.ItemData.m_itemId == itemId);
+	}
+
+	static int Engines(int itemId) { return TransportManager.Instance.Engines.Count(e => e.ItemData.m_itemId == itemId); }
+
+	[Fact]
+	public void BuyingAnEngineInTheCraftWindowTakesItsPricePutsItInTheDepotAndIsRefusedWithoutMoney()
+	{
+		QuarterTests.TakeAllMoney();
+		QuarterTests.Give(1500);
+		int engines = Engines(16);
+
+		ClickCraft(UICraftWindow.WindowSection.Train, 16);
+		Assert.Equal(engines + 1, Engines(16));
+		Assert.Equal(500, PlayerProfileManager.Instance.MoneyGame);
+		Assert.Equal(0, Amount(16));
+
+		ClickCraft(UICraftWindow.WindowSection.Train, 16);
+		Assert.Equal(engines + 1, Engines(16));
+		Assert.Equal(500, PlayerProfileManager.Instance.MoneyGame);
+	}
+
+	[Fact]
+	public void ABrokenEngineLeavesServiceAndIsRepairedForItsPriceAfterItsRepairTime()
+	{
+		TransportEngine engine = NewEngine(16);
+		engine.InflictDamage(60);
+		engine.Break();
+		Assert.True(engine.Broken);
+		Assert.False(engine.Exploitable);
+		QuarterTests.TakeAllMoney();
+		QuarterTests.Give(40);
+
+		engine.StartRepairing();
+		Assert.Equal(TransportEngineState.Broken, engine.State);
+		Assert.Equal(40, PlayerProfileManager.Instance.MoneyGame);
+
+		QuarterTests.Give(20);
+		engine.StartRepairing();
+		Assert.Equal(TransportEngineState.Repairing, engine.State);
+		Assert.Equal(10, PlayerProfileManager.Instance.MoneyGame);
+		Game.Run(55);
+		Assert.Equal(TransportEngineState.Repairing, engine.State);
+		Game.Run(6);
+		Assert.Equal(TransportEngineState.Idle, engine.State);
+		Assert.Equal(0, engine.CurrentDamage);
+	}
+
+	[Fact]
+	public void ARepairIsFinishedAtOnceForGoldOnlyWhenThePlayerHasIt()
+	{
+		TransportEngine engine = NewEngine(17);
+		engine.Break();
+		engine.StartRepairing(true);
+		QuarterTests.TakeAllMoney();
+
+		engine.RapidFinishRepairing();
+		Assert.Equal(TransportEngineState.Repairing, engine.State);
+
+		QuarterTests.Give(0, 5);
+		engine.RapidFinishRepairing();
+		Assert.Equal(TransportEngineState.Idle, engine.State);
+		Assert.Equal(3, PlayerProfileManager.Instance.MoneyReal);
+	}
+
+	[Fact]
+	public void ATripWearsTheTrainOutUnlessItsAutohealIsOnAndARentedEngineGoesBack()
+	{
+		TransportEngine engine = NewEngine(16);
+		TransportHealController heal = TransportManager.Instance.HealController;
+		QuarterTests.Give(0, 0, new ItemPrice(201, 1));
+		TransportWagon wagon = TransportManager.Instance.Wagons.Last(w => w.ItemData.m_itemId == 201);
+		int damage = new Contract(new ContractData(PrefabData<ItemManager>.Instance.GetItem(4001) as ContractItem, 1002)).TransportDamage;
+		Assert.True(damage > 0);
+		var trip = new object();
+		engine.Transport = wagon.Transport = trip;
+		TransportUtility.FinishTrip(trip, engine, new List<TransportWagon> { wagon }, damage);
+		Assert.Equal(damage, engine.CurrentDamage);
+		Assert.Equal(damage, wagon.CurrentDamage);
+		Assert.False(engine.Occupied);
+		if (PlayerProfileManager.Instance.PlayerLevel < GameManager.Instance.m_globalParameters.GetInt(GlobalParameters.Type.NonBreakTransportPlayerLevel))
+		{
+			engine.Transport = trip;
+			TransportUtility.FinishTrip(trip, engine, null, engine.MaxDamage);
+			Assert.False(engine.Broken);
+			engine.Heal(engine.CurrentDamage);
+		}
+
+		QuarterTests.TakeAllMoney();
+		Assert.False(heal.InstallEngineAutoheal(engine));
+		Assert.False(engine.AutohealInstalled);
+		QuarterTests.Give(0, 5);
+		Assert.True(heal.InstallEngineAutoheal(engine));
+		Assert.Equal(0, PlayerProfileManager.Instance.MoneyReal);
+		engine.Transport = wagon.Transport = trip;
+		TransportUtility.FinishTrip(trip, engine, new List<TransportWagon> { wagon }, damage);
+		Assert.Equal(0, engine.CurrentDamage);
+		Assert.Equal(0, wagon.CurrentDamage);
+		Assert.True(heal.SetAutohealEnabled(engine, false));
+		engine.Transport = trip;
+		TransportUtility.FinishTrip(trip, engine, null, damage);
+		Assert.Equal(damage, engine.CurrentDamage);
+
+		var rentItem = RentUtility.FindRentStock(PrefabData<ItemManager>.Instance.GetItem(4201) as ContractItem).TransportItem;
+		TransportEngine rented = NewEngine(rentItem.m_itemId);
+		rented.Transport = trip;
+		TransportUtility.FinishTrip(trip, rented, null, 10);
+		Assert.DoesNotContain(rented, TransportManager.Instance.Engines);
+	}
+
+	[Fact]
+	public void AnEngineModificationIsInstalledForItsPriceAndRefusedWithoutItsParts()
+	{
+		TransportEngine engine = NewEngine(16);
+		TransportModificationController mods = TransportManager.Instance.ModificationController;
+		QuarterTests.TakeAllMoney();
+		QuarterTests.Give(300);
+		QuarterTests.Give(0, 0, new ItemPrice(3001, 1));
+		Tools.Withdraw(new Pay { m_Items = new[] { new ItemPrice(3001, Amount(3001)) } }, GameTransactionContextType.transport, 0);
+
+		Assert.False(mods.UpgradeEngine(engine));
+		Assert.Equal(0, engine.Modification.Level);
+		Assert.Equal(300, PlayerProfileManager.Instance.MoneyGame);
+
+		QuarterTests.Give(0, 0, new ItemPrice(3001, 1));
+		Assert.True(mods.UpgradeEngine(engine));
+		Assert.Equal(1, engine.Modification.Level);
+		Assert.Equal(0, PlayerProfileManager.Instance.MoneyGame);
+		Assert.Equal(0, Amount(3001));
+		Assert.Equal(3, engine.WagonCountLimit);
+	}
+
+	[Fact]
+	public void AnEngineBeyondTheStationsSlotsStaysInReserveUntilASlotIsFreed()
+	{
+		QuarterTests.Ready();
+		QuarterTests.Give(1000, 0, new ItemPrice(75, 20));
+		BaseQuarterLogic station = CityScreenManager.Instance.FindQuarter(206);
+		if (station.State == QuarterState.WaitForBuilding)
+			station.CityScreenLogic.StartBuildingQuarter(206);
+		station.Rapid();
+		TransportExploitController slots = TransportManager.Instance.ExploitController;
+		Assert.True(slots.GetSlotsCount(TransportType.Train) > 0);
+		TransportEngine engine = null;
+		for (int i = 0; i < 10 && (engine == null || engine.Exploitable); i++)
+			engine = NewEngine(16);
+		Assert.Equal(0, slots.GetFreeSlotsCount(TransportType.Train));
+		Assert.False(engine.Exploitable);
+
+		Assert.False(Tools.ChangeTransportEngineExploit(engine));
+		Assert.False(engine.Exploitable);
+		TransportEngine working = TransportManager.Instance.GetTrainTransport().First(e => e.Exploitable && !e.Occupied);
+		Assert.True(Tools.ChangeTransportEngineExploit(working));
+		Assert.False(working.Exploitable);
+		Assert.True(Tools.ChangeTransportEngineExploit(engine));
+		Assert.True(engine.Exploitable);
+		WindowsManager.Instance.CloseAllWindows();
+	}
+
+	[Fact]
+	public void AnEnginesRepairWearModificationAndAutohealAreSavedAndRestored()
+	{
+		TransportEngine engine = NewEngine(16);
+		engine.InflictDamage(20);
+		engine.Modification.Level = 1;
+		engine.AutohealInstalled = true;
+		engine.Break();
+		engine.StartRepairing(true);
+		Game.Run(10);
+		var data = new Dictionary<string, object>();
+		engine.Store(data);
+
+		var restored = new TransportEngine(int.MinValue, null);
+		Assert.True(restored.Restore(MiniJSON.Json.Deserialize(MiniJSON.Json.Serialize(data)) as Dictionary<string, object>));
+		Assert.Equal(engine.Id, restored.Id);
+		Assert.Equal(TransportEngineState.Repairing, restored.State);
+		Assert.InRange(restored.RemainingTime, 49f, 51f);
+		Assert.Equal(20, restored.CurrentDamage);
+		Assert.Equal(1, restored.Modification.Level);
+		Assert.True(restored.AutohealInstalled);
+		Assert.False(restored.AutohealEnabled);
+	}
+}

@@ -65,8 +65,7 @@ static class MapPlay
 	// a calm map: the start's tutorial (it stops the timers) over, no window, no route selection
 	public static void CloseWindows()
 	{
-		Game.Boot();
-		for (int i = 0; i < 60 && TutorialManager.Instance.ActiveTutorial != null; i++) Game.Run(1);
+		TutorialTests.FinishTutorials();
 		RouteManager.Instance.DeactivateSelectionMode();
 		WindowsManager.Instance.CloseAllWindows();
 		Game.Run(0.2f);

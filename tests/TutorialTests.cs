@@ -38,9 +38,14 @@ public class TutorialTests
 		Assert.False(Game.Manager.StorageController.AllowStoreProfileFlag);
 		Game.Run(3);
 		Assert.Equal(new[] { "PhaseWaitForSeconds", "PhaseSetQuestAndSocialPanelsVisibility", "PhaseShowMessage" }, phases.Take(3));
+		for (int i = 0; i < 2; i++, Game.Run(1))
+			GUIManager.Instance.TutorialButton.GetComponentsInChildren<UITutorialButton>().Single(b => b.gameObject.activeSelf).gameObject.SendMessage("OnClick");
+		// the first map click finds its mine (group 5) and goes on
+		Assert.Equal(new[] { "PhaseWaitForClick", "PhaseShowMessage", "PhaseClickMapMine", "PhaseSendTutorialStatistic" }, phases.Skip(3).Take(4));
 		Assert.Same(tutorial, tutorials.ActiveTutorial);
 		tutorial.Discard();
 		Game.Run(1);
+		WindowsManager.Instance.CloseAllWindows();
 		Assert.Equal(TutorialState.Finished, tutorial.State);
 		Assert.True(tutorials.IsFirstTutorialCompleted());
 		Assert.True(Game.Manager.StorageController.AllowStoreProfileFlag);

@@ -64,8 +64,9 @@ public class PhaseClickMapMine : PhaseClick
 
     protected override void ClickAction()
     {
-        if (!m_WaitForClickMode)
-            base.ClickAction();
+        GameObject mine = FindMessageTarget();
+        if (!m_WaitForClickMode && mine != null)
+            mine.SendMessage("OnClick");
     }
 
     private int m_MineGroupId;

@@ -44,6 +44,11 @@ public class TieLayer : MonoBehaviour, ITestScriptEntity
         transform.localEulerAngles = new Vector3(0f, 0f, point.m_Angle);
     }
 
+    private void OnClick()
+    {
+        CallEvent(ComponentId.Own, UIEventId.OnClick);
+    }
+
     // A click on the builder offers to finish the route's building at once.
     public bool CallEvent(ComponentId componentIdentifier, UIEventId eventIdentifier, int itemId = 0)
     {

@@ -27,7 +27,8 @@ public static class Game
 		Scenes.Register();
 		Application.LoadLevel(Scenes.Preloader);
 		GameManager subscribed = null;
-		for (int frame = 0; frame < 30 * 60 && !s_Started; frame++)
+		// until the game has started, and then the seconds before WindowsManager opens its first windows
+		for (int frame = 0, after = 0; frame < 30 * 60 && after < 3 / FrameTime + 1; frame++, after += s_Started ? 1 : 0)
 		{
 			// paced at real time while the game waits on its web requests
 			UnityEngine.Engine.RunFrame(FrameTime);

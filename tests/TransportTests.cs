@@ -179,7 +179,7 @@ public class TransportTests
 
 		Assert.False(Tools.ChangeTransportEngineExploit(engine));
 		Assert.False(engine.Exploitable);
-		TransportEngine working = TransportManager.Instance.GetTrainTransport().First(e => e.Exploitable && !e.Occupied);
+		TransportEngine working = TransportManager.Instance.GetTrainTransport().First(e => e.Exploitable && !e.Occupied && e.SlotSize >= engine.SlotSize);
 		Assert.True(Tools.ChangeTransportEngineExploit(working));
 		Assert.False(working.Exploitable);
 		Assert.True(Tools.ChangeTransportEngineExploit(engine));

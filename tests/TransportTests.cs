@@ -7,18 +7,20 @@ public class TransportTests
 {
 	internal static int Amount(int itemId) { return InventoryManager.Instance.GetSlot(itemId).Amount; }
 
-	// The craft window open on the section of the item, and its widget's action button clicked, as the player does.
+	// The craft window open, the item's section chosen with its section button and the item widget's action button clicked, as the player does.
 	internal static void ClickCraft(UICraftWindow.WindowSection section, int itemId)
 	{
 		TutorialTests.FinishTutorials();
 		WindowsManager.Instance.CloseAllWindows();
-		WindowsManager.Instance.OpenWindow("UICraftWindow", new UICraftWindow.ContextData { m_FocusWindowSection = section }, true, false);
+		WindowsManager.Instance.OpenWindow("UICraftWindow", new UICraftWindow.ContextData(), true, false);
 		for (int i = 0; i < 60 && !(WindowsManager.Instance.ActiveWindow is UICraftWindow); i++) Game.Run(0.1f);
 		Game.Run(0.2f);
 		var window = (UICraftWindow)WindowsManager.Instance.ActiveWindow;
+		window.SectionSelector.SectionButtons.Single(b => b.SectionId == (int)section).gameObject.SendMessage("OnClick");
+		Game.Run(0.2f);
 		Assert.True(window.ItemSelector.Widgets.Single(w => ((BaseItem)w.Data).m_itemId == itemId).gameObject.activeInHierarchy);
 		Assert.True(window.CallEvent(ComponentId.ShopBuy, UIEventId.OnClick, itemId));
-		Game.Run(0.2f);
+		Game.Run(1.2f); // and the new transport window the game shows a second later
 		WindowsManager.Instance.CloseAllWindows();
 	}
 

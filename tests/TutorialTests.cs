@@ -72,4 +72,24 @@ public class TutorialTests
 		Assert.NotNull(WindowsManager.Instance.ActiveWindow);
 		WindowsManager.Instance.CloseAllWindows();
 	}
+
+	[Fact]
+	public void TheDurabilityTutorialLeadsFromTheHudThroughTheDepotToTheEnginesRepairSection()
+	{
+		TransportTests.NewEngine(16);
+		Game.Run(2);
+		WindowsManager.Instance.CloseAllWindows();
+		Assert.True(TutorialManager.Instance.StartTutorial(TutorialBuilder.DURABILITY_TUTORIAL_ID));
+		Tutorial tutorial = TutorialManager.Instance.ActiveTutorial;
+		var phases = new List<string>();
+		UIBaseWindow window = null;
+		tutorial.PhaseStartEvent += (t, p) => { phases.Add(p.GetType().Name); window = WindowsManager.Instance.ActiveWindow; };
+		for (int i = 0; i < 60 && tutorial.State != TutorialState.Finished; i++, Game.Run(0.5f))
+			GUIManager.Instance.TutorialButton.GetComponentsInChildren<UITutorialButton>().FirstOrDefault(b => b.gameObject.activeInHierarchy)?.gameObject.SendMessage("OnClick");
+		// a failing phase ends a tutorial: it got to its last one, in the engine window the depot's info button opened
+		Assert.Equal("PhaseFocusWindowWidget", phases.Last());
+		Assert.Equal(UIEngineWindow.WindowSection.Repair, ((UIEngineWindow)window).CurrentSection);
+		Assert.True(TutorialManager.Instance.IsTutorialCompleted(TutorialBuilder.DURABILITY_TUTORIAL_ID));
+		WindowsManager.Instance.CloseAllWindows();
+	}
 }

@@ -92,4 +92,22 @@ public class TutorialTests
 		Assert.True(TutorialManager.Instance.IsTutorialCompleted(TutorialBuilder.DURABILITY_TUTORIAL_ID));
 		WindowsManager.Instance.CloseAllWindows();
 	}
+
+	[Fact]
+	public void TheDepotsFirstOpeningStartsTheDepotTutorialAndOnlyOnce()
+	{
+		FinishTutorials();
+		var profile = new Dictionary<string, object>();
+		TutorialManager.Instance.Store(profile);
+		profile["completed"] = ((List<object>)profile["completed"]).Where(id => (int)id != TutorialBuilder.NEW_DEPO_TUTORIAL_ID).ToList();
+		TutorialManager.Instance.Restore(profile);
+		for (int i = 0; i < 2; i++)
+		{
+			QuarterTests.Open<UIDepoWindow>();
+			Game.Run(0.5f);
+			Assert.Equal(i == 0 ? TutorialBuilder.NEW_DEPO_TUTORIAL_ID : (int?)null, TutorialManager.Instance.ActiveTutorial?.Id);
+			FinishTutorials();
+		}
+		WindowsManager.Instance.CloseAllWindows();
+	}
 }

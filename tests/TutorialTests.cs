@@ -103,8 +103,9 @@ public class TutorialTests
 		TutorialManager.Instance.Restore(profile);
 		for (int i = 0; i < 2; i++)
 		{
-			QuarterTests.Open<UIDepoWindow>();
-			Game.Run(0.5f);
+			GUIManager.Instance.BottomHudPanel.RightPanel.m_DepoButton.gameObject.SendMessage("OnClick");
+			Game.Run(1);
+			Assert.IsType<UIDepoWindow>(WindowsManager.Instance.ActiveWindow);
 			Assert.Equal(i == 0 ? TutorialBuilder.NEW_DEPO_TUTORIAL_ID : (int?)null, TutorialManager.Instance.ActiveTutorial?.Id);
 			FinishTutorials();
 		}

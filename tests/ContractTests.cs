@@ -172,6 +172,33 @@ public class ContractTests
 	}
 
 	[Fact]
+	public void ATrainChosenInTheTransportWindowTakesTheMinesContractOnItsRoute()
+	{
+		MineLogic mine;
+		RouteLogic route = TrainRoute(out mine);
+		QuarterTests.Give(0, 0, new ItemPrice(16, 1), new ItemPrice(202, 1));
+		UIMineWindow mineWindow = QuarterTests.Open<UIMineWindow>(mine);
+		mineWindow.GetComponentsInChildren<UIContractPanelBig>().First(p => p.ContractPanelItemData.Contract.ItemData.m_itemId == 3136).m_TransportButton.SendMessage("OnClick");
+		Game.Run(1);
+		var window = Assert.IsType<UITransportWindow>(WindowsManager.Instance.ActiveWindow);
+		foreach (int itemId in new[] { 16, 202 }) // the engine, then a wagon, as the window offers them
+		{
+			window.ItemPanels.First(p => p.InventoryItem.Item.m_itemId == itemId).PanelView.DefaultButton.SendMessage("OnClick");
+			Game.Run(0.5f);
+		}
+		window.DefaultButton.SendMessage("OnClick");
+		Game.Run(0.5f);
+
+		Contract contract = ContractManager.Instance.GetContract(route.Id);
+		Assert.Equal(ContractState.Executing, contract.State);
+		Assert.True(route.Occupied);
+		Assert.True(TransportManager.Instance.GetEngine(contract.ContractData.m_EngineId).Occupied);
+		Game.Run(61);
+		Assert.True(ContractRewardUtility.CollectContractReward(contract, Vector3.zero));
+		WindowsManager.Instance.CloseAllWindows();
+	}
+
+	[Fact]
 	public void WagonsTheEngineDoesNotCarryWellBringHalfTheReward()
 	{
 		QuarterTests.Ready();

@@ -81,9 +81,10 @@ public abstract class RouteLogic : MonoBehaviour, IRapidObject, IStorable
         get { return ContractManager.Instance != null ? ContractManager.Instance.GetContract(Id) : null; }
     }
 
+    // на дороге стоит транспорт (его id - id дороги)
     public bool Occupied
     {
-        get { return ActiveContract != null; }
+        get { return TransportManager.Instance != null && TransportManager.Instance.GetTransport(Id) != null; }
     }
 
     public float Length
@@ -107,8 +108,8 @@ public abstract class RouteLogic : MonoBehaviour, IRapidObject, IStorable
         m_HeadNode = Attach(profile.m_HeadNodeId);
         m_TailNode = Attach(profile.m_TailNodeId);
         RouteManager.Instance.RegisterRoute(this);
-        ContractManager.Instance.OnContractRegister += OnContractChanged;
-        ContractManager.Instance.OnContractUnregister += OnContractChanged;
+        TransportManager.Instance.OnTransportRegister += OnTransportChanged;
+        TransportManager.Instance.OnTransportUnRegister += OnTransportChanged;
     }
 
     protected virtual RouteState InitialState
@@ -135,9 +136,9 @@ public abstract class RouteLogic : MonoBehaviour, IRapidObject, IStorable
         return node;
     }
 
-    private void OnContractChanged(ContractManager manager, Contract contract)
+    private void OnTransportChanged(TransportLogic transport)
     {
-        if (contract.Id == Id && OccupiedChanged != null)
+        if (transport.Id == Id && OccupiedChanged != null)
         {
             OccupiedChanged(this);
         }

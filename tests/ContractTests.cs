@@ -16,15 +16,14 @@ public class ContractTests
 
 	static int Amount(int itemId) { return InventoryManager.Instance.GetSlot(itemId).Amount; }
 
-	// As UIContractQuarterWindow's start button does.
+	// The quarter's contract window opened as the city screen opens it, and the contract's start button clicked.
 	static Contract StartQuarterContract(BaseQuarterLogic quarter, int contractItemId)
 	{
-		var contract = new Contract(new ContractData(quarter, PrefabData<ItemManager>.Instance.GetItem(contractItemId) as ContractItem));
-		Assert.True(Tools.CheckWithdraw(contract.GetStartPrice()));
-		Tools.Withdraw(contract.GetStartPrice(), GameTransactionContextType.contract, contractItemId);
-		ContractManager.Instance.RegisterContract(contract);
-		contract.Execute();
-		return contract;
+		UIContractQuarterWindow window = QuarterTests.Open<UIContractQuarterWindow>(quarter);
+		window.ContractPanel.m_contractPanelActive.First(a => a != null && a.Contract.ItemData.m_itemId == contractItemId).DefaultButton.SendMessage("OnClick");
+		Game.Run(0.2f);
+		WindowsManager.Instance.CloseAllWindows();
+		return ContractManager.Instance.GetContract(quarter.m_id);
 	}
 
 	static AirContract AirContractFor(int cityItemId)

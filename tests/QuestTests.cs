@@ -39,8 +39,14 @@ public class QuestTests
 		Game.Run(1.5f);
 		TutorialTests.FinishTutorials();
 		Assert.DoesNotContain(quest, QuestManager.Instance.ActualQuests);
-		Assert.Contains(QuestManager.Instance.GetQuest(3680), QuestManager.Instance.ActualQuests);
+		Quest child = QuestManager.Instance.GetQuest(3680);
+		Assert.Contains(child, QuestManager.Instance.ActualQuests);
 		Assert.DoesNotContain(QuestManager.Instance.GetQuest(491), QuestManager.Instance.ActualQuests);
+		// its item in the quest panel opens its window
+		UnityEngine.Object.FindObjectsOfType<UIQuestItem>().First(i => i.Quest == child).MainButton.gameObject.SendMessage("OnClick");
+		Game.Run(1);
+		Assert.Same(child, Assert.IsType<UIQuestWindow>(WindowsManager.Instance.ActiveWindow).Quest);
+		WindowsManager.Instance.CloseAllWindows();
 	}
 
 	[Fact]
@@ -71,7 +77,9 @@ public class QuestTests
 		Assert.Equal(0, task.Value);
 		Assert.Equal(QuestState.Active, quest.State);
 		SetGold(5);
-		task.RapidComplete();
+		UIQuestWindow window = QuarterTests.Open<UIQuestWindow>(quest); // as its item in the quest panel opens it
+		window.TaskPanels.First(p => p.Task == task).RapidCompleteButton.gameObject.SendMessage("OnClick");
+		Game.Run(0.2f);
 		Assert.Equal(4, PlayerProfileManager.Instance.MoneyReal);
 		Assert.Equal(task.TargetValue, task.Value);
 		Assert.Equal(QuestState.Completed, quest.State);

@@ -42,7 +42,8 @@ public class QuestTests
 		Quest child = QuestManager.Instance.GetQuest(3680);
 		Assert.Contains(child, QuestManager.Instance.ActualQuests);
 		Assert.DoesNotContain(QuestManager.Instance.GetQuest(491), QuestManager.Instance.ActualQuests);
-		// its item in the quest panel opens its window
+		// its item in the quest panel opens its window (once the dialogs its start shows are closed)
+		for (int i = 0; i < 10; i++, Game.Run(0.2f)) WindowsManager.Instance.CloseAllWindows();
 		UnityEngine.Object.FindObjectsOfType<UIQuestItem>().First(i => i.Quest == child).MainButton.gameObject.SendMessage("OnClick");
 		Game.Run(1);
 		Assert.Same(child, Assert.IsType<UIQuestWindow>(WindowsManager.Instance.ActiveWindow).Quest);

@@ -181,9 +181,13 @@ public class TransportTests
 
 		Assert.False(Tools.ChangeTransportEngineExploit(engine));
 		Assert.False(engine.Exploitable);
-		TransportEngine working = TransportManager.Instance.GetTrainTransport().First(e => e.Exploitable && !e.Occupied && e.SlotSize >= engine.SlotSize);
-		Assert.True(Tools.ChangeTransportEngineExploit(working));
-		Assert.False(working.Exploitable);
+		// engines leave service until the waiting one fits (another test may have left more in service than the slots)
+		foreach (TransportEngine working in TransportManager.Instance.GetTrainTransport().Where(e => e.Exploitable && !e.Occupied).ToList())
+		{
+			Assert.True(Tools.ChangeTransportEngineExploit(working));
+			Assert.False(working.Exploitable);
+			if (slots.GetFreeSlotsCount(TransportType.Train) >= engine.SlotSize) break;
+		}
 		Assert.True(Tools.ChangeTransportEngineExploit(engine));
 		Assert.True(engine.Exploitable);
 		WindowsManager.Instance.CloseAllWindows();

@@ -5,14 +5,14 @@ using Xunit;
 
 public class TutorialTests
 {
-	// Ends the tutorials that are running (the game's skip: Discard), so that a test sees the game's usual rules.
+	// Ends the tutorials that are running or start meanwhile (the game's skip: Discard), so that a test sees the game's usual rules.
 	internal static void FinishTutorials()
 	{
 		Game.Boot();
-		for (int i = 0; i < 100 && TutorialManager.Instance.ActiveTutorial != null; i++)
+		for (int i = 0, idle = 0; i < 100 && idle < 5; i++, Game.Run(0.2f))
 		{
-			TutorialManager.Instance.ActiveTutorial.Discard();
-			Game.Run(0.2f);
+			idle = TutorialManager.Instance.ActiveTutorial == null ? idle + 1 : 0;
+			TutorialManager.Instance.ActiveTutorial?.Discard();
 		}
 		Assert.Null(TutorialManager.Instance.ActiveTutorial);
 	}
@@ -60,6 +60,7 @@ public class TutorialTests
 	public void AClickPhasePassesTheTutorialButtonsClickOnToItsTarget()
 	{
 		FinishTutorials();
+		MapPlay.Mine(11, MineState.WaitingForBuilding); // group 1's mine, not built
 		WindowsManager.Instance.CloseAllWindows();
 		Game.Run(1);
 		var tutorial = new Tutorial(1, new TutorialPhase[] { new PhaseClickMapMine(1) });
@@ -69,7 +70,7 @@ public class TutorialTests
 		button.gameObject.SendMessage("OnClick");
 		Game.Run(1);
 		Assert.Equal(TutorialState.Finished, tutorial.State);
-		Assert.NotNull(WindowsManager.Instance.ActiveWindow);
+		Assert.IsType<UIMineBuildWindow>(WindowsManager.Instance.ActiveWindow);
 		WindowsManager.Instance.CloseAllWindows();
 	}
 

@@ -61,13 +61,22 @@ public class ContractTests
 	[Fact]
 	public void AnAirContractFliesItsEngineAndPaysItemsAndReputationToItsCity()
 	{
-		AirContract contract = AirContractFor(1001);
-		Tools.Deposit(new Pay { m_Items = contract.StartItems }, GameTransactionContextType.contract);
-		TransportEngine engine = FreeAirEngine();
+		BaseQuarterLogic airport = Built(108);
+		Tools.Deposit(new Pay { m_Items = new[] { new ItemPrice(746, 1) } }, GameTransactionContextType.contract);
 		CityScreenLogic city = CityScreenManager.Instance.GetCity(1001);
 		int reputation = city.m_reputation;
+		// the airport's window as the city screen opens it; its start button opens the air transport window
+		QuarterTests.Open<UIAirTransportQuarterWindow>(airport).DefaultButton.gameObject.SendMessage("OnClick");
+		Game.Run(1);
+		var window = Assert.IsType<UIAirTransportWindow>(WindowsManager.Instance.ActiveWindow);
+		var engine = (TransportEngine)window.m_EngineSelectionWidget.SelectedItem;
+		UIAirContractPanelItem panel = window.ContractPanels.First(p => p.Contract.State == ContractState.Idle);
+		var contract = (AirContract)panel.Contract;
+		Tools.Deposit(new Pay { m_Items = contract.StartItems }, GameTransactionContextType.contract);
+		panel.Refresh();
 
-		Assert.NotNull(ContractExecuteUtility.ExecuteAirContract(contract, engine));
+		panel.DefaultButton.gameObject.SendMessage("OnClick");
+		Game.Run(1);
 		int oil = Amount(76);
 		Assert.Equal(ContractState.Executing, contract.State);
 		Assert.True(engine.Occupied);

@@ -20,11 +20,15 @@ public class ResearchTests
 	{
 		Research research = Fresh(5101, ResearchState.NotResearched);
 		QuarterTests.Give(250);
-		WindowsManager.Instance.CloseAllWindows();
-		WindowsManager.Instance.OpenWindow("UIResearchInfoWindow", new UIResearchInfoWindow.ContextData { m_Research = research });
-		for (int i = 0; i < 60 && !(WindowsManager.Instance.ActiveWindow is UIResearchInfoWindow); i++) Game.Run(0.1f);
-
-		Assert.True(((UIResearchInfoWindow)WindowsManager.Instance.ActiveWindow).CallEvent(ComponentId.ButtonResearch, UIEventId.OnClick, 0));
+		// at the level that opens research (the profile is put back below), the research window as the science quarter's
+		// research button opens it, the research's item, then its info window's button
+		PlayerProfileManager player = PlayerProfileManager.Instance;
+		var profile = new System.Collections.Generic.Dictionary<string, object>();
+		player.Store(profile);
+		player.AddExperience(player.FindPlayerLevelDataForLevel(3).m_experience - player.Experience);
+		QuarterTests.Open<UIResearchWindow>(new UIResearchWindow.ContextData()).ResearchTree.FindResearchWidget(5101).MainButton.gameObject.SendMessage("OnClick");
+		Game.Run(1);
+		Assert.IsType<UIResearchInfoWindow>(WindowsManager.Instance.ActiveWindow).LocateWidget("RESEARCH").SendMessage("OnClick");
 		Assert.Equal(ResearchState.Researching, research.State);
 		Assert.Equal(50, PlayerProfileManager.Instance.MoneyGame);
 		Game.Run(55);
@@ -33,6 +37,7 @@ public class ResearchTests
 		Assert.Equal(ResearchState.Researched, research.State);
 		Assert.True(WindowsManager.Instance.IsWindowExistsOrEqueued("UINewResearchWindow"));
 		WindowsManager.Instance.CloseAllWindows();
+		player.Restore(profile);
 	}
 
 	[Fact]

@@ -72,7 +72,13 @@ public class ContractTests
 		var engine = (TransportEngine)window.m_EngineSelectionWidget.SelectedItem;
 		UIAirContractPanelItem panel = window.ContractPanels.First(p => p.Contract.State == ContractState.Idle);
 		var contract = (AirContract)panel.Contract;
+		panel.transform.Find("InfoButton").gameObject.SendMessage("OnClick"); // the contract's info, then back
+		Game.Run(1);
+		Assert.Same(contract.ItemData, Assert.IsType<UIContractInfoWindow>(WindowsManager.Instance.ActiveWindow).WindowContext);
+		WindowsManager.Instance.ActiveWindow.Close();
+		Game.Run(1);
 		Tools.Deposit(new Pay { m_Items = contract.StartItems }, GameTransactionContextType.contract);
+		panel = window.ContractPanels.First(p => p.Contract == contract);
 		panel.Refresh();
 
 		panel.DefaultButton.gameObject.SendMessage("OnClick");

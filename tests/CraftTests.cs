@@ -67,7 +67,14 @@ public class CraftTests
 		TransportCraftController craft = TransportManager.Instance.CraftController;
 		int part = Amount(3001);
 
-		Assert.NotNull(craft.DismantleEngine(engine));
+		// the engine window's dismantle section, its button and the confirmation's yes, as the player does
+		QuarterTests.Open<UIEngineWindow>(new UIEngineWindow.ContextData { m_Data = engine, m_FocusWindowSection = UIEngineWindow.WindowSection.Dismantle })
+			.DismantleSectionContent.DismantleButton.gameObject.SendMessage("OnClick");
+		Game.Run(1);
+		Assert.IsType<UIActionWindow>(WindowsManager.Instance.ActiveWindow).GetComponentsInChildren<UIBaseButton>().Single(b => b.name == "ActionButton").gameObject.SendMessage("OnClick");
+		Game.Run(1);
+		Assert.IsType<UIDismantleWindow>(WindowsManager.Instance.ActiveWindow);
+		WindowsManager.Instance.CloseAllWindows();
 		Assert.DoesNotContain(engine, TransportManager.Instance.Engines);
 		Assert.Equal(part + 1, Amount(3001));
 

@@ -57,6 +57,10 @@ public class UIAirContractPanelItem : MonoBehaviour, IDefaultButtonContainer
         {
             m_RestartButton.OnButtonClick += OnRestartButtonClicked;
         }
+        if (m_infoButton != null)
+        {
+            m_infoButton.OnButtonClick += OnInfoButton;
+        }
         m_StartButton.OnButtonClick += OnStartButton;
     }
 

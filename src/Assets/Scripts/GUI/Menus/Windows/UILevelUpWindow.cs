@@ -2,7 +2,7 @@ using LorvoRiaUtils.Enumerations;
 using UnityEngine;
 
 // Tells the player the level reached (the context: the new level).
-public class UILevelUpWindow : UIBaseWindow, ITestScriptEntity
+public class UILevelUpWindow : UIBaseWindow, ITestScriptEntity, IDefaultButtonContainer
 {
 	[SerializeField]
 	private UIBaseButton m_CloseButton;
@@ -17,6 +17,12 @@ public class UILevelUpWindow : UIBaseWindow, ITestScriptEntity
 	private UILabel m_MessageLabel;
 
 	public int Level { get; private set; }
+
+	// the tutorials' default button: OK
+	public UIBaseButton DefaultButton
+	{
+		get { return m_OkButton; }
+	}
 
 	protected override void OnOpened(object context)
 	{

@@ -213,6 +213,54 @@ public class ContractTests
 	}
 
 	[Fact]
+	public void AResidentialContractTakesATrainToTheOtherCity()
+	{
+		QuarterTests.Ready();
+		QuarterTests.Give(3000, 0, new ItemPrice(75, 80), new ItemPrice(100, 5));
+		CityScreenLogic city = CityScreenManager.Instance.GetCity(1001);
+		var townHall = new System.Collections.Generic.Dictionary<string, object>(); // put back below, for the other tests
+		city.AdministartionQuarter.Store(townHall);
+		if (city.m_level == 0) // the station's zone opens with the town hall's next level
+		{
+			city.AdministartionQuarter.StartUpgrading();
+			Game.Run(121);
+		}
+		foreach (int id in new[] { 106, 206, 102, 202 }) // both cities' stations and homes
+		{
+			BaseQuarterLogic quarter = CityScreenManager.Instance.FindQuarter(id);
+			if (quarter.State == QuarterState.WaitForBuilding)
+				QuarterTests.Fresh(id).CityScreenLogic.StartBuildingQuarter(id);
+			quarter.Rapid();
+		}
+		RouteLogic route = RouteManager.Instance.GetRoute(7);
+		route.StartBuilding();
+		route.Rapid();
+		QuarterTests.Give(0, 0, new ItemPrice(16, 1), new ItemPrice(201, 1)); // a train, now that the stations give it a slot
+		Game.Run(2);
+		Assert.Equal(RouteState.Working, route.State);
+		BaseQuarterLogic homes = CityScreenManager.Instance.FindQuarter(102);
+
+		// the homes' window as the city screen opens it, its start button, then the contract's start button
+		UIResidentialWindow window = QuarterTests.Open<UIResidentialWindow>(homes);
+		TutorialTests.FinishTutorials(); // the homes' first opening starts their tutorial
+		window.CallEvent(ComponentId.ButtonExecuteContract, UIEventId.OnClick, 0);
+		Game.Run(1);
+		var homesWindow = Assert.IsType<UIResidentialWindowEx>(WindowsManager.Instance.ActiveWindow);
+		homesWindow.SelectRouteByType((int)TransportType.Train); // the train route's city shield
+		Game.Run(0.5f);
+		homesWindow.ContractContainer.ContractPanels.First(p => p.ContractPanelItemData.Contract.ItemData.m_itemId == 4101).m_StartButton.SendMessage("OnClick");
+		Game.Run(1);
+
+		Contract contract = ContractManager.Instance.GetContract(route.Id);
+		Assert.Equal(ContractState.Executing, contract.State);
+		Assert.True(route.Occupied);
+		Game.Run(61);
+		Assert.True(ContractRewardUtility.CollectContractReward(contract, Vector3.zero));
+		WindowsManager.Instance.CloseAllWindows();
+		city.AdministartionQuarter.Restore(townHall);
+	}
+
+	[Fact]
 	public void WagonsTheEngineDoesNotCarryWellBringHalfTheReward()
 	{
 		QuarterTests.Ready();

@@ -106,7 +106,7 @@ public class MapTests : System.IDisposable
 
 		Assert.Equal(new[] { 11, 12, 13 }, game.m_mineContainer.GetMinesLogic().Select(m => m.Id).OrderBy(i => i));
 		Assert.Equal(2, game.m_cityMapContainer.GetCities().Length);
-		Assert.Equal(6, RouteManager.Instance.Routes.Count());
+		Assert.Equal(7, RouteManager.Instance.Routes.Count());
 		Assert.Single(game.m_BridgeContainer.Bridges);
 		Assert.Single(game.m_MapBuildingContainer.Buildings);
 		Assert.Single(game.m_MapQuarterContainer.Buildings);

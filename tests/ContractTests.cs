@@ -257,7 +257,7 @@ public class ContractTests
 		Game.Run(61);
 		Assert.True(ContractRewardUtility.CollectContractReward(contract, Vector3.zero));
 		WindowsManager.Instance.CloseAllWindows();
-		city.AdministartionQuarter.Restore(townHall);
+		city.AdministartionQuarter.Restore((System.Collections.Generic.Dictionary<string, object>)MiniJSON.Json.Deserialize(MiniJSON.Json.Serialize(townHall))); // as stored
 	}
 
 	[Fact]

@@ -31,10 +31,18 @@ public class QuestTests
 			Assert.DoesNotContain(QuestManager.Instance.GetQuest(3680), QuestManager.Instance.ActualQuests);
 			foreach (QuestTask task in quest.Tasks) task.RapidComplete();
 			Assert.Equal(QuestState.Completed, quest.State);
-			int silver = PlayerProfileManager.Instance.MoneyGame;
-			new PhaseCloseCompletedQuests().Start();
+			int silver = PlayerProfileManager.Instance.MoneyGame, experience = PlayerProfileManager.Instance.Experience;
+			// its shield on the left HUD takes it: the finish window shows it while its reward is given
+			for (int i = 0; i < 10; i++, Game.Run(0.2f)) WindowsManager.Instance.CloseAllWindows();
+			GUIManager.Instance.LeftHud.ShieldPanel.GetView(quest).m_button.gameObject.SendMessage("OnClick");
+			Game.Run(0.5f);
+			Assert.Same(quest, Assert.IsType<UIQuestFinishWindow>(WindowsManager.Instance.ActiveWindow).m_quest);
 			Assert.Equal(QuestState.Closed, quest.State);
 			Assert.Equal(silver + quest.ItemData.m_RewardGameMoney, PlayerProfileManager.Instance.MoneyGame);
+			Assert.Equal(experience + quest.ItemData.m_RewardExperience, PlayerProfileManager.Instance.Experience);
+			var stored = new System.Collections.Generic.Dictionary<string, object>();
+			QuestManager.Instance.Store(stored);
+			Assert.Equal(1, stored.GetData("quests").GetData("408")["closed"]);
 		}
 		Game.Run(1.5f);
 		TutorialTests.FinishTutorials();

@@ -61,7 +61,7 @@ public class UIHUDShieldPanel : MonoBehaviour
 	{
 		if (owner is Quest)
 		{
-			WindowsManager.Instance.OpenWindow("UIQuestWindow", owner);
+			UIQuestItem.Open((Quest)owner);
 		}
 		else if (owner is ReputationEventManager)
 		{

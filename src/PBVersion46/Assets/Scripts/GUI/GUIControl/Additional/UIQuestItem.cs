@@ -63,7 +63,24 @@ public class UIQuestItem : MonoBehaviour, ITestScriptEntity
 	private void OnButtonClick(UIBaseControl sender)
 	{
 		HideBubble(false);
-		WindowsManager.Instance.OpenWindow("UIQuestWindow", m_Quest, true, false);
+		Open(m_Quest);
+	}
+
+	// Opens the quest's window; a completed quest is taken: the finish window shows it while its reward is given
+	// and it closes, as PhaseCloseCompletedQuests does.
+	public static void Open(Quest quest)
+	{
+		if (quest.State != QuestState.Completed)
+		{
+			WindowsManager.Instance.OpenWindow("UIQuestWindow", quest, true, false);
+			return;
+		}
+		WindowsManager.Instance.OpenWindow("UIQuestFinishWindow", quest, true, false);
+		foreach (Drop drop in quest.CreateDrop())
+		{
+			drop.Collect();
+		}
+		quest.Close();
 	}
 
 	public void SetVisualMainInfo(bool show)

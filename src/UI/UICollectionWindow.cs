@@ -149,7 +149,7 @@ public class UICollectionWindow : UIBaseWindow
                 drop.Collect();
             }
             Close();
-            WindowsManager.Instance.OpenWindow("UIRewardWindow", new RewardWindowData(){m_drop = dropList}, is3D: true);
+            WindowsManager.Instance.OpenWindow("UIRewardWindow", new RewardWindowData(){m_drop = dropList});
         }
     }
 

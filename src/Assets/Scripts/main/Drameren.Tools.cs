@@ -661,6 +661,25 @@ namespace Drameren
             }
             return true;
         }
+        /// Takes the collection's items from the inventory; returns its rewards as drops for the caller to collect.
+        public static List<Drop> CollectCollection(int collectionId)
+        {
+            CollectionItem collectionItem = PrefabData<ItemManager>.Instance.GetItem(collectionId) as CollectionItem;
+            Withdraw(new Pay { m_Items = collectionItem.m_collectionItems }, GameTransactionContextType.Unknown, collectionId);
+            List<ItemPrice> rewardItems = new List<ItemPrice>(collectionItem.m_rewardItems);
+            if (collectionItem.m_completeRewards != null)
+            {
+                rewardItems.AddRange(collectionItem.m_completeRewards.CreateRandomRewardPay(1f, true));
+            }
+            Pay reward = new Pay
+            {
+                m_GameMoney = collectionItem.m_rewardMoneyGame,
+                m_RealMoney = collectionItem.m_rewardMoneyReal,
+                m_Experience = collectionItem.m_rewardExperience,
+                m_Items = rewardItems
+            };
+            return CreateDropFromPay(reward, false, GameTransactionContextType.Unknown, collectionId);
+        }
         public static bool CheckAdministrationLevelForQuarterUpgrade(BaseQuarterLogic quarter)
         {
             if (quarter.m_itemNextUpgrade != null)

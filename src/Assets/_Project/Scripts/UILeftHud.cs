@@ -24,6 +24,7 @@ public class UILeftHud: MonoBehaviour
     [SerializeField] private Transform m_ContainerRight;
     [SerializeField] private UIQuestPanel m_QuestPanel;
     [SerializeField] private UIHUDShieldPanel m_ShieldPanel;
+    [SerializeField] private UIEventPanel m_EventsPanel;
     [SerializeField] private float m_AnimationDuration = 0.5f;
     [SerializeField] private Vector3 m_ShowPosition = new Vector3(0,0,0);
     [SerializeField] private Vector3 m_HidePosition = new Vector3(-800,0,0);
@@ -43,6 +44,14 @@ public class UILeftHud: MonoBehaviour
         get
         {
             return m_ShieldPanel;
+        }
+    }
+    
+    public UIEventPanel EventsPanel
+    {
+        get
+        {
+            return m_EventsPanel;
         }
     }
     

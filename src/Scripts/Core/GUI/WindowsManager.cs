@@ -92,6 +92,14 @@ public class WindowsManager : BaseManager, IStorable, ITickable
 		}
 	}
 
+	public Transform Container
+	{
+		get
+		{
+			return this.m_WindowsStack.Container;
+		}
+	}
+
 	void IStorable.Store(Dictionary<string, object> gameData)
 	{
 		gameData["assured_windows"] = this.m_AssuredWindowController.Store();
@@ -534,6 +542,14 @@ public class WindowsStack
 	public void SetContainer(Transform container)
 	{
 		this.m_Container = container;
+	}
+
+	public Transform Container
+	{
+		get
+		{
+			return this.m_Container;
+		}
 	}
 		
 	public UIBaseWindow GetTopOpenedWindow()

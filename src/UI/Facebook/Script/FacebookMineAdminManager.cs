@@ -25,6 +25,18 @@ public class FacebookMineAdminManager : BaseManager, IStorable
 	public List<IncomeMineHelpRequest> IncomeRequests { get { return m_IncomeRequests; } }
 	public List<AcceptedOutcomeMineHelpRequest> AcceptedOutcomeRequests { get { return m_AcceptedOutcomeRequests; } }
 
+	/// Friends' requests to administer their mines, as friend items.
+	public List<FacebookMineAdmin> FriendRequests
+	{
+		get { return m_IncomeRequests.Select(arg => new FacebookMineAdmin { m_FacebookId = arg.FacebookUserId, m_MineId = arg.MineId, m_State = FacebookMineAdmin.State.Requested }).ToList(); }
+	}
+
+	/// Friends who accepted the player's requests to administer a mine, as friend items.
+	public List<FacebookMineAdmin> FriendAccepted
+	{
+		get { return m_AcceptedOutcomeRequests.Select(arg => new FacebookMineAdmin { m_FacebookId = arg.FacebookUserId, m_MineId = arg.MineId, m_State = FacebookMineAdmin.State.Accepted }).ToList(); }
+	}
+
 	public event Action Change;
 
 	public override void OnInstanceStart()
@@ -231,6 +243,41 @@ public class FacebookMineAdminManager : BaseManager, IStorable
 			{
 				Change();
 			}
+		}
+	}
+
+	public void AcceptRequestFromFriend(FacebookMineAdmin friend)
+	{
+		IncomeMineHelpRequest request = FindIncomeRequest(friend);
+		if (request != null)
+		{
+			AcceptIncomeRequest(request.FacebookRequestId);
+		}
+	}
+
+	public void DeclineRequestFromFriend(FacebookMineAdmin friend)
+	{
+		IncomeMineHelpRequest request = FindIncomeRequest(friend);
+		if (request != null)
+		{
+			RejectIncomeRequest(request.FacebookRequestId);
+		}
+	}
+
+	private IncomeMineHelpRequest FindIncomeRequest(FacebookMineAdmin friend)
+	{
+		return m_IncomeRequests.FirstOrDefault(arg => arg.FacebookUserId == friend.m_FacebookId && arg.MineId == friend.m_MineId);
+	}
+
+	/// Loads the Facebook user's picture and hands it to the callback when it arrives.
+	public void GetFacebookUserImage(string facebookUserId, Action<Texture2D> callback)
+	{
+		AsyncTexture texture = GUIManager.Instance.WwwTextureController.GetTexture(FacebookUser.GetPictureUrl(facebookUserId));
+		texture.OnTextureChange += sender => callback(sender.Texture);
+		texture.Retain();
+		if (texture.Texture != null)
+		{
+			callback(texture.Texture);
 		}
 	}
 

@@ -62,7 +62,7 @@ public class PhaseClickTransportInventoryWindowSpecialButton : PhaseClick
                 {
                     TransportEngine transportEngine = panel.InventoryItem as TransportEngine;
                     if (transportEngine != null 
-                        && transportEngine.State == TransportEngine.TruckState.Base
+                        && transportEngine.State == TransportEngineState.Idle
                         && !transportEngine.Occupied)
                     {
                         return panel;

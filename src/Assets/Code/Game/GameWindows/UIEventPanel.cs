@@ -15,7 +15,7 @@ public class UIEventPanel : MonoBehaviour
 
 	public void Start()
 	{
-		FacebookMineAdminManager.Instance.OnFriendsUpdated+= HandleOnFriendsUpdated;
+		FacebookMineAdminManager.Instance.Change+= HandleOnFriendsUpdated;
 		HandleOnFriendsUpdated();
 	}
 
@@ -61,7 +61,7 @@ public class UIEventPanel : MonoBehaviour
 
 		EventList = EventList.OrderBy(x => (int) x.Type).ToList();
 		for (int i = 0; i < EventList.Count; i++) {
-			if (EventList[i].MyState == UIEventItem.State.waiting)
+			if (EventList[i].MyState == UIEventItem.State.created)
 				EventList[i].transform.localPosition = new Vector3(grid.cellWidth * 3, -grid.cellHeight * (i - column * (i / column)), 0);
 			Vector3 vector3 = new Vector3((i / column) * -grid.cellWidth, -grid.cellHeight * (i - column * (i / column)), 0);
 			if (EventList[i].transform.localPosition != vector3) 

@@ -72,10 +72,10 @@ public class UIFriendItem : MonoBehaviour
 			switch(m_FriendInfo.m_State)
 			{
 				case FacebookMineAdmin.State.Accepted:
-					m_FriendTextLabel.text = LocMan.GetStrFormat("accept_mine_admin_text", new object[]{user.m_Name});
+					m_FriendTextLabel.text = LocMan.GetStrFormat("accept_mine_admin_text", new object[]{user.Name});
 					break;
 				default:
-					m_FriendTextLabel.text = LocMan.GetStrFormat("request_mine_admin_text", new object[]{user.m_Name, m_MineItem != null ? LocMan.GetStr(m_MineItem.m_itemNameKey) : string.Empty}); break;
+					m_FriendTextLabel.text = LocMan.GetStrFormat("request_mine_admin_text", new object[]{user.Name, m_MineItem != null ? LocMan.GetStr(m_MineItem.m_itemNameKey) : string.Empty}); break;
 			}
 			m_FriendTextLabel.MarkAsChanged();
 		}

@@ -79,6 +79,16 @@ public class LogicTimeManager : BaseManager, IStorable
         get { return m_CheaterDetector; }
     }
 
+    public long CurrentDeltaTime
+    {
+        get { return m_CheaterDetector.DeltaTime; }
+    }
+
+    public long TotalCheatTime
+    {
+        get { return m_CheaterDetector.TotalCheatTime; }
+    }
+
     //All timers backing
 
     private bool m_ContractTimerEnabled = true;

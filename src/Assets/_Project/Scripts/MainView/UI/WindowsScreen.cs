@@ -134,9 +134,9 @@ public class WindowsScreen
 				hudLeftVisibility = hudLeftVisibility && !windows[i].HideLeftHud;
 			}
             
-            GUIManager.Instance.ShowTopHud(hudTopVisibility);
-            GUIManager.Instance.ShowBottomHud(hudBottomVisibility);
-            GUIManager.Instance.ShowLeftHud(hudLeftVisibility);
+            GUIManager.Instance.SetTopHudVisibility(hudTopVisibility);
+            GUIManager.Instance.SetBottomHudVisibility(hudBottomVisibility);
+            GUIManager.Instance.SetLeftHudVisibility(hudLeftVisibility);
 			
 			if (newActiveWindow.EnableBlur == true)
 			{
@@ -174,25 +174,25 @@ public class WindowsScreen
 	        
 	        if (m_WindowsStack.Count == 0)
 			{
-	            GUIManager.Instance.ShowTopHud(!window.HideTopHud);
-                GUIManager.Instance.ShowBottomHud(!window.HideBottomHud);
-                GUIManager.Instance.ShowLeftHud(!window.HideLeftHud);
+	            GUIManager.Instance.SetTopHudVisibility(!window.HideTopHud);
+                GUIManager.Instance.SetBottomHudVisibility(!window.HideBottomHud);
+                GUIManager.Instance.SetLeftHudVisibility(!window.HideLeftHud);
 			}
 			else
 			{
                 if (window.HideTopHud)
                 {
-					GUIManager.Instance.ShowTopHud(!window.HideTopHud);
+					GUIManager.Instance.SetTopHudVisibility(!window.HideTopHud);
                 }
                 
                 if (window.HideBottomHud)
                 {
-					GUIManager.Instance.ShowBottomHud(!window.HideBottomHud);
+					GUIManager.Instance.SetBottomHudVisibility(!window.HideBottomHud);
                 }
 
                 if (window.HideLeftHud)
                 {
-					GUIManager.Instance.ShowLeftHud(!window.HideLeftHud);
+					GUIManager.Instance.SetLeftHudVisibility(!window.HideLeftHud);
                 }
 			}
 			

@@ -39,19 +39,19 @@ public class UICollectPosition : MonoBehaviour
         switch (m_PositionType)
         {
             case PositionType.Experience:
-                GUIManager.Instance.ExperienceInterfacePosition = transform.position;
+                GUIManager.Instance.RegisterDropCollectionPoint("Experience", transform);
                 break;
             case PositionType.GameMoney:
-                GUIManager.Instance.GameMoneyInterfacePosition = transform.position;
+                GUIManager.Instance.RegisterDropCollectionPoint("GameMoney", transform);
                 break;
             case PositionType.RealMoney:
-                GUIManager.Instance.RealMoneyInterfacePosition = transform.position;
+                GUIManager.Instance.RegisterDropCollectionPoint("RealMoney", transform);
                 break;
             case PositionType.Resources:
-                GUIManager.Instance.ResourceInterfacePosition = transform.position;
+                GUIManager.Instance.RegisterDropCollectionPoint("Resource", transform);
                 break;
             case PositionType.Inventory:
-                GUIManager.Instance.InventoryInterfacePosition = transform.position;
+                GUIManager.Instance.RegisterDropCollectionPoint("Water", transform);
                 break;
             default:
                 break;

@@ -76,6 +76,32 @@ public partial class UICrateTest : UIBaseWindow
 		Close();
 	}
 
+	/// Opens the crate m_Content.m_Amount times, a crate a frame, and counts what drops: a panel for every detail, then one for each other item.
+	private System.Collections.IEnumerator CollectAll(CrateItem crateItem)
+	{
+		Dictionary<int, int> amounts = new Dictionary<int, int>();
+		foreach (int id in m_DetalIDs)
+		{
+			CreatePanel(id);
+			amounts[id] = 0;
+		}
+		for (int i = 0; i < m_Content.m_Amount && crateItem.m_completeRewards != null; i++)
+		{
+			foreach (ItemPrice drop in crateItem.m_completeRewards.CreateRandomRewardPay(1f, true))
+			{
+				if (!m_Dict.ContainsKey(drop.m_ItemId))
+				{
+					CreatePanel(drop.m_ItemId);
+					amounts[drop.m_ItemId] = 0;
+				}
+				amounts[drop.m_ItemId] += drop.m_Amount;
+				m_Dict[drop.m_ItemId].m_AmountLabels.text = amounts[drop.m_ItemId].ToString();
+			}
+			m_Grid.repositionNow = true;
+			yield return null;
+		}
+	}
+
 	private void CreatePanel(int id, int amount = 0)
 	{
 		GameObject obj = Object.Instantiate(m_Prefab);
@@ -84,7 +110,7 @@ public partial class UICrateTest : UIBaseWindow
 		obj.transform.localScale = Vector3.one;
 		obj.name = m_Counter.ToString("000000");
 		UILargeItemPanel component = obj.GetComponent<UILargeItemPanel>();
-		component.Init(id);
+		component.Init(id, amount, false);
 		component.m_AmountLabels.gameObject.SetActive(true);
 		component.m_AmountLabels.text = amount.ToString();
 		m_Dict.Add(id, component);

@@ -28,7 +28,7 @@ public class UIDebugWindow : UIBaseWindow
 
 	private void OnGUI()
 	{
-		if (!Focused)
+		if (State != WindowState.OpenedAndFocused)
 			return;
 
 		GUILayout.BeginArea(new Rect(m_ColumnWidth * 0, 0, m_ColumnWidth, Screen.height));
@@ -139,7 +139,7 @@ public class UIDebugWindow : UIBaseWindow
 		GUILayout.Label(string.Format("UDID: {0}", SystemInfo.deviceUniqueIdentifier));
 		GUILayout.Label(string.Format("Server bundle version: v. {0}", GameManager.Instance.ServerBundleVersion));
 		GUILayout.Label(string.Format("Config: {0}", GameManager.Instance.Configuration));
-		GUILayout.Label(string.Format("Facebook Online={0} me={2}", FacebookManager.Instance.Online, null, (FacebookManager.Instance.Me != null ? FacebookManager.Instance.Me.m_Id : "null")));
+		GUILayout.Label(string.Format("Facebook Online={0} me={2}", FacebookManager.Instance.Online, null, (FacebookManager.Instance.Me != null ? FacebookManager.Instance.Me.Id : "null")));
 
 
 		GUILayout.Label(string.Format("Gold={0} Purchased Gold={1}", PlayerProfileManager.Instance.MoneyReal, PlayerProfileManager.Instance.PurchasedMoneyReal));
@@ -186,7 +186,7 @@ public class UIDebugWindow : UIBaseWindow
 		}
 		
 		if (GUILayout.Button("Download Localizations", m_DefaultStyle))
-			LocMan.GetNewTranslate();
+			new GameObject("Localization Updater").AddComponent<ServerLocalizationUpdater>();
 
         if (GUILayout.Button("ERROR", m_DefaultStyle))
         {

@@ -83,7 +83,7 @@ public class UIUpgradableItem : MonoBehaviour
 
     private void Refresh()
     {
-        if (m_Item.UpgradingState == UpgradingState.Idle)
+        if (m_Item.UpgradingState == UpgradingState.WaitingForUpgrade)
         {
             m_PanelView.m_RepairPanel.gameObject.SetActive(false);
             m_PanelView.m_InfoLabel.gameObject.SetActive(false);
@@ -97,8 +97,8 @@ public class UIUpgradableItem : MonoBehaviour
             m_PanelView.m_RepairTextLabel.text = LocMan.GetStr("upgrade_in_progress");
             PanelButtonConfig.BackgroundColor backgroundColor =
                 m_Item.RapidFinishUpgradingPrice.m_RealMoney > 0
-                    ? PanelButtonConfig.BackgroundColor.BrownSpeedup
-                    : PanelButtonConfig.BackgroundColor.VioletSpeedup;
+                    ? PanelButtonConfig.BackgroundColor.Red
+                    : PanelButtonConfig.BackgroundColor.Blue;
             string labelText = LocMan.GetStr("speedup_button_simple");
             m_PanelView.m_MainButton.Init(new PanelButtonConfig(backgroundColor, labelText));
         }
@@ -106,7 +106,7 @@ public class UIUpgradableItem : MonoBehaviour
 
     private void OnMainButtonClick(UIItemPanelView sender)
     {
-        if (m_Item.UpgradingState == UpgradingState.Idle)
+        if (m_Item.UpgradingState == UpgradingState.WaitingForUpgrade)
         {
             Debug.LogError("Not implemented");
         }

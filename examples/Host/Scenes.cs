@@ -12,7 +12,7 @@ public static class Scenes
 	// The stand-in of the game's server on this machine, with the active configuration's server name pointed at it.
 	public static GameServer.GameServerStandIn StartServer()
 	{
-		GameServer.GameServerStandIn server = GameServer.GameServerStandIn.Start();
+		GameServer.GameServerStandIn server = GameServer.GameServerStandIn.Start(UnityEngine.Engine.DataPath);
 		UnityEngine.Engine.HostMap[new Uri(GameConfig.GetActiveConfig().ServerPath).Host] = server.Address;
 		return server;
 	}

@@ -48,7 +48,7 @@ public class ServerPendingRewardManager : BaseManager, IStorable, ITickable
 
     void ITickable.Tick(float deltaTime)
     {
-        m_RefreshTimer -= Time.deltaTime;
+        m_RefreshTimer -= deltaTime;
         if (m_RefreshTimer <= 0f)
         {
             m_RefreshTimer = LARGE_REFRESH_INTERVAL;

@@ -19,16 +19,12 @@ public class SocialTests
 	}
 
 	[Fact]
-	public void AServerCommandFailingAgainstTheStandInServerCompletesWithoutAnAnswer()
+	public void AStorePurchaseTheServerRefusesCompletesAsInvalid()
 	{
 		Game.Boot();
-		var command = new ValidateTransactionCommand(new BillingTransaction());
-		bool completed = false;
-		command.Completed += c => completed = true;
-		ServerCommandTransport.Instance.EnqueueCommand(command);
-		for (int i = 0; i < 100 && !completed; i++) { Game.Run(0.1f); System.Threading.Thread.Sleep(30); }
-		Assert.True(completed);
-		Assert.NotEqual(TransactionValidationResult.Valid, command.Result);
+		var command = ServerTests.Send(new ValidateTransactionCommand(new BillingTransaction()));
+		Assert.Equal(ServerCommandState.Completed, command.State);
+		Assert.Equal(TransactionValidationResult.Invalid, command.Result);
 	}
 
 	[Fact]

@@ -9,7 +9,8 @@ public static class Scenes
 	public const string Game = "GameScene";
 
 	// Registers the scenes, on the screen of the tablets the game was made for (it picks its high-resolution windows).
-	// The stand-in of the game's server on this machine, with the active configuration's server name pointed at it.
+	// The stand-in of the game's server on this machine (keeping what it holds in the data folder), with the active
+	// configuration's server name pointed at it.
 	public static GameServer.GameServerStandIn StartServer()
 	{
 		GameServer.GameServerStandIn server = GameServer.GameServerStandIn.Start(UnityEngine.Engine.DataPath);

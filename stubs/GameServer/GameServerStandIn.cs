@@ -4,7 +4,6 @@
 // and from its own data file beside it (GameServerData.json: what only the server holds). What it keeps per user is
 // written to a file in the folder it is given (the host's data folder). Anything else (the localisation texts) gets 404.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;

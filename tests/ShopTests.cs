@@ -70,6 +70,29 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void TwoGoldPurchasesInARowEachTakeTheirGold()
+	{
+		TutorialTests.FinishTutorials();
+		SetMoney(1000, 10);
+		int amount = Amount(602);
+		WindowsManager.Instance.CloseAllWindows();
+		WindowsManager.Instance.OpenWindow("UIShopWindow", new UIShopWindow.Context { m_ShopSection = ShopSection.Administrator });
+		Game.Run(1);
+		var shop = Assert.IsType<UIShopWindow>(WindowsManager.Instance.ActiveWindow);
+		for (int i = 0; i < 2; i++)
+		{
+			shop.ItemPanels.Single(p => p.ItemData != null && p.ItemData.m_itemId == 602).BuyButton.gameObject.SendMessage("OnClick");
+			Game.Run(0.5f);
+			Assert.IsType<UIPurchaseConfirmWindow>(WindowsManager.Instance.ActiveWindow).transform.Find("m_ActionButton").gameObject.SendMessage("OnClick");
+			Game.Run(0.5f);
+			Assert.Equal(new[] { "UIShopWindow" }, WindowsManager.Instance.GetAllWindowsNames());
+		}
+		Assert.Equal(0, PlayerProfileManager.Instance.MoneyReal);
+		Assert.Equal(amount + 2, Amount(602));
+		WindowsManager.Instance.CloseAllWindows();
+	}
+
+	[Fact]
 	public void ARealMoneyPurchaseThroughBillingStaysUnpaidAndGivesNothing()
 	{
 		Game.Boot();

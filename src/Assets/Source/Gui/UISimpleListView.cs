@@ -53,6 +53,14 @@ public sealed class UISimpleListView : UIListView
 		this.m_DragCollider.center = new Vector3(contentSize.x, -contentSize.y) * 0.5f;
 	}
 
+	public override Camera ViewCamera
+	{
+		get
+		{
+			return this.GetDisplayCamera();
+		}
+	}
+
 	public override float ScrollPosition
 	{
 		get

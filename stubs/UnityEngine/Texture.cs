@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (not rebuilt): Texture, Texture2D (keeps its pixels and the image bytes it was given), RenderTexture (blank).
+// Stand-in for the Unity engine (not rebuilt): Texture, Texture2D (keeps its pixels and the image bytes it was given; reads the blank screen), RenderTexture (blank).
 using System;
 
 namespace UnityEngine
@@ -26,6 +26,15 @@ namespace UnityEngine
 		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) m_Pixels[y * width + x] = color; }
 		public void SetPixels(Color[] colors) { Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length)); }
 		public void Apply() { }
+
+		// Copies the given rectangle of the screen into the texture at (destX, destY); the engine draws nothing,
+		// so the screen it reads is black.
+		public void ReadPixels(Rect source, int destX, int destY)
+		{
+			for (int y = 0; y < (int)source.height; y++)
+				for (int x = 0; x < (int)source.width; x++)
+					SetPixel(destX + x, destY + y, Color.black);
+		}
 
 		// Keeps the bytes and takes the size from a PNG or JPEG header; an unknown format leaves the 8x8 mark Unity shows.
 		public bool LoadImage(byte[] data)

@@ -1,10 +1,11 @@
 using System;
 using UnityEngine;
 
-// The settings drawer of the bottom HUD: opens and closes, and holds the screenshot button.
+// The settings drawer of the bottom HUD: opens and closes, and holds the screenshot and settings buttons.
 public class SettingsPanel : MonoBehaviour
 {
 	public UIBaseButton m_scrshotButton;
+	public UIBaseButton m_settingsButton;
 
 	public event Action<SettingsPanel, bool> OpenedChanged;
 
@@ -15,6 +16,10 @@ public class SettingsPanel : MonoBehaviour
 		if (m_scrshotButton != null)
 		{
 			m_scrshotButton.OnButtonClick += OnScreenshotButtonClick;
+		}
+		if (m_settingsButton != null)
+		{
+			m_settingsButton.OnButtonClick += OnSettingsButtonClick;
 		}
 		gameObject.SetActive(IsOpened);
 	}
@@ -33,5 +38,11 @@ public class SettingsPanel : MonoBehaviour
 	{
 		ToggleOpen();
 		GUIManager.Instance.TakeScreenshot();
+	}
+
+	private void OnSettingsButtonClick(UIBaseControl sender)
+	{
+		ToggleOpen();
+		WindowsManager.Instance.OpenWindow("UISettingsWindow");
 	}
 }

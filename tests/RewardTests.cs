@@ -62,4 +62,81 @@ public class RewardTests
 		Assert.True(view == null);
 		drops.AutocollectEnabled = true;
 	}
+
+	// What the player has of an item: in the inventory, or used (a transport).
+	static int Owned(int itemId)
+	{
+		return InventoryManager.Instance.GetSlot(itemId).Amount + TransportManager.Instance.Engines.Count(e => e.ItemData.m_itemId == itemId);
+	}
+
+	// An offer as the server sends it: read by NewOffer.Parse, taken in by NewOfferManager and opened by it.
+	[Theory]
+	[InlineData(31, 99, 50, 0, 3, typeof(UIOfferWindow), "Buy for 3")]
+	[InlineData(21, 99, 10, 100, 0, typeof(UIOfferWindowSpecial), "Buy for 100")]
+	[InlineData(32, 746, 1, 0, 20, typeof(UIBuyGoldTrainWindow), "Skywhale")]
+	public void AnOfferOpensItsWindowAndBuyingItTakesItsPriceAndGivesItsItems(int id, int itemId, int amount, int silverPrice, int goldPrice, System.Type windowType, string label)
+	{
+		TutorialTests.FinishTutorials();
+		WindowsManager.Instance.CloseAllWindows();
+		NewOffer offer = NewOffer.Parse((Dictionary<string, object>)Json.Deserialize("{\"id\":" + id + ",\"money_game\":" + silverPrice + ",\"money_real\":" + goldPrice
+			+ ",\"service_market_name\":\"\",\"left_time\":3600,\"close_on_execute\":1,\"name_key\":\"bank_manager_action\",\"desc_key\":\"bank_manager_sale\",\"items\":{\"" + itemId + "\":" + amount + "}}"));
+		NewOfferManager.Instance.ProcessServerOffers(new List<NewOffer>(NewOfferManager.Instance.Offers) { offer });
+		WindowsManager.Instance.CloseAllWindows();
+		PlayerProfileManager.Instance.AddMoney(silverPrice, goldPrice);
+		int silver = PlayerProfileManager.Instance.MoneyGame, gold = PlayerProfileManager.Instance.MoneyReal, had = Owned(itemId);
+		NewOfferManager.Instance.OpenOfferWindow(offer, false);
+		Game.Run(1);
+		UIBaseWindow window = WindowsManager.Instance.ActiveWindow;
+		Assert.IsType(windowType, window);
+		Assert.Contains(window.GetComponentsInChildren<UILabel>(), l => l.text == label);
+		window.GetComponentsInChildren<UIBaseButton>().First(b => b.name == "BuyButton").gameObject.SendMessage("OnClick");
+		Game.Run(0.5f);
+		if (WindowsManager.Instance.ActiveWindow is UIPurchaseConfirmWindow confirm)
+		{
+			confirm.transform.Find("m_ActionButton").gameObject.SendMessage("OnClick");
+			Game.Run(0.5f);
+		}
+		Assert.Equal(silver - silverPrice, PlayerProfileManager.Instance.MoneyGame);
+		Assert.Equal(gold - goldPrice, PlayerProfileManager.Instance.MoneyReal);
+		Assert.Equal(had + amount, Owned(itemId));
+		Assert.DoesNotContain(offer, NewOfferManager.Instance.Offers);
+		Assert.DoesNotContain(window.name, WindowsManager.Instance.GetAllWindowsNames());
+		WindowsManager.Instance.CloseAllWindows();
+	}
+
+	[Fact]
+	public void AReputationRewardIsTakenFromItsShieldsWindow()
+	{
+		TutorialTests.FinishTutorials();
+		WindowsManager.Instance.CloseAllWindows();
+		var reward = (ServerPendingRewardReputationLeaderboard)Parse("{\"id\":9002,\"reward_type\":7,\"money_game\":30,\"money_real\":0,\"exp\":0,"
+			+ "\"items\":{\"99\":5},\"meta\":{\"item_id\":1001,\"place\":2}}");
+		int silver = PlayerProfileManager.Instance.MoneyGame, coal = InventoryManager.Instance.GetSlot(99).Amount;
+		ReputationEventManager.Instance.RegisterPendingReward(reward);
+		GUIManager.Instance.LeftHud.ShieldPanel.GetView(ReputationEventManager.Instance).m_button.gameObject.SendMessage("OnClick");
+		Game.Run(1);
+		var window = Assert.IsType<UIReputationRewardWindow>(WindowsManager.Instance.ActiveWindow);
+		Assert.Equal(2, window.GetComponentsInChildren<UIResourceItem>().Length);
+		window.transform.Find("AcceptButton").gameObject.SendMessage("OnClick");
+		Game.Run(0.5f);
+		Assert.Null(WindowsManager.Instance.ActiveWindow);
+		Assert.Equal(silver + 30, PlayerProfileManager.Instance.MoneyGame);
+		Assert.Equal(coal + 5, InventoryManager.Instance.GetSlot(99).Amount);
+		Assert.Null(GUIManager.Instance.LeftHud.ShieldPanel.GetView(ReputationEventManager.Instance));
+	}
+
+	[Fact]
+	public void TheReputationRewardInfoWindowShowsThePlacesReward()
+	{
+		TutorialTests.FinishTutorials();
+		WindowsManager.Instance.CloseAllWindows();
+		var data = new ReputationEventRevardData { m_Place = 3, m_MoneyGame = 100, m_Items = { { 99, 1 } } };
+		WindowsManager.Instance.OpenWindow("UIReputationRevardInfoWindow", data);
+		Game.Run(1);
+		var window = Assert.IsType<UIReputationRevardInfoWindow>(WindowsManager.Instance.ActiveWindow);
+		Assert.Equal(2, window.GetComponentsInChildren<UIResourceItem>().Length);
+		window.transform.Find("CloseButton").gameObject.SendMessage("OnClick");
+		Game.Run(0.5f);
+		Assert.Null(WindowsManager.Instance.ActiveWindow);
+	}
 }

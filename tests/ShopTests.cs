@@ -93,6 +93,28 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void ACrateWithAPreviewIsBoughtFromItsPreviewWindow()
+	{
+		TutorialTests.FinishTutorials();
+		SetMoney(1000, 10);
+		int engines = TransportManager.Instance.Engines.Count(e => e.ItemData.m_itemId == 17);
+		WindowsManager.Instance.CloseAllWindows();
+		WindowsManager.Instance.OpenWindow("UIShopWindow", new UIShopWindow.Context { m_ShopSection = ShopSection.Special });
+		Game.Run(1);
+		var shop = Assert.IsType<UIShopWindow>(WindowsManager.Instance.ActiveWindow);
+		shop.ItemPanels.Single(p => p.ItemData != null && p.ItemData.m_itemId == 704).BuyButton.gameObject.SendMessage("OnClick");
+		Game.Run(0.5f);
+		var preview = Assert.IsType<UIBuyGoldTrainWindow>(WindowsManager.Instance.ActiveWindow);
+		preview.GetComponentInChildren<UIGoldTrainWindowBottomPanel>().m_BuyButton.gameObject.SendMessage("OnClick");
+		Game.Run(0.5f);
+		Assert.IsType<UIPurchaseConfirmWindow>(WindowsManager.Instance.ActiveWindow).transform.Find("m_ActionButton").gameObject.SendMessage("OnClick");
+		Game.Run(1);
+		Assert.Equal(0, PlayerProfileManager.Instance.MoneyReal);
+		Assert.Equal(engines + 1, TransportManager.Instance.Engines.Count(e => e.ItemData.m_itemId == 17));
+		WindowsManager.Instance.CloseAllWindows();
+	}
+
+	[Fact]
 	public void ARealMoneyPurchaseThroughBillingStaysUnpaidAndGivesNothing()
 	{
 		Game.Boot();

@@ -12,6 +12,13 @@ public class RewardTests
 		return ServerPendingRewardParser.Parse((Dictionary<string, object>)Json.Deserialize(json));
 	}
 
+	// Clicks a button of the window and lets the click's frames run.
+	static void Click(UIBaseWindow window, string button)
+	{
+		window.transform.Find(button).gameObject.SendMessage("OnClick");
+		Game.Run(0.5f);
+	}
+
 	static void RunUntil(System.Func<bool> done, float seconds)
 	{
 		for (float t = 0; t < seconds && !done(); t += 0.1f) Game.Run(0.1f);
@@ -34,7 +41,7 @@ public class RewardTests
 		var window = Assert.IsType<UIDailyRewardWindow>(WindowsManager.Instance.ActiveWindow);
 		Assert.Equal(new[] { "Day 1", "Day 2", "Day 5" }, window.transform.Find("RewardListView").GetComponentsInChildren<UIDailyRewardItem>()
 			.OrderBy(i => i.name).Select(i => i.transform.Find("DayLabel").GetComponent<UILabel>().text));
-		window.transform.Find("CloseButton").gameObject.SendMessage("OnClick");
+		Click(window, "CloseButton");
 		Assert.False(ServerPendingRewardManager.Instance.IsRewardAccepable(9001));
 		RunUntil(() => PlayerProfileManager.Instance.MoneyGame == silver + 70, 15);
 		Assert.Equal(silver + 70, PlayerProfileManager.Instance.MoneyGame);
@@ -93,8 +100,7 @@ public class RewardTests
 		Game.Run(0.5f);
 		if (WindowsManager.Instance.ActiveWindow is UIPurchaseConfirmWindow confirm)
 		{
-			confirm.transform.Find("m_ActionButton").gameObject.SendMessage("OnClick");
-			Game.Run(0.5f);
+			Click(confirm, "m_ActionButton");
 		}
 		Assert.Equal(silver - silverPrice, PlayerProfileManager.Instance.MoneyGame);
 		Assert.Equal(gold - goldPrice, PlayerProfileManager.Instance.MoneyReal);
@@ -117,8 +123,7 @@ public class RewardTests
 		Game.Run(1);
 		var window = Assert.IsType<UIReputationRewardWindow>(WindowsManager.Instance.ActiveWindow);
 		Assert.Equal(2, window.GetComponentsInChildren<UIResourceItem>().Length);
-		window.transform.Find("AcceptButton").gameObject.SendMessage("OnClick");
-		Game.Run(0.5f);
+		Click(window, "AcceptButton");
 		Assert.Null(WindowsManager.Instance.ActiveWindow);
 		Assert.Equal(silver + 30, PlayerProfileManager.Instance.MoneyGame);
 		Assert.Equal(coal + 5, InventoryManager.Instance.GetSlot(99).Amount);
@@ -134,9 +139,9 @@ public class RewardTests
 		WindowsManager.Instance.OpenWindow("UIReputationRevardInfoWindow", data);
 		Game.Run(1);
 		var window = Assert.IsType<UIReputationRevardInfoWindow>(WindowsManager.Instance.ActiveWindow);
+		Assert.Equal("The reward for place 3", window.transform.Find("DescriptionLabel").GetComponent<UILabel>().text);
 		Assert.Equal(2, window.GetComponentsInChildren<UIResourceItem>().Length);
-		window.transform.Find("CloseButton").gameObject.SendMessage("OnClick");
-		Game.Run(0.5f);
+		Click(window, "CloseButton");
 		Assert.Null(WindowsManager.Instance.ActiveWindow);
 	}
 }

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class SettingsTests
+public class HudTests
 {
 	// Opens the HUD's settings drawer and clicks one of its buttons.
 	static void ClickInDrawer(string button)
@@ -50,5 +50,19 @@ public class SettingsTests
 		Assert.True(picture.LoadImage(File.ReadAllBytes(path)));
 		Assert.Equal(Screen.width, picture.width);
 		Assert.Equal(Screen.height, picture.height);
+	}
+
+	[Fact]
+	public void TheContractsButtonWithoutAControlCentreOffersToBuildIt()
+	{
+		TutorialTests.FinishTutorials();
+		WindowsManager.Instance.CloseAllWindows();
+		Assert.False(PlayerProfileManager.Instance.ControlCenterBuilded);
+		GUIManager.Instance.BottomHudPanel.RightPanel.m_ContractsButton.gameObject.SendMessage("OnClick");
+		Game.Run(1);
+		var window = Assert.IsType<UIInfoWindowEx>(WindowsManager.Instance.ActiveWindow);
+		Assert.Contains(window.GetComponentsInChildren<UILabel>(), l => l.text == "Needs a control centre");
+		Assert.Contains(window.GetComponentsInChildren<UILabel>(), l => l.text == "Build");
+		WindowsManager.Instance.CloseAllWindows();
 	}
 }

@@ -131,7 +131,7 @@ public class ContractTests
 	}
 
 	// City 1002's station, the wood mine 12 and the route 2 between them, built (at once: under the free minutes).
-	static RouteLogic TrainRoute(out MineLogic mine)
+	internal static RouteLogic TrainRoute(out MineLogic mine)
 	{
 		QuarterTests.Ready();
 		QuarterTests.Give(1000, 0, new ItemPrice(75, 20));

@@ -53,6 +53,67 @@ public class TransportTests
 	}
 
 	[Fact]
+	public void AWagonBoughtInTheTransportWindowsShopPanelJoinsTheTrainWithNoException()
+	{
+		MineLogic mine;
+		ContractTests.TrainRoute(out mine);
+		QuarterTests.Give(100, 0, new ItemPrice(16, 1), new ItemPrice(3001, 1));
+		int wagons = TransportManager.Instance.Wagons.Count(w => w.ItemData.m_itemId == 202);
+		UIMineWindow mineWindow = QuarterTests.Open<UIMineWindow>(mine);
+		mineWindow.GetComponentsInChildren<UIContractPanelBig>().First(p => p.ContractPanelItemData.Contract.ItemData.m_itemId == 3136).m_TransportButton.SendMessage("OnClick");
+		Game.Run(1);
+		var window = Assert.IsType<UITransportWindow>(WindowsManager.Instance.ActiveWindow);
+		window.ItemPanels.First(p => p.InventoryItem.Item.m_itemId == 16).PanelView.DefaultButton.SendMessage("OnClick");
+		Game.Run(0.5f);
+
+		var log = new System.IO.StringWriter();
+		System.IO.TextWriter console = System.Console.Error;
+		System.Console.SetError(log); // the engine stand-in writes what a click throws there
+		try
+		{
+			window.ShopPanels.First(p => p.gameObject.activeInHierarchy && p.ItemData.m_itemId == 202).BuyButton.SendMessage("OnClick");
+			Game.Run(1); // the wagon's shield flies to its slot
+		}
+		finally
+		{
+			System.Console.SetError(console);
+		}
+		Assert.DoesNotContain("[Exception]", log.ToString());
+		Assert.Equal(wagons + 1, TransportManager.Instance.Wagons.Count(w => w.ItemData.m_itemId == 202));
+		Assert.Contains(window.GetContractData.m_WagonsIds, id => TransportManager.Instance.GetWagon(id).ItemData.m_itemId == 202);
+		WindowsManager.Instance.CloseAllWindows();
+	}
+
+	[Fact]
+	public void TheDepotsAssemblePanelOpensTheCraftWindowOnItsSection()
+	{
+		TutorialTests.FinishTutorials();
+		WindowsManager.Instance.CloseAllWindows();
+		GUIManager.Instance.BottomHudPanel.RightPanel.m_DepoButton.gameObject.SendMessage("OnClick");
+		Game.Run(1);
+		var depot = Assert.IsType<UIDepoWindow>(WindowsManager.Instance.ActiveWindow);
+		TutorialTests.FinishTutorials(); // the depot's tutorial, on its first opening
+		depot.transform.Find("Sections/Hangar").gameObject.SendMessage("OnClick");
+		Game.Run(0.5f);
+		UIItemPanel assemble = depot.GetComponentsInChildren<UIItemPanel>().First(p => p.gameObject.activeInHierarchy && p.PanelType == UIItemPanel.UIItemPanelType.assemble);
+		Assert.Equal(TransportInventorySection.Air, assemble.Section);
+		assemble.GetComponent<UIItemPanelView>().m_MainButton.gameObject.SendMessage("OnClick");
+		for (int i = 0; i < 60 && !(WindowsManager.Instance.ActiveWindow is UICraftWindow); i++) Game.Run(0.1f);
+		var craft = Assert.IsType<UICraftWindow>(WindowsManager.Instance.ActiveWindow);
+		Assert.Equal(UICraftWindow.WindowSection.Air, craft.CurrentSection);
+		WindowsManager.Instance.CloseAllWindows();
+	}
+
+	[Theory]
+	[InlineData(GameFeature.Modification, "Upgrades open at level 7.")]
+	[InlineData(GameFeature.Dismantling, "Dismantling opens at level 7.")]
+	public void TheEngineWindowsLocksNameTheirFeatureAndLevel(GameFeature feature, string message)
+	{
+		Game.Boot();
+		Assert.Equal(message, new GameFeatureLockedError(feature, new RequireUserLevelError(null, 7)).GetMessage());
+	}
+
+	[Fact]
 	public void ABrokenEngineLeavesServiceAndIsRepairedForItsPriceAfterItsRepairTime()
 	{
 		TransportEngine engine = NewEngine(16);

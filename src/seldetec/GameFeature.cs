@@ -1,10 +1,10 @@
-/// Game features that are locked until the player reaches them (GameFeatureUtility).
+/// Game features that are locked until the player reaches them (GameFeatureUtility); a second name stands for the same feature.
 public enum GameFeature
 {
 	Research,
 	ScienceQuarter,
 	EngineModification,
-	Modification,
+	Modification = EngineModification,
 	Dismantle,
-	Dismantling
+	Dismantling = Dismantle
 }

@@ -69,7 +69,7 @@ public class UIItemPanel : MonoBehaviour
 				WindowsManager.Instance.OpenWindow("UINewSlotWindow", new UINewSlotWindow.Context { m_TransportType = SectionTransportType }, true, false);
 				break;
 			case UIItemPanelType.assemble:
-				WindowsManager.Instance.OpenWindow("UICraftWindow", null, true, false);
+				WindowsManager.Instance.OpenWindow("UICraftWindow", new UICraftWindow.ContextData { m_FocusWindowSection = SectionTransportType == TransportType.Air ? UICraftWindow.WindowSection.Air : SectionTransportType == TransportType.Water ? UICraftWindow.WindowSection.Water : UICraftWindow.WindowSection.Train }, true, false);
 				break;
 			default:
 				ShopSection shopSection = PanelType == UIItemPanelType.academy ? ShopSection.Administrator : ShopSection.Special;

@@ -96,7 +96,7 @@ public class UIItemPanelView : MonoBehaviour, IDefaultButtonContainer
 		}
 	}
 
-	// Clears the panel: no item, no texts, only the background and the name plate left.
+	// Clears the panel: no item, no texts, only the background and the name plate left (the special button stays as the panel's prefab has it).
 	public void SetEmpty()
 	{
 		foreach (UILabel label in new[] { m_ItemNameLabel, m_InfoLabel, m_ExistingAmountLabel, m_WarningMessageLabel, m_RepairTextLabel, m_RepairTimerLabel })
@@ -113,7 +113,7 @@ public class UIItemPanelView : MonoBehaviour, IDefaultButtonContainer
 				go.SetActive(false);
 			}
 		}
-		foreach (Component c in new Component[] { m_itemImageGoods, m_itemImageTransport, m_ContractInfo, m_RatingObject, m_DurabilityBar, m_SpecialButton })
+		foreach (Component c in new Component[] { m_itemImageGoods, m_itemImageTransport, m_ContractInfo, m_RatingObject, m_DurabilityBar })
 		{
 			if (c != null)
 			{

@@ -104,6 +104,37 @@ public class TransportTests
 		WindowsManager.Instance.CloseAllWindows();
 	}
 
+	// Location 2588, where engine 16 is exchanged for the winter engine 2618, is not in this branch's data: the way back is tested.
+	[Fact]
+	public void AWashedWinterEngineIsExchangedInTheDepotForASteamEngineAtItsExchangePrice()
+	{
+		TutorialTests.FinishTutorials();
+		var washed = new TransportEngine(int.MinValue, null); // the game's code gives the Washed state only to a stored engine
+		Assert.True(washed.Restore(new Dictionary<string, object> { { "item_id", 2618 }, { "state", (int)TransportEngineState.Washed } }));
+		Assert.True(TransportManager.Instance.RegisterEngine(washed));
+		QuarterTests.TakeAllMoney();
+		QuarterTests.Give(300);
+		int engines = Engines(16);
+		WindowsManager.Instance.CloseAllWindows();
+		GUIManager.Instance.BottomHudPanel.RightPanel.m_DepoButton.gameObject.SendMessage("OnClick");
+		Game.Run(1);
+		var depot = Assert.IsType<UIDepoWindow>(WindowsManager.Instance.ActiveWindow);
+		TutorialTests.FinishTutorials();
+		depot.HiglightEngineById(washed.Id, false);
+		Game.Run(1);
+		UIItemPanelView panel = depot.GetComponentsInChildren<UIInventoryItem>().Single(p => p.InventoryItem == washed).PanelView;
+		Assert.True(panel.m_SpecialButton.gameObject.activeInHierarchy);
+		panel.m_SpecialButton.gameObject.SendMessage("OnClick");
+		Game.Run(1);
+		var exchange = Assert.IsType<UIExchangeEngineWindow>(WindowsManager.Instance.ActiveWindow);
+		exchange.DefaultButton.gameObject.SendMessage("OnClick");
+		Game.Run(1);
+		Assert.DoesNotContain(washed, TransportManager.Instance.Engines);
+		Assert.Equal(engines + 1, Engines(16));
+		Assert.Equal(0, PlayerProfileManager.Instance.MoneyGame);
+		WindowsManager.Instance.CloseAllWindows();
+	}
+
 	[Theory]
 	[InlineData(GameFeature.Modification, "Upgrades open at level 7.")]
 	[InlineData(GameFeature.Dismantling, "Dismantling opens at level 7.")]

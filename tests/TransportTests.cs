@@ -59,6 +59,9 @@ public class TransportTests
 		ContractTests.TrainRoute(out mine);
 		QuarterTests.Give(100, 0, new ItemPrice(16, 1), new ItemPrice(3001, 1));
 		int wagons = TransportManager.Instance.Wagons.Count(w => w.ItemData.m_itemId == 202);
+		var elsewhere = new object(); // the free wagons other tests left run other trains, so that the window sells one
+		List<TransportWagon> parked = TransportManager.Instance.Wagons.Where(w => w.ItemData.m_itemId == 202 && !w.Occupied).ToList();
+		parked.ForEach(w => w.Transport = elsewhere);
 		UIMineWindow mineWindow = QuarterTests.Open<UIMineWindow>(mine);
 		mineWindow.GetComponentsInChildren<UIContractPanelBig>().First(p => p.ContractPanelItemData.Contract.ItemData.m_itemId == 3136).m_TransportButton.SendMessage("OnClick");
 		Game.Run(1);
@@ -77,6 +80,7 @@ public class TransportTests
 		finally
 		{
 			System.Console.SetError(console);
+			parked.ForEach(w => w.Transport = null);
 		}
 		Assert.DoesNotContain("[Exception]", log.ToString());
 		Assert.Equal(wagons + 1, TransportManager.Instance.Wagons.Count(w => w.ItemData.m_itemId == 202));

@@ -275,4 +275,45 @@ public class ContractTests
 		contract.ApplyTransport(engine, new[] { other });
 		Assert.Equal(5, contract.GetFixedReward().m_Items.Single().m_Amount);
 	}
+
+	// The contracts window's "collect all" leaves a train contract whose wood the warehouse cannot hold; its excess window sells the rest.
+	[Fact]
+	public void AContractRewardTheWarehouseCannotHoldWaitsAfterCollectingAllAndItsExcessIsSold()
+	{
+		MineLogic mine;
+		RouteLogic route = TrainRoute(out mine);
+		QuarterTests.Give(0, 10, new ItemPrice(16, 1), new ItemPrice(202, 1));
+		QuarterTests.Open<UIMineWindow>(mine).GetComponentsInChildren<UIContractPanelBig>().First(p => p.ContractPanelItemData.Contract.ItemData.m_itemId == 3136).m_StartButton.SendMessage("OnClick");
+		Contract contract = ContractManager.Instance.GetContract(route.Id);
+		Game.Run(61);
+		Assert.Equal(ContractState.WaitingForClose, contract.State);
+		InventorySlot wood = InventoryManager.Instance.GetSlot(75);
+		QuarterTests.Give(0, 0, new ItemPrice(75, wood.BonusAmountLimit + 1));
+		int limit = wood.Item.m_InventoryAmountLimit, amount = wood.Amount;
+		wood.Item.m_InventoryAmountLimit = amount - wood.BonusAmountLimit; // the warehouse full
+		try
+		{
+			QuarterTests.Open<UIContractsWindow>().transform.Find("GetAllButton").gameObject.SendMessage("OnClick");
+			Game.Run(0.5f);
+			if (WindowsManager.Instance.ActiveWindow is UIPurchaseConfirmWindow confirm)
+			{
+				confirm.transform.Find("m_ActionButton").gameObject.SendMessage("OnClick");
+			}
+			var excess = QuarterTests.Active<UISellContractExcessWindow>();
+			Assert.Equal(ContractState.WaitingForClose, contract.State);
+			Assert.Equal(amount, wood.Amount);
+			Assert.NotEmpty(excess.GetComponentsInChildren<UIResourceItem>());
+			int silver = PlayerProfileManager.Instance.MoneyGame;
+			excess.transform.Find("SellButton").gameObject.SendMessage("OnClick");
+			Game.Run(0.5f);
+			Assert.Equal(ContractState.Closed, contract.State);
+			Assert.True(PlayerProfileManager.Instance.MoneyGame > silver);
+			Assert.Equal(amount, wood.Amount);
+		}
+		finally
+		{
+			wood.Item.m_InventoryAmountLimit = limit;
+			WindowsManager.Instance.CloseAllWindows();
+		}
+	}
 }

@@ -85,4 +85,46 @@ public class CraftTests
 		Assert.Contains(last, TransportManager.Instance.Engines);
 		others.ForEach(e => { e.StartRepairing(true); e.RapidFinishRepairing(true); });
 	}
+
+	// A crate that shows its contents (a reward's or a purchase's) opens in its window when it arrives.
+	[Fact]
+	public void ACrateThatShowsItsContentsOpensInItsWindowAndItsRewardsAreCollected()
+	{
+		TutorialTests.FinishTutorials();
+		WindowsManager.Instance.CloseAllWindows();
+		int part = Amount(3001);
+		QuarterTests.Give(0, 0, new ItemPrice(701, 1));
+		var window = QuarterTests.Active<UICrateOpenWindow>();
+		Assert.Equal(0, Amount(701));
+		Assert.True(Amount(3001) >= part + 2);
+		Assert.Equal("Parts crate", window.transform.Find("Caption").GetComponent<UILabel>().text);
+		Assert.Equal(LocMan.GetStr("item_name3001"), window.GetComponentsInChildren<UIItemView>()[0].transform.Find("Name").GetComponent<UILabel>().text);
+
+		window.LocateWidget("OPEN").SendMessage("OnClick");
+		Game.Run(1.5f);
+		Assert.True(window.LocateWidget("COLLECT").activeSelf);
+		window.LocateWidget("COLLECT").SendMessage("OnClick");
+		Game.Run(0.5f);
+		Assert.DoesNotContain("UICrateOpenWindow", WindowsManager.Instance.GetAllWindowsNames());
+	}
+
+	// The lab's info button in a zone's quarter list, as the city screen's building window shows it.
+	[Fact]
+	public void TheLabsInfoInTheBuildingWindowShowsWhatItMakesAndCloses()
+	{
+		TutorialTests.FinishTutorials();
+		var building = QuarterTests.Open<UIBuildingWindow>(new UIBuildingWindow.ContextData { m_CityId = CityScreenManager.Instance.GetCity(1001).CityLogic.Id, m_BuildingZoneItemId = 1102 });
+		building.ListItems.Single(i => i.Quarter.m_id == 110).InfoButton.gameObject.SendMessage("OnClick");
+		var lab = QuarterTests.Active<UILabInfoWindow>();
+		System.Func<string, string> label = name => lab.transform.Find(name).GetComponent<UILabel>().text;
+		Assert.Equal("+5", label("AmountBig"));
+		Assert.Equal("+2", label("AmountSmall"));
+		Assert.Equal("/ 1" + LocMan.m_Time.m_Hour, label("TimeSmall"));
+		Assert.False(lab.transform.Find("Bottom").gameObject.activeSelf);
+
+		lab.transform.Find("CloseButton").gameObject.SendMessage("OnClick");
+		Game.Run(0.5f);
+		Assert.DoesNotContain("UILabInfoWindow", WindowsManager.Instance.GetAllWindowsNames());
+		WindowsManager.Instance.CloseAllWindows();
+	}
 }

@@ -70,8 +70,77 @@ public class LocationTests
 		Game.Run(1);
 		UIBaseWindow victory = WindowsManager.Instance.ActiveWindow;
 		Assert.IsType<UILocationVictoryWindow>(victory);
-		victory.transform.Find("m_CloseButton").gameObject.SendMessage("OnClick");
+		Assert.Equal("You won!", Label(victory, "MessageLabel"));
+		Assert.Equal("OK", Label(victory, "AcceptButton/Label"));
+		Assert.Equal(2, victory.transform.Find("Rewards/Grid").childCount); // the silver and the experience
+		victory.transform.Find("AcceptButton").gameObject.SendMessage("OnClick");
 		WaitForLocation(Location.DEFAULT_ITEM_ID);
+	}
+
+	static string Label(UIBaseWindow window, string path)
+	{
+		return window.transform.Find(path).GetComponent<UILabel>().text;
+	}
+
+	[Fact]
+	public void ALocationWhoseTimeRunsOutBeforeItsConditionIsLostAndItsWindowTakesThePlayerHome()
+	{
+		QuarterTests.Ready();
+		Location isles = LocationManager.Instance.FindLocation(Isles);
+		if (LogicTimeManager.Instance.ServerTime == 0)
+		{
+			LogicTimeManager.Instance.SetServerTime(Tools.GetUnixTimeInSeconds()); // as the server's answers give it
+		}
+		isles.AlterActivityTimeInterval(0, LogicTimeManager.Instance.ServerTime + 5);
+		QuarterTests.Give(100);
+		try
+		{
+			LocationManager.Instance.StartLocation(Isles);
+			WaitForLocation(Isles);
+			Tools.Deposit(new Pay { m_Items = new[] { new ItemPrice(Oil, 4) } }, GameTransactionContextType.location);
+			UIBaseWindow defeat = null;
+			for (int i = 0; i < 100 && !(defeat is UILocationDefeatWindow); i++, defeat = WindowsManager.Instance.ActiveWindow) Game.Run(0.1f);
+			Assert.IsType<UILocationDefeatWindow>(defeat);
+			Assert.Equal(LocationState.Idle, isles.State);
+			Assert.Equal("You lost.", Label(defeat, "MessageLabel"));
+			Assert.Equal(LocMan.GetStr("item_name381"), Label(defeat, "CharacterLabel"));
+			defeat.transform.Find("CloseButton").gameObject.SendMessage("OnClick");
+			WaitForLocation(Location.DEFAULT_ITEM_ID);
+		}
+		finally
+		{
+			isles.AlterActivityTimeInterval(0, 0);
+			if (GameManager.LocationItemId != Location.DEFAULT_ITEM_ID)
+			{
+				GameManager.Instance.LoadLocation(Location.DEFAULT_ITEM_ID);
+				WaitForLocation(Location.DEFAULT_ITEM_ID);
+			}
+		}
+	}
+
+	// The winter victory as the location manager opens it (an assured window), and the coffee event's rewards as its tutorial opens them.
+	[Fact]
+	public void TheWinterVictoryAndTheCoffeeRewardsWindowsShowTheLocationAndClose()
+	{
+		QuarterTests.Ready();
+		WindowsManager.Instance.CloseAllWindows();
+		Location isles = LocationManager.Instance.FindLocation(Isles);
+		string context = new LocationCompletedWindowContext(Isles, new Pay { m_GameMoney = 300 }, isles.VictoryCondition.GetInfo(), 0).ToContextString();
+		WindowsManager.Instance.OpenAssuredWindow("UILocationVictoryWinterWindow", context);
+		UIBaseWindow winter = QuarterTests.Active<UILocationVictoryWinterWindow>();
+		Assert.Equal("You won!", Label(winter, "MessageLabel"));
+		Assert.False(winter.transform.Find("Snow").gameObject.activeSelf); // not the Christmas location
+		winter.transform.Find("AcceptButton").gameObject.SendMessage("OnClick");
+		Game.Run(0.5f);
+		Assert.DoesNotContain("UILocationVictoryWinterWindow", WindowsManager.Instance.GetAllWindowsNames());
+
+		var coffee = QuarterTests.Open<UICoffeeLocationInfoWindow>(new UICoffeeLocationInfoWindow.ContextData { m_Item = isles.Item, m_Parameters = isles.CurrentLevelParameters, m_PlayerValue = 4 });
+		Assert.Equal(LocMan.GetStr(isles.Item.m_itemNameKey), Label(coffee, "Caption"));
+		Assert.Equal("4", Label(coffee, "PlayerValueLabel"));
+		Assert.Equal(2, coffee.LocateWidget("LAST_REWARD").transform.childCount); // 300 silver and 20 experience
+		coffee.transform.Find("CloseButton").gameObject.SendMessage("OnClick");
+		Game.Run(0.5f);
+		Assert.DoesNotContain("UICoffeeLocationInfoWindow", WindowsManager.Instance.GetAllWindowsNames());
 	}
 
 	[Fact]

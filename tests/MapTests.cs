@@ -241,6 +241,38 @@ public class MineTests : System.IDisposable
 		Assert.Equal(after == MineState.Building, WindowsManager.Instance.IsWindowExistsOrEqueued("UIBankWindow"));
 	}
 
+	// A mine whose routes all carry contracts: its click offers to speed up either of them.
+	[Fact]
+	public void AMineWhoseRoutesAllCarryContractsOffersToSpeedUpEitherOfThem()
+	{
+		MapPlay.CloseWindows();
+		MineLogic mine = MapPlay.WorkingMine(1);
+		MapPlay.Station(MapPlay.Route(3, RouteState.Working));
+		MapPlay.Silver(1000);
+		Tools.Deposit(new Pay { m_Items = new[] { new ItemPrice(16, 2), new ItemPrice(201, 4) } }, GameTransactionContextType.mine);
+		for (int i = 0; i < 2; i++)
+		{
+			QuarterTests.Open<UIMineWindow>(mine).GetComponentsInChildren<UIContractPanelBig>().First(p => p.ContractPanelItemData.IsStartButtonEnabled).m_StartButton.SendMessage("OnClick");
+		}
+		// the window's left and right: the mine's routes in their order
+		var contracts = mine.Routes.Where(r => r.TailNode == (IRouteNode)mine).Select(r => ContractManager.Instance.GetContract(r.Id)).ToList();
+		Assert.Equal(2, contracts.Count(c => c != null));
+		Contract left = contracts[0], right = contracts[1];
+		WindowsManager.Instance.CloseAllWindows();
+
+		MapPlay.Click(mine);
+		UIRapidMultiContractWindow window = MapPlay.Window<UIRapidMultiContractWindow>();
+		Assert.Equal(left.TitleLabel, window.m_LeftWindowCaptionLabel.text);
+		Assert.Equal(right.TitleLabel, window.m_RightWindowCaptionLabel.text);
+		Assert.Equal(LocMan.GetStr("speedup_button_simple"), window.m_RightButtonLabel.text);
+		int gold = PlayerProfileManager.Instance.MoneyReal - right.RapidPrice.m_RealMoney;
+		MapPlay.Click(window.m_RightRapidButton);
+		Assert.Equal(gold, PlayerProfileManager.Instance.MoneyReal);
+		Assert.NotEqual(ContractState.Executing, right.State);
+		Assert.Equal(ContractState.Executing, left.State);
+		Assert.DoesNotContain("UIRapidMultiContractWindow", WindowsManager.Instance.GetAllWindowsNames());
+	}
+
 	[Fact]
 	public void ADepletedMineIsSoldForHalfItsPriceAndItsGroupOffersItAgain()
 	{

@@ -16,8 +16,14 @@ public class QuarterTests
 	{
 		WindowsManager.Instance.CloseAllWindows();
 		WindowsManager.Instance.OpenWindow(typeof(T).Name, context, true);
+		return Active<T>();
+	}
+
+	// The window the game has just opened, once WindowsManager shows it.
+	internal static T Active<T>() where T : UIBaseWindow
+	{
 		for (int i = 0; i < 60 && !(WindowsManager.Instance.ActiveWindow is T); i++) Game.Run(0.1f);
-		return (T)WindowsManager.Instance.ActiveWindow;
+		return Assert.IsType<T>(WindowsManager.Instance.ActiveWindow);
 	}
 
 	static CityScreenLogic City(int cityItemId) { Ready(); return CityScreenManager.Instance.GetCity(cityItemId); }
@@ -138,5 +144,34 @@ public class QuarterTests
 		Assert.True(residential.Rapid());
 		Assert.Equal(QuarterState.Working, residential.State);
 		Assert.Equal(0, PlayerProfileManager.Instance.MoneyReal + PlayerProfileManager.Instance.MoneyGame);
+	}
+
+	[Fact]
+	public void AQuarterPickedInTheCityScreensDemolitionModeIsDemolishedFromItsWindow()
+	{
+		City(1001);
+		BaseQuarterLogic trade = Fresh(103);
+		trade.CityScreenLogic.StartBuildingQuarter(103);
+		Game.Run(61);
+		Assert.True(trade.Destroyable);
+		WindowsManager.Instance.CloseAllWindows();
+		CityScreen screen = CityScreenManager.Instance.ShowCityScreen(1001);
+		try
+		{
+			GUIManager.Instance.BottomHudPanel.RightPanel.m_BuildRoadButton.gameObject.SendMessage("OnClick");
+			Assert.True(CityScreenManager.Instance.SelectionModeActive);
+			screen.GetQuarterView(103).gameObject.SendMessage("OnClick");
+			var window = Active<UIQuarterDestroyWindow>();
+			Assert.Equal(LocMan.GetStrFormat("quarter_destroy_window_text", LocMan.GetStr(trade.m_item.m_itemNameKey)), window.transform.Find("TextLabel").GetComponent<UILabel>().text);
+			Assert.Equal("Demolish", window.transform.Find("Caption/Label").GetComponent<UILabel>().text);
+			window.DefaultButton.gameObject.SendMessage("OnClick");
+			Game.Run(0.5f);
+			Assert.Equal(QuarterState.WaitForBuilding, CityScreenManager.Instance.FindQuarter(103).State);
+			Assert.DoesNotContain("UIQuarterDestroyWindow", WindowsManager.Instance.GetAllWindowsNames());
+		}
+		finally
+		{
+			CityScreenManager.Instance.HideCityScreen();
+		}
 	}
 }

@@ -6,7 +6,7 @@ using UnityEngine;
 
 /// <summary>
 /// Ячейка инвентаря: количество предметов одного вида с пределом (предел предмета + бонусы складов).
-/// Ящики (CrateItem) в ячейке можно открыть: Use() выдаёт их содержимое.
+/// Ящики (CrateItem) в ячейке можно открыть: Use() выдаёт их содержимое (и показывает его в UICrateOpenWindow, если у ящика m_ShowCollectWindow).
 /// </summary>
 public class InventorySlot : IInventoryItem
 {
@@ -103,6 +103,8 @@ public class InventorySlot : IInventoryItem
         if (crate.m_completeRewards != null)
             items.AddRange(crate.m_completeRewards.CreateRandomRewardPay(1f, true));
         Tools.Deposit(new Pay { m_Items = items }, GameTransactionContextType.Unknown, ItemId, false);
+        if (crate.m_ShowCollectWindow)
+            WindowsManager.Instance.OpenWindow("UICrateOpenWindow", new CrateOpenWindowData(crate, new List<List<ItemPrice>> { items }));
         return items.FirstOrDefault();
     }
 

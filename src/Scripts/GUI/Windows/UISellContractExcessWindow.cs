@@ -42,7 +42,7 @@ public class UISellContractExcessWindow : UIBaseWindow
 	{
 		foreach (Contract contract in m_Contracts)
 		{
-			ContractRewardUtility.CollectContractReward(contract, Vector3.zero, ContractRewardCollectionDropMode.Silent, ContractRewardCollectionExcessMode.SellExcess);
+			ContractManager.Instance.SellContractExcess(contract, Vector3.zero, ContractManager.SellContractExcessDropMode.None);
 		}
 		Close();
 	}

@@ -72,7 +72,7 @@ public class LocationTests
 		Assert.IsType<UILocationVictoryWindow>(victory);
 		Assert.Equal("You won!", Label(victory, "MessageLabel"));
 		Assert.Equal("OK", Label(victory, "AcceptButton/Label"));
-		Assert.Equal(2, victory.transform.Find("Rewards/Grid").childCount); // the silver and the experience
+		Assert.Equal(3, victory.transform.Find("Rewards/Grid").childCount); // the silver, the experience and the glory
 		victory.transform.Find("AcceptButton").gameObject.SendMessage("OnClick");
 		WaitForLocation(Location.DEFAULT_ITEM_ID);
 	}
@@ -97,6 +97,7 @@ public class LocationTests
 		{
 			LocationManager.Instance.StartLocation(Isles);
 			WaitForLocation(Isles);
+			isles = LocationManager.Instance.FindLocation(Isles);
 			Tools.Deposit(new Pay { m_Items = new[] { new ItemPrice(Oil, 4) } }, GameTransactionContextType.location);
 			UIBaseWindow defeat = null;
 			for (int i = 0; i < 100 && !(defeat is UILocationDefeatWindow); i++, defeat = WindowsManager.Instance.ActiveWindow) Game.Run(0.1f);
@@ -109,12 +110,12 @@ public class LocationTests
 		}
 		finally
 		{
-			isles.AlterActivityTimeInterval(0, 0);
 			if (GameManager.LocationItemId != Location.DEFAULT_ITEM_ID)
 			{
 				GameManager.Instance.LoadLocation(Location.DEFAULT_ITEM_ID);
 				WaitForLocation(Location.DEFAULT_ITEM_ID);
 			}
+			LocationManager.Instance.FindLocation(Isles).AlterActivityTimeInterval(0, 0);
 		}
 	}
 

@@ -271,6 +271,8 @@ public class MineTests : System.IDisposable
 		Assert.NotEqual(ContractState.Executing, right.State);
 		Assert.Equal(ContractState.Executing, left.State);
 		Assert.DoesNotContain("UIRapidMultiContractWindow", WindowsManager.Instance.GetAllWindowsNames());
+		Game.Run(61); // both delivered and collected, for the tests that click this mine next
+		Assert.True(ContractRewardUtility.CollectContractReward(left, Vector3.zero) & ContractRewardUtility.CollectContractReward(right, Vector3.zero));
 	}
 
 	[Fact]

@@ -103,9 +103,7 @@ public class CraftTests
 		window.LocateWidget("OPEN").SendMessage("OnClick");
 		Game.Run(1.5f);
 		Assert.True(window.LocateWidget("COLLECT").activeSelf);
-		window.LocateWidget("COLLECT").SendMessage("OnClick");
-		Game.Run(0.5f);
-		Assert.DoesNotContain("UICrateOpenWindow", WindowsManager.Instance.GetAllWindowsNames());
+		QuarterTests.ClickToClose(window, window.LocateWidget("COLLECT"));
 	}
 
 	// The lab's info button in a zone's quarter list, as the city screen's building window shows it.
@@ -122,9 +120,7 @@ public class CraftTests
 		Assert.Equal("/ 1" + LocMan.m_Time.m_Hour, label("TimeSmall"));
 		Assert.False(lab.transform.Find("Bottom").gameObject.activeSelf);
 
-		lab.transform.Find("CloseButton").gameObject.SendMessage("OnClick");
-		Game.Run(0.5f);
-		Assert.DoesNotContain("UILabInfoWindow", WindowsManager.Instance.GetAllWindowsNames());
+		QuarterTests.ClickToClose(lab, lab.transform.Find("CloseButton").gameObject);
 		WindowsManager.Instance.CloseAllWindows();
 	}
 }

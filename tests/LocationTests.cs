@@ -131,17 +131,13 @@ public class LocationTests
 		UIBaseWindow winter = QuarterTests.Active<UILocationVictoryWinterWindow>();
 		Assert.Equal("You won!", Label(winter, "MessageLabel"));
 		Assert.False(winter.transform.Find("Snow").gameObject.activeSelf); // not the Christmas location
-		winter.transform.Find("AcceptButton").gameObject.SendMessage("OnClick");
-		Game.Run(0.5f);
-		Assert.DoesNotContain("UILocationVictoryWinterWindow", WindowsManager.Instance.GetAllWindowsNames());
+		QuarterTests.ClickToClose(winter, winter.transform.Find("AcceptButton").gameObject);
 
 		var coffee = QuarterTests.Open<UICoffeeLocationInfoWindow>(new UICoffeeLocationInfoWindow.ContextData { m_Item = isles.Item, m_Parameters = isles.CurrentLevelParameters, m_PlayerValue = 4 });
 		Assert.Equal(LocMan.GetStr(isles.Item.m_itemNameKey), Label(coffee, "Caption"));
 		Assert.Equal("4", Label(coffee, "PlayerValueLabel"));
 		Assert.Equal(2, coffee.LocateWidget("LAST_REWARD").transform.childCount); // 300 silver and 20 experience
-		coffee.transform.Find("CloseButton").gameObject.SendMessage("OnClick");
-		Game.Run(0.5f);
-		Assert.DoesNotContain("UICoffeeLocationInfoWindow", WindowsManager.Instance.GetAllWindowsNames());
+		QuarterTests.ClickToClose(coffee, coffee.transform.Find("CloseButton").gameObject);
 	}
 
 	[Fact]

@@ -1,5 +1,6 @@
 using System.Linq;
 using Drameren;
+using UnityEngine;
 using Xunit;
 
 public class QuarterTests
@@ -24,6 +25,14 @@ public class QuarterTests
 	{
 		for (int i = 0; i < 60 && !(WindowsManager.Instance.ActiveWindow is T); i++) Game.Run(0.1f);
 		return Assert.IsType<T>(WindowsManager.Instance.ActiveWindow);
+	}
+
+	// A click on the window's button that closes it.
+	internal static void ClickToClose(UIBaseWindow window, GameObject button)
+	{
+		button.SendMessage("OnClick");
+		Game.Run(0.5f);
+		Assert.DoesNotContain(window.GetType().Name, WindowsManager.Instance.GetAllWindowsNames());
 	}
 
 	static CityScreenLogic City(int cityItemId) { Ready(); return CityScreenManager.Instance.GetCity(cityItemId); }
@@ -164,10 +173,8 @@ public class QuarterTests
 			var window = Active<UIQuarterDestroyWindow>();
 			Assert.Equal(LocMan.GetStrFormat("quarter_destroy_window_text", LocMan.GetStr(trade.m_item.m_itemNameKey)), window.transform.Find("TextLabel").GetComponent<UILabel>().text);
 			Assert.Equal("Demolish", window.transform.Find("Caption/Label").GetComponent<UILabel>().text);
-			window.DefaultButton.gameObject.SendMessage("OnClick");
-			Game.Run(0.5f);
+			ClickToClose(window, window.DefaultButton.gameObject);
 			Assert.Equal(QuarterState.WaitForBuilding, CityScreenManager.Instance.FindQuarter(103).State);
-			Assert.DoesNotContain("UIQuarterDestroyWindow", WindowsManager.Instance.GetAllWindowsNames());
 		}
 		finally
 		{

@@ -69,9 +69,7 @@ public class SocialTests
 
 		var comment = QuarterTests.Active<UICommentGameWindow>();
 		comment.transform.Find("Container/Input").gameObject.SendMessage("OnInput", "Too slow");
-		comment.transform.Find("Container/CommentButton").gameObject.SendMessage("OnClick");
-		Game.Run(0.5f);
-		Assert.DoesNotContain("UICommentGameWindow", WindowsManager.Instance.GetAllWindowsNames());
+		QuarterTests.ClickToClose(comment, comment.transform.Find("Container/CommentButton").gameObject);
 	}
 
 	// Another player's profile as a reputation event's info button opens it: the header at once, the rest once the server sends it.
@@ -85,9 +83,7 @@ public class SocialTests
 		Assert.Equal("Rival", window.m_Header.m_PlayerNameLabel.text);
 		Assert.True(window.m_LoadingPanel.activeSelf);
 		Assert.False(window.m_ButtonsGrid.activeSelf);
-		window.m_CloseButton.gameObject.SendMessage("OnClick");
-		Game.Run(0.5f);
-		Assert.DoesNotContain("UIPlayerProfileWindow", WindowsManager.Instance.GetAllWindowsNames());
+		QuarterTests.ClickToClose(window, window.m_CloseButton.gameObject);
 	}
 
 	// The choice between the device's profile and the server's, as the sync manager queues it; keeping the device's closes it.
@@ -101,9 +97,7 @@ public class SocialTests
 		var window = QuarterTests.Active<UIProfileSyncWindow>();
 		Assert.Equal(PlayerProfileManager.Instance.PlayerLevel.ToString(), window.m_LocalProfileView.m_LevelLabel.text);
 		Assert.Equal("0", window.m_ServerProfileView.m_ExpLabel.text.Split('/')[0]);
-		window.m_SelectLocalButton.gameObject.SendMessage("OnClick");
-		Game.Run(0.5f);
-		Assert.DoesNotContain("UIProfileSyncWindow", WindowsManager.Instance.GetAllWindowsNames());
+		QuarterTests.ClickToClose(window, window.m_SelectLocalButton.gameObject);
 	}
 
 	// The mine administrators' call to friends, as the mine admin window opens it for a signed-in player with friends.
@@ -113,8 +107,6 @@ public class SocialTests
 		TutorialTests.FinishTutorials();
 		var window = QuarterTests.Open<UICallFriendsWindow>(new UICallFriendsWindow.Context { m_mineId = 11 });
 		Assert.Equal(0, window.transform.Find("Grid").childCount);
-		window.transform.Find("CallButton").gameObject.SendMessage("OnClick");
-		Game.Run(0.5f);
-		Assert.DoesNotContain("UICallFriendsWindow", WindowsManager.Instance.GetAllWindowsNames());
+		QuarterTests.ClickToClose(window, window.transform.Find("CallButton").gameObject);
 	}
 }

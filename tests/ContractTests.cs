@@ -59,6 +59,38 @@ public class ContractTests
 	}
 
 	[Fact]
+	public void ARunningMapQuarterContractOffersItsRapidAndAFullWarehouseLeavesItsRewardToSell()
+	{
+		MapPlay.CloseWindows();
+		MapQuarterLogic quarter = MapPlay.WorkingMapQuarter(22);
+		QuarterTests.Give(0, 10, new ItemPrice(99, 10));
+		MapPlay.Click(quarter.GetComponent<MapQuarterView>());
+		MapPlay.Window<UIMapQuarterWindow>().ContractPanel.m_contractPanelActive.First(a => a != null && a.Contract.ItemData.m_itemId == 4302).DefaultButton.SendMessage("OnClick");
+		Game.Run(0.2f);
+		Contract contract = quarter.ActiveContract;
+		Assert.Equal(ContractState.Executing, contract.State);
+		MapPlay.Click(quarter.GetComponent<MapQuarterView>());
+		Assert.NotNull(MapPlay.Window<UIRapidContractWindow>());
+		MapPlay.CloseWindows();
+		Game.Run(61);
+		Assert.Equal(ContractState.WaitingForClose, contract.State);
+
+		InventorySlot oil = InventoryManager.Instance.GetSlot(76);
+		int before = oil.Amount;
+		QuarterTests.Give(0, 0, new ItemPrice(76, oil.AmountLimit - oil.Amount));
+		MapPlay.Click(MapPlay.Field<UIBaseButton>(QuarterTests.Open<UIContractsWindow>(), "m_GetAllButton"));
+		if (WindowsManager.Instance.ActiveWindow is UIPurchaseConfirmWindow confirm)
+		{
+			confirm.transform.Find("m_ActionButton").gameObject.SendMessage("OnClick");
+		}
+		Assert.Equal(ContractState.WaitingForClose, contract.State);
+		Assert.True(WindowsManager.Instance.IsWindowExistsOrEqueued("UISellContractExcessWindow"));
+		WindowsManager.Instance.CloseAllWindows();
+		Tools.Withdraw(new Pay { m_Items = new[] { new ItemPrice(76, oil.Amount - before) } }, GameTransactionContextType.contract, 0);
+		Assert.True(ContractRewardUtility.CollectContractReward(contract, Vector3.zero));
+	}
+
+	[Fact]
 	public void AnAirContractFliesItsEngineAndPaysItemsAndReputationToItsCity()
 	{
 		BaseQuarterLogic airport = Built(108);

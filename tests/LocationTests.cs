@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Drameren;
 using Xunit;
@@ -59,6 +60,7 @@ public class LocationTests
 		Location isles = LocationManager.Instance.FindLocation(Isles);
 		Assert.Equal(LocationState.Working, isles.State);
 		Assert.Empty(MineManager.Instance.Mines);
+		Assert.Equal(20, InventoryManager.Instance.GetSlot(75).Amount); // the isles' start items
 		Tools.Deposit(new Pay { m_Items = new[] { new ItemPrice(Oil, 4) } }, GameTransactionContextType.location);
 		Game.Run(2);
 		Assert.Equal(4, isles.VictoryCondition.PlayerValue);
@@ -71,6 +73,29 @@ public class LocationTests
 		UIBaseWindow victory = WindowsManager.Instance.ActiveWindow;
 		Assert.IsType<UILocationVictoryWindow>(victory);
 		victory.transform.Find("m_CloseButton").gameObject.SendMessage("OnClick");
+		WaitForLocation(Location.DEFAULT_ITEM_ID);
+	}
+
+	[Fact]
+	public void ALocationWhoseSaleEndsOnTheServersClockIsLostAndItsDefeatShown()
+	{
+		QuarterTests.Ready();
+		QuarterTests.Give(100);
+		LocationManager.Instance.StartLocation(Isles);
+		WaitForLocation(Isles);
+		Location isles = LocationManager.Instance.FindLocation(Isles);
+		long now = Tools.GetUnixTimeInSeconds();
+		LogicTimeManager.Instance.SetServerTime(now); // as a server command's answer sets it
+		// game.resume's map_instance_list: the isles on sale until five seconds from now
+		LocationManager.Instance.RefreshLocationsWithServerProfiles(new List<LocationServerProfile> { new LocationServerProfile { m_ItemId = Isles, m_StartTimestamp = now - 60, m_FinishTimestamp = now + 5 } });
+		Assert.InRange(isles.LifeTime - isles.ElapsedTime, 4f, 5f);
+		Game.Run(6);
+		LocationManager.Instance.RefreshLocationsWithServerProfiles(new List<LocationServerProfile> { new LocationServerProfile { m_ItemId = Isles } }); // no sale time, for the other tests
+		Assert.Equal(LocationState.Idle, isles.State);
+		Assert.Equal(1, isles.TotalDefeatCount);
+
+		UIBaseWindow defeat = MapPlay.Window<UILocationDefeatWindow>();
+		MapPlay.Field<UIBaseButton>(defeat, "m_CloseButton").gameObject.SendMessage("OnClick");
 		WaitForLocation(Location.DEFAULT_ITEM_ID);
 	}
 

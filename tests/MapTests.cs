@@ -89,6 +89,16 @@ static class MapPlay
 		return null;
 	}
 
+	// the map quarter built (or its building or upgrade finished) and working
+	public static MapQuarterLogic WorkingMapQuarter(int id)
+	{
+		MapQuarterLogic quarter = MapQuartersManager.Instance.GetMapQuarter(id);
+		Silver(2000);
+		quarter.StartBuilding();
+		for (int i = 0; i < 130 && quarter.State != MapQuarterState.Working; i++) Game.Run(1);
+		return quarter;
+	}
+
 	public static T Field<T>(object owner, string name)
 	{
 		return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
@@ -109,7 +119,7 @@ public class MapTests : System.IDisposable
 		Assert.Equal(7, RouteManager.Instance.Routes.Count());
 		Assert.Single(game.m_BridgeContainer.Bridges);
 		Assert.Single(game.m_MapBuildingContainer.Buildings);
-		Assert.Single(game.m_MapQuarterContainer.Buildings);
+		Assert.Equal(2, game.m_MapQuarterContainer.Buildings.Count);
 		Assert.Equal(12288, game.m_MapCamera.HardRestrictionBounds.width);
 		Assert.True(game.m_gameGrid.GetTile(4840).Forest.m_SecondForest.activeSelf);
 		Assert.True(game.m_gameGrid.GetTile(4000).Forest.m_BaseForest.activeSelf);
@@ -119,6 +129,25 @@ public class MapTests : System.IDisposable
 			Assert.IsType<CityLogic>(route.HeadNode);
 			Assert.Contains(route, mine.Routes);
 		}
+	}
+
+	[Fact]
+	public void AMapQuarterOfTwoContractsOpensTheirWindowWhoseUpgradeGivesItAThird()
+	{
+		MapPlay.CloseWindows();
+		MapQuarterLogic quarter = MapPlay.WorkingMapQuarter(22);
+		MapPlay.Click(quarter.GetComponent<MapQuarterView>());
+		UIMapQuarterWindow window = MapPlay.Window<UIMapQuarterWindow>();
+		Assert.Equal("UIMapQuarterWindowFewContracts", window.name);
+		MapPlay.Click(MapPlay.Field<UIBaseButton>(window, "m_UpgradeButton"));
+		MapPlay.Click(MapPlay.Field<UIBaseButton>(MapPlay.Window<UIMapQuarterUpgradeWindow>(), "m_upgradeButton"));
+		Assert.Equal(MapQuarterState.Upgrading, quarter.State);
+		Assert.True(quarter.Rapid()); // an upgrade's timer does not run down (MapQuarterLogic.Tick counts the building only)
+		Assert.Equal(3512, quarter.ItemData.m_itemId);
+
+		MapPlay.CloseWindows();
+		MapPlay.Click(quarter.GetComponent<MapQuarterView>());
+		Assert.Equal("UIMapQuarterWindow", MapPlay.Window<UIMapQuarterWindow>().name);
 	}
 
 	[Fact]
@@ -362,6 +391,7 @@ public class RouteTests : System.IDisposable
 
 		RouteManager.Instance.ProcessRouteSelection(route);
 		UIUpgradeRouteWindow window = MapPlay.Window<UIUpgradeRouteWindow>();
+		Assert.Matches("contracts [0-9]+% faster", MapPlay.Field<UILabel>(window, "m_MessageLabel").text);
 		MapPlay.Click(MapPlay.Field<UIBaseButton>(window, "m_UpgradeButton"));
 
 		Assert.Equal(RouteState.Upgrading, route.State);

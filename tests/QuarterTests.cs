@@ -91,6 +91,8 @@ public class QuarterTests
 		Assert.Equal(QuarterState.Working, trade.State);
 		Assert.Equal(1, admin.m_item.m_itemLevel);
 		Assert.False(Tools.CheckQuarterUpgradePossible(trade));
+		Fresh(104); // the zone of the next level empty and closed, as a stored profile at this level has it
+		foreach (BuildingZoneLogic zone in city.BuildingZones) zone.UpdateState();
 
 		TakeAllMoney();
 		Give(0, 0, new ItemPrice(75, 20));
@@ -111,6 +113,13 @@ public class QuarterTests
 		Assert.Equal(1, city.m_level);
 		Assert.Equal(1, levelUps);
 		Assert.NotEqual(BuildingZoneState.LevelRequiered, city.GetBuildingZoneByItemId(1102).State);
+		int newQuarterWindows = 0; // one for the zone that opened, none for those open before
+		for (int i = 0; i < 10; i++, Game.Run(0.5f))
+		{
+			newQuarterWindows += WindowsManager.Instance.ActiveWindow is UINewQuarterWindow ? 1 : 0;
+			WindowsManager.Instance.ActiveWindow?.Close();
+		}
+		Assert.Equal(1, newQuarterWindows);
 
 		Give(400, 0, new ItemPrice(75, 20));
 		Assert.True(Tools.CheckQuarterUpgradePossible(trade));
@@ -125,6 +134,25 @@ public class QuarterTests
 		Assert.True(city.StartBuildingQuarter(105));
 		Game.Run(61);
 		Assert.Equal(bonus + 100, InventoryManager.Instance.GetSlot(99).BonusAmountLimit);
+	}
+
+	[Fact]
+	public void TheOfficeTradesAManagerForAnotherForItsContractsPrice()
+	{
+		City(1002);
+		BaseQuarterLogic office = Fresh(204);
+		office.CityScreenLogic.StartBuildingQuarter(204);
+		office.Rapid();
+		Give(0, 0, new ItemPrice(75, 10), new ItemPrice(601, 1));
+		int wood = InventoryManager.Instance.GetSlot(75).Amount, managers = InventoryManager.Instance.GetSlot(601).Amount, others = InventoryManager.Instance.GetSlot(603).Amount;
+
+		UIAcademyWindow window = Open<UIAcademyWindow>(office);
+		Game.Run(0.2f);
+		window.transform.Find("StartButton").gameObject.SendMessage("OnClick");
+		Assert.Equal(wood - 10, InventoryManager.Instance.GetSlot(75).Amount);
+		Assert.Equal(managers - 1, InventoryManager.Instance.GetSlot(601).Amount);
+		Assert.Equal(others + 1, InventoryManager.Instance.GetSlot(603).Amount); // the only other manager that restores nothing
+		Assert.False(window.Opened);
 	}
 
 	[Fact]

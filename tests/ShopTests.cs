@@ -88,12 +88,12 @@ public class ShopTests
 		TutorialTests.FinishTutorials();
 		QuarterTests.Give(0, 50);
 		int wood = TransportTests.Amount(75), gold = PlayerProfileManager.Instance.MoneyReal;
-		bool went = false;
-		Assert.False(Tools.CheckWithdraw(new Pay { m_Items = new[] { new ItemPrice(75, wood + 30) } }, null, null, () => went = true));
+		int went = 0;
+		Assert.False(Tools.CheckWithdraw(new Pay { m_Items = new[] { new ItemPrice(75, wood + 30) } }, null, null, () => went++));
 		Game.Run(1);
 		Assert.IsType<UITinyShopWindow>(WindowsManager.Instance.ActiveWindow).GetComponentInChildren<UITinyShopWindowItem>().transform.Find("BuyButton").gameObject.SendMessage("OnClick");
 		Game.Run(1);
-		Assert.True(went);
+		Assert.Equal(1, went); // the purchase goes on once
 		Assert.Equal(wood + 30, TransportTests.Amount(75));
 		Assert.Equal(gold - 2, PlayerProfileManager.Instance.MoneyReal); // 30 wood, 20 for a gold
 		WindowsManager.Instance.CloseAllWindows();

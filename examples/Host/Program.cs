@@ -57,21 +57,46 @@ public static class Program
 			if (words[0] == "screen") Screen();
 			else if (words[0] == "wait" && words.Length > 1 && float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float seconds))
 				for (float t = 0; t < seconds; t += FrameTime) Frame();
+			else if (words[0] == "tap")
+			{
+				// a finger on the screen for one frame, as the engine's Input reports it (the preloader's "tap to retry")
+				UnityEngine.Engine.Touching = true;
+				Frame();
+				UnityEngine.Engine.Touching = false;
+			}
 			else if (words.Length >= 2)
 			{
 				// the object's name may hold spaces ("Mine (1) OnClick"): the longest name found wins
 				int n = words.Length - 1;
-				while (n > 1 && GameObject.Find(string.Join(" ", words, 0, n)) == null) n--;
-				GameObject target = GameObject.Find(string.Join(" ", words, 0, n));
+				while (n > 1 && Find(string.Join(" ", words, 0, n)) == null) n--;
+				GameObject target = Find(string.Join(" ", words, 0, n));
 				if (target == null) Console.WriteLine("[host] no active object '" + words[0] + "'");
 				else target.SendMessage(words[n], n + 1 < words.Length ? string.Join(" ", words, n + 1, words.Length - n - 1) : null, SendMessageOptions.RequireReceiver);
 				Frame();
 			}
-			else Console.WriteLine("[host] actions: '<object> <message> [argument]', 'wait <seconds>', 'screen'");
+			else Console.WriteLine("[host] actions: '<object> <message> [argument]', 'wait <seconds>', 'tap', 'screen'");
 		}
 		Console.WriteLine("[host] end of input: quitting");
 		UnityEngine.Engine.Quit();
 		return started ? 0 : 1;
+	}
+
+	// The object a name or path names, as GameObject.Find; a part of a path may end in [n]: the n-th (from 0) of the
+	// active objects of that name there (among the children of the part before it; for the first part, in the scene).
+	static GameObject Find(string path)
+	{
+		if (!path.EndsWith("]") && !path.Contains("]/")) return GameObject.Find(path);
+		Transform found = null;
+		foreach (string part in path.TrimStart('/').Split('/'))
+		{
+			int open = part.LastIndexOf('['), index = 0;
+			bool indexed = open > 0 && part.EndsWith("]") && int.TryParse(part.Substring(open + 1, part.Length - open - 2), out index);
+			string name = indexed ? part.Substring(0, open) : part;
+			var named = found == null ? UnityEngine.Object.FindObjectsOfType<Transform>() : Enumerable.Range(0, found.childCount).Select(found.GetChild);
+			found = named.Where(t => t.name == name && t.gameObject.activeInHierarchy).ElementAtOrDefault(index);
+			if (found == null) return null;
+		}
+		return found.gameObject;
 	}
 
 	// One frame, paced at real time as a device runs it.

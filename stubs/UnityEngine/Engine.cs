@@ -18,6 +18,8 @@ namespace UnityEngine
 		public static readonly Dictionary<string, string> HostMap = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		public static SystemLanguage SystemLanguage = SystemLanguage.English;
 		public static RuntimePlatform Platform = RuntimePlatform.LinuxPlayer;
+		// A finger on the screen (mouse button 0 down), while the host holds it for a tap.
+		public static bool Touching;
 
 		internal static readonly List<GameObject> s_Objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine (not rebuilt): Input, a device with no touches, keys or mouse buttons down.
+// Stand-in for the Unity engine (not rebuilt): Input, a device with no touches or keys down; mouse button 0 is down
+// while the host taps (Engine.Touching).
 namespace UnityEngine
 {
 	public static class Input
@@ -8,7 +9,7 @@ namespace UnityEngine
 		public static Touch[] touches => new Touch[0];
 
 		public static Touch GetTouch(int index) => touches[index];
-		public static bool GetMouseButton(int button) => false;
+		public static bool GetMouseButton(int button) => button == 0 && Engine.Touching;
 		public static bool GetKeyDown(KeyCode key) => false;
 		public static float GetAxis(string axisName) => 0f;
 	}

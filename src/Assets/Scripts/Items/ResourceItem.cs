@@ -10,5 +10,4 @@ public class ResourceItem : BaseItem
     public int m_AdministartorItemid;
 
     public override BaseItem.ItemType Type { get { return ItemType.Resource; } }
-    public override bool Shared { get { return true; } }
 }

@@ -146,6 +146,16 @@ public class InventoryManager : BaseManager, IStorable
                 slot.AddItemsUnlimited(pair.Value);
             }
         }
+        // a location with no items kept yet (a new profile, a location started anew) begins with its start items
+        if (!m_LocationsData.ContainsKey(GameManager.LocationItemId.ToString()))
+        {
+            Location location = LocationManager.Instance.FindLocation(GameManager.LocationItemId);
+            LocationItem mainLocation = ItemManager.Instance.GetItem(GameManager.LocationItemId) as LocationItem;
+            foreach (ItemPrice price in location != null ? location.GetStarterResourcesPack() : mainLocation.m_StartItems)
+            {
+                GetSlot(price.m_ItemId).AddItems(price.m_Amount);
+            }
+        }
         return true;
     }
 

@@ -90,9 +90,13 @@ public class UIBaseWindow : MonoBehaviour
 		{
 			return;
 		}
-		Defocus();
-		SetInputActive(true);
+		bool focused = m_State == WindowState.OpenedAndFocused;
 		m_State = WindowState.Closed;
+		if (focused)
+		{
+			OnDefocused();
+		}
+		SetInputActive(true);
 		OnClosed();
 		if (OnClose != null)
 		{

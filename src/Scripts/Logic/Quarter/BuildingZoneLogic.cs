@@ -115,8 +115,9 @@ public class BuildingZoneLogic
 		{
             if (State == BuildingZoneState.LevelRequiered || State == BuildingZoneState.WaitForBuild)
 			{
+                bool opened = State == BuildingZoneState.LevelRequiered;
                 State = BuildingZoneState.WaitForBuild;
-                if (fromCity && OnZoneOpened != null) OnZoneOpened(this, BuildingZoneState.WaitForBuild);
+                if (fromCity && opened && OnZoneOpened != null) OnZoneOpened(this, BuildingZoneState.WaitForBuild);
             }
         }
         else if (CityScreenLogic.m_level + 3 >= m_item.m_itemLevel)

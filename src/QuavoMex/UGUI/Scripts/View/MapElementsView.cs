@@ -371,7 +371,7 @@ public class MapQuarterView : MonoBehaviour {
                     else
                     {
                         //if the contract is waiting to start
-                        if (m_Logic.ActiveContract.State == ContractState.Idle)
+                        if (m_Logic.ActiveContract.State == ContractState.Executing)
                         {
                             //show only rapid contract window without anything else
                             if (m_Logic.ItemData.m_contracts.Length == 1)

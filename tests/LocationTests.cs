@@ -100,6 +100,23 @@ public class LocationTests
 	}
 
 	[Fact]
+	public void TheWinterPassIsWonBeforeItsRivalAndShowsTheWinterVictory()
+	{
+		QuarterTests.Ready();
+		QuarterTests.Give(200);
+		LocationManager.Instance.StartLocation(Location.CHRISTMAS_ITEM_ID);
+		WaitForLocation(Location.CHRISTMAS_ITEM_ID);
+		Location winter = LocationManager.Instance.FindLocation(Location.CHRISTMAS_ITEM_ID);
+		Tools.Deposit(new Pay { m_Items = new[] { new ItemPrice(Oil, 50) } }, GameTransactionContextType.location);
+		Game.Run(2);
+		Assert.Equal(1, winter.TotalVictoryCount);
+
+		UIBaseWindow victory = MapPlay.Window<UILocationVictoryWinterWindow>();
+		MapPlay.Field<UIBaseButton>(victory, "m_CloseButton").gameObject.SendMessage("OnClick");
+		WaitForLocation(Location.DEFAULT_ITEM_ID);
+	}
+
+	[Fact]
 	public void ALocationIsNotStartedWithoutItsPrice()
 	{
 		QuarterTests.Ready();

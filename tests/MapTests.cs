@@ -151,6 +151,25 @@ public class MapTests : System.IDisposable
 	}
 
 	[Fact]
+	public void AMapBuildingsContractOfADropRewardShowsTheDropWhoseWindowOpens()
+	{
+		MapPlay.CloseWindows();
+		MapBuildingLogic building = MapBuildingsManager.Instance.Buildings.Single();
+		building.Restore(new Dictionary<string, object> { { "state", (int)MapBuildingState.Working } });
+		QuarterTests.Give(0, 0, new ItemPrice(75, 20));
+		MapPlay.Click(building.GetComponent<MapBuildingView>());
+		MapPlay.Click(MapPlay.Field<UIBaseButton>(MapPlay.Window<UIMapBuildingExchangeWindow>(), "m_StartButton"));
+		Assert.Equal(ContractState.Executing, building.ActiveContract.State);
+
+		MapPlay.CloseWindows();
+		MapPlay.Click(building.GetComponent<MapBuildingView>());
+		UIBaseButton drop = MapPlay.Field<UIBaseButton>(MapPlay.Window<UIMapBuildingRapidWindow>(), "m_DropItem");
+		Assert.True(drop.gameObject.activeSelf);
+		MapPlay.Click(drop);
+		Assert.NotNull(MapPlay.Window<UIMapBuildingDropWindow>());
+	}
+
+	[Fact]
 	public void AClosedZoneNextToAnOpenOneIsBoughtFromItsBalloonAndOpensItsMine()
 	{
 		MapPlay.CloseWindows();

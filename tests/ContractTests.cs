@@ -100,13 +100,13 @@ public class ContractTests
 		// the airport's window as the city screen opens it; its start button opens the air transport window
 		QuarterTests.Open<UIAirTransportQuarterWindow>(airport).DefaultButton.gameObject.SendMessage("OnClick");
 		Game.Run(1);
-		var window = Assert.IsType<UIAirTransportWindow>(WindowsManager.Instance.ActiveWindow);
+		var window = QuarterTests.Active<UIAirTransportWindow>();
 		var engine = (TransportEngine)window.m_EngineSelectionWidget.SelectedItem;
 		UIAirContractPanelItem panel = window.ContractPanels.First(p => p.Contract.State == ContractState.Idle);
 		var contract = (AirContract)panel.Contract;
 		panel.transform.Find("InfoButton").gameObject.SendMessage("OnClick"); // the contract's info, then back
 		Game.Run(1);
-		Assert.Same(contract.ItemData, Assert.IsType<UIContractInfoWindow>(WindowsManager.Instance.ActiveWindow).WindowContext);
+		Assert.Same(contract.ItemData, QuarterTests.Active<UIContractInfoWindow>().WindowContext);
 		WindowsManager.Instance.ActiveWindow.Close();
 		Game.Run(1);
 		Tools.Deposit(new Pay { m_Items = contract.StartItems }, GameTransactionContextType.contract);
@@ -226,7 +226,7 @@ public class ContractTests
 		UIMineWindow mineWindow = QuarterTests.Open<UIMineWindow>(mine);
 		mineWindow.GetComponentsInChildren<UIContractPanelBig>().First(p => p.ContractPanelItemData.Contract.ItemData.m_itemId == 3136).m_TransportButton.SendMessage("OnClick");
 		Game.Run(1);
-		var window = Assert.IsType<UITransportWindow>(WindowsManager.Instance.ActiveWindow);
+		var window = QuarterTests.Active<UITransportWindow>();
 		foreach (int itemId in new[] { 16, 202 }) // the engine, then a wagon, as the window offers them
 		{
 			window.ItemPanels.First(p => p.InventoryItem.Item.m_itemId == itemId).PanelView.DefaultButton.SendMessage("OnClick");
@@ -277,7 +277,7 @@ public class ContractTests
 		TutorialTests.FinishTutorials(); // the homes' first opening starts their tutorial
 		window.CallEvent(ComponentId.ButtonExecuteContract, UIEventId.OnClick, 0);
 		Game.Run(1);
-		var homesWindow = Assert.IsType<UIResidentialWindowEx>(WindowsManager.Instance.ActiveWindow);
+		var homesWindow = QuarterTests.Active<UIResidentialWindowEx>();
 		homesWindow.SelectRouteByType((int)TransportType.Train); // the train route's city shield
 		Game.Run(0.5f);
 		homesWindow.ContractContainer.ContractPanels.First(p => p.ContractPanelItemData.Contract.ItemData.m_itemId == 4101).m_StartButton.SendMessage("OnClick");

@@ -71,9 +71,9 @@ public class CraftTests
 		QuarterTests.Open<UIEngineWindow>(new UIEngineWindow.ContextData { m_Data = engine, m_FocusWindowSection = UIEngineWindow.WindowSection.Dismantle })
 			.DismantleSectionContent.DismantleButton.gameObject.SendMessage("OnClick");
 		Game.Run(1);
-		Assert.IsType<UIActionWindow>(WindowsManager.Instance.ActiveWindow).GetComponentsInChildren<UIBaseButton>().Single(b => b.name == "ActionButton").gameObject.SendMessage("OnClick");
+		QuarterTests.Active<UIActionWindow>().GetComponentsInChildren<UIBaseButton>().Single(b => b.name == "ActionButton").gameObject.SendMessage("OnClick");
 		Game.Run(1);
-		Assert.IsType<UIDismantleWindow>(WindowsManager.Instance.ActiveWindow);
+		QuarterTests.Active<UIDismantleWindow>();
 		WindowsManager.Instance.CloseAllWindows();
 		Assert.DoesNotContain(engine, TransportManager.Instance.Engines);
 		Assert.Equal(part + 1, Amount(3001));

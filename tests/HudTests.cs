@@ -22,16 +22,14 @@ public class HudTests
 	public void TheSettingsWindowOpensFromTheDrawerAndItsSlidersSetTheVolumes()
 	{
 		ClickInDrawer("SettingsButton");
-		var window = Assert.IsType<UISettingsWindow>(WindowsManager.Instance.ActiveWindow);
+		var window = QuarterTests.Active<UISettingsWindow>();
 		Assert.Equal(PlayerProfileManager.Instance.UserId, window.transform.Find("UserInfo/UserIdLabel").GetComponent<UILabel>().text);
 		float music = SoundManager.Instance.MusicVolume, sounds = SoundManager.Instance.SoundsVolume;
 		window.transform.Find("MusicSlider").GetComponent<UISlider>().sliderValue = 0.5f;
 		window.transform.Find("SoundSlider").GetComponent<UISlider>().sliderValue = 0.5f;
 		Assert.Equal(0.075f, SoundManager.Instance.MusicVolume, 4);
 		Assert.Equal(0.3f, SoundManager.Instance.SoundsVolume, 4);
-		window.transform.Find("CloseButton").gameObject.SendMessage("OnClick");
-		Game.Run(0.5f);
-		Assert.Null(WindowsManager.Instance.ActiveWindow);
+		QuarterTests.ClickToClose(window, window.transform.Find("CloseButton").gameObject);
 		SoundManager.Instance.MusicVolume = music;
 		SoundManager.Instance.SoundsVolume = sounds;
 	}
@@ -42,10 +40,8 @@ public class HudTests
 		string path = Application.persistentDataPath + "/screenshot.jpg";
 		File.Delete(path);
 		ClickInDrawer("ScreenshotButton");
-		var window = Assert.IsType<UIScreenshotWindow>(WindowsManager.Instance.ActiveWindow);
-		window.transform.Find("SaveToGalleryButton").gameObject.SendMessage("OnClick");
-		Game.Run(0.5f);
-		Assert.Null(WindowsManager.Instance.ActiveWindow);
+		var window = QuarterTests.Active<UIScreenshotWindow>();
+		QuarterTests.ClickToClose(window, window.transform.Find("SaveToGalleryButton").gameObject);
 		var picture = new Texture2D(1, 1);
 		Assert.True(picture.LoadImage(File.ReadAllBytes(path)));
 		Assert.Equal(Screen.width, picture.width);
@@ -60,7 +56,7 @@ public class HudTests
 		Assert.False(PlayerProfileManager.Instance.ControlCenterBuilded);
 		GUIManager.Instance.BottomHudPanel.RightPanel.m_ContractsButton.gameObject.SendMessage("OnClick");
 		Game.Run(1);
-		var window = Assert.IsType<UIInfoWindowEx>(WindowsManager.Instance.ActiveWindow);
+		var window = QuarterTests.Active<UIInfoWindowEx>();
 		Assert.Contains(window.GetComponentsInChildren<UILabel>(), l => l.text == "Needs a control centre");
 		Assert.Contains(window.GetComponentsInChildren<UILabel>(), l => l.text == "Build");
 		WindowsManager.Instance.CloseAllWindows();

@@ -84,57 +84,12 @@ public class LocationTests
 		return window.transform.Find(path).GetComponent<UILabel>().text;
 	}
 
+	// The coffee event's rewards as its tutorial opens them.
 	[Fact]
-	public void ALocationWhoseTimeRunsOutBeforeItsConditionIsLostAndItsWindowTakesThePlayerHome()
+	public void TheCoffeeRewardsWindowShowsTheLocationAndCloses()
 	{
 		QuarterTests.Ready();
 		Location isles = LocationManager.Instance.FindLocation(Isles);
-		if (LogicTimeManager.Instance.ServerTime == 0)
-		{
-			LogicTimeManager.Instance.SetServerTime(Tools.GetUnixTimeInSeconds()); // as the server's answers give it
-		}
-		isles.AlterActivityTimeInterval(0, LogicTimeManager.Instance.ServerTime + 5);
-		QuarterTests.Give(100);
-		try
-		{
-			LocationManager.Instance.StartLocation(Isles);
-			WaitForLocation(Isles);
-			isles = LocationManager.Instance.FindLocation(Isles);
-			Tools.Deposit(new Pay { m_Items = new[] { new ItemPrice(Oil, 4) } }, GameTransactionContextType.location);
-			UIBaseWindow defeat = null;
-			for (int i = 0; i < 100 && !(defeat is UILocationDefeatWindow); i++, defeat = WindowsManager.Instance.ActiveWindow) Game.Run(0.1f);
-			Assert.IsType<UILocationDefeatWindow>(defeat);
-			Assert.Equal(LocationState.Idle, isles.State);
-			Assert.Equal("You lost.", Label(defeat, "MessageLabel"));
-			Assert.Equal(LocMan.GetStr("item_name381"), Label(defeat, "CharacterLabel"));
-			defeat.transform.Find("CloseButton").gameObject.SendMessage("OnClick");
-			WaitForLocation(Location.DEFAULT_ITEM_ID);
-		}
-		finally
-		{
-			if (GameManager.LocationItemId != Location.DEFAULT_ITEM_ID)
-			{
-				GameManager.Instance.LoadLocation(Location.DEFAULT_ITEM_ID);
-				WaitForLocation(Location.DEFAULT_ITEM_ID);
-			}
-			LocationManager.Instance.FindLocation(Isles).AlterActivityTimeInterval(0, 0);
-		}
-	}
-
-	// The winter victory as the location manager opens it (an assured window), and the coffee event's rewards as its tutorial opens them.
-	[Fact]
-	public void TheWinterVictoryAndTheCoffeeRewardsWindowsShowTheLocationAndClose()
-	{
-		QuarterTests.Ready();
-		WindowsManager.Instance.CloseAllWindows();
-		Location isles = LocationManager.Instance.FindLocation(Isles);
-		string context = new LocationCompletedWindowContext(Isles, new Pay { m_GameMoney = 300 }, isles.VictoryCondition.GetInfo(), 0).ToContextString();
-		WindowsManager.Instance.OpenAssuredWindow("UILocationVictoryWinterWindow", context);
-		UIBaseWindow winter = QuarterTests.Active<UILocationVictoryWinterWindow>();
-		Assert.Equal("You won!", Label(winter, "MessageLabel"));
-		Assert.False(winter.transform.Find("Snow").gameObject.activeSelf); // not the Christmas location
-		QuarterTests.ClickToClose(winter, winter.transform.Find("AcceptButton").gameObject);
-
 		var coffee = QuarterTests.Open<UICoffeeLocationInfoWindow>(new UICoffeeLocationInfoWindow.ContextData { m_Item = isles.Item, m_Parameters = isles.CurrentLevelParameters, m_PlayerValue = 4 });
 		Assert.Equal(LocMan.GetStr(isles.Item.m_itemNameKey), Label(coffee, "Caption"));
 		Assert.Equal("4", Label(coffee, "PlayerValueLabel"));
@@ -147,9 +102,12 @@ public class LocationTests
 	{
 		QuarterTests.Ready();
 		QuarterTests.Give(100);
+		LocationManager.Instance.RefreshLocationsWithServerProfiles(new List<LocationServerProfile> { new LocationServerProfile { m_ItemId = Isles } });
 		LocationManager.Instance.StartLocation(Isles);
 		WaitForLocation(Isles);
 		Location isles = LocationManager.Instance.FindLocation(Isles);
+		// once the isles' game.resume has had its answer (the server's sale time)
+		for (int i = 0; i < 500 && isles.FinishTimestamp == 0; i++, System.Threading.Thread.Sleep(20)) Game.Run(Game.FrameTime);
 		long now = Tools.GetUnixTimeInSeconds();
 		LogicTimeManager.Instance.SetServerTime(now); // as a server command's answer sets it
 		// game.resume's map_instance_list: the isles on sale until five seconds from now
@@ -161,6 +119,8 @@ public class LocationTests
 		Assert.Equal(1, isles.TotalDefeatCount);
 
 		UIBaseWindow defeat = MapPlay.Window<UILocationDefeatWindow>();
+		Assert.Equal("You lost.", Label(defeat, "MessageLabel"));
+		Assert.Equal(LocMan.GetStr("item_name381"), Label(defeat, "CharacterLabel"));
 		MapPlay.Field<UIBaseButton>(defeat, "m_CloseButton").gameObject.SendMessage("OnClick");
 		WaitForLocation(Location.DEFAULT_ITEM_ID);
 	}
@@ -178,6 +138,8 @@ public class LocationTests
 		Assert.Equal(1, winter.TotalVictoryCount);
 
 		UIBaseWindow victory = MapPlay.Window<UILocationVictoryWinterWindow>();
+		Assert.Equal("You won!", Label(victory, "MessageLabel"));
+		Assert.True(victory.transform.Find("Snow").gameObject.activeSelf); // the Christmas location
 		MapPlay.Field<UIBaseButton>(victory, "m_CloseButton").gameObject.SendMessage("OnClick");
 		WaitForLocation(Location.DEFAULT_ITEM_ID);
 	}

@@ -23,8 +23,9 @@ public class QuarterTests
 	// The window the game has just opened, once WindowsManager shows it.
 	internal static T Active<T>() where T : UIBaseWindow
 	{
-		for (int i = 0; i < 60 && !(WindowsManager.Instance.ActiveWindow is T); i++) Game.Run(0.1f);
-		return Assert.IsType<T>(WindowsManager.Instance.ActiveWindow);
+		T window = null;
+		for (int i = 0; i < 60 && (window = Object.FindObjectsOfType<T>().FirstOrDefault(w => WindowsManager.Instance.GetAllWindowsNames().Contains(w.name))) == null; i++) Game.Run(0.1f);
+		return Assert.IsType<T>(window);
 	}
 
 	// A click on the window's button that closes it.

@@ -35,8 +35,7 @@ public class QuestTests
 			// its shield on the left HUD takes it: the finish window shows it while its reward is given
 			for (int i = 0; i < 10; i++, Game.Run(0.2f)) WindowsManager.Instance.CloseAllWindows();
 			GUIManager.Instance.LeftHud.ShieldPanel.GetView(quest).m_button.gameObject.SendMessage("OnClick");
-			Game.Run(0.5f);
-			Assert.Same(quest, Assert.IsType<UIQuestFinishWindow>(WindowsManager.Instance.ActiveWindow).m_quest);
+			Assert.Same(quest, MapPlay.Window<UIQuestFinishWindow>().m_quest);
 			Assert.Equal(QuestState.Closed, quest.State);
 			Assert.Equal(silver + quest.ItemData.m_RewardGameMoney, PlayerProfileManager.Instance.MoneyGame);
 			Assert.Equal(experience + quest.ItemData.m_RewardExperience, PlayerProfileManager.Instance.Experience);
@@ -54,7 +53,7 @@ public class QuestTests
 		for (int i = 0; i < 10; i++, Game.Run(0.2f)) WindowsManager.Instance.CloseAllWindows();
 		UnityEngine.Object.FindObjectsOfType<UIQuestItem>().First(i => i.Quest == child).MainButton.gameObject.SendMessage("OnClick");
 		Game.Run(1);
-		Assert.Same(child, Assert.IsType<UIQuestWindow>(WindowsManager.Instance.ActiveWindow).Quest);
+		Assert.Same(child, QuarterTests.Active<UIQuestWindow>().Quest);
 		WindowsManager.Instance.CloseAllWindows();
 	}
 

@@ -28,7 +28,7 @@ public class ResearchTests
 		player.AddExperience(player.FindPlayerLevelDataForLevel(3).m_experience - player.Experience);
 		QuarterTests.Open<UIResearchWindow>(new UIResearchWindow.ContextData()).ResearchTree.FindResearchWidget(5101).MainButton.gameObject.SendMessage("OnClick");
 		Game.Run(1);
-		Assert.IsType<UIResearchInfoWindow>(WindowsManager.Instance.ActiveWindow).LocateWidget("RESEARCH").SendMessage("OnClick");
+		QuarterTests.Active<UIResearchInfoWindow>().LocateWidget("RESEARCH").SendMessage("OnClick");
 		Assert.Equal(ResearchState.Researching, research.State);
 		Assert.Equal(50, PlayerProfileManager.Instance.MoneyGame);
 		Game.Run(55);

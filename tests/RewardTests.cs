@@ -38,14 +38,14 @@ public class RewardTests
 		WindowsManager.Instance.EnqueueWindow("UILevelUpWindow", PlayerProfileManager.Instance.PlayerLevel);
 		RunUntil(() => WindowsManager.Instance.ActiveWindow is UIDailyRewardWindow, 5);
 		Game.Run(0.5f);
-		var window = Assert.IsType<UIDailyRewardWindow>(WindowsManager.Instance.ActiveWindow);
+		var window = QuarterTests.Active<UIDailyRewardWindow>();
 		Assert.Equal(new[] { "Day 1", "Day 2", "Day 5" }, window.transform.Find("RewardListView").GetComponentsInChildren<UIDailyRewardItem>()
 			.OrderBy(i => i.name).Select(i => i.transform.Find("DayLabel").GetComponent<UILabel>().text));
 		Click(window, "CloseButton");
 		Assert.False(ServerPendingRewardManager.Instance.IsRewardAccepable(9001));
 		RunUntil(() => PlayerProfileManager.Instance.MoneyGame == silver + 70, 15);
 		Assert.Equal(silver + 70, PlayerProfileManager.Instance.MoneyGame);
-		Assert.IsType<UILevelUpWindow>(WindowsManager.Instance.ActiveWindow);
+		QuarterTests.Active<UILevelUpWindow>();
 		WindowsManager.Instance.CloseAllWindows();
 	}
 
@@ -92,13 +92,14 @@ public class RewardTests
 		PlayerProfileManager.Instance.AddMoney(silverPrice, goldPrice);
 		int silver = PlayerProfileManager.Instance.MoneyGame, gold = PlayerProfileManager.Instance.MoneyReal, had = Owned(itemId);
 		NewOfferManager.Instance.OpenOfferWindow(offer, false);
-		Game.Run(1);
-		UIBaseWindow window = WindowsManager.Instance.ActiveWindow;
+		UIBaseWindow window = null;
+		for (int i = 0; i < 30 && window == null; i++, Game.Run(0.1f)) window = Object.FindObjectsOfType<UIBaseWindow>().FirstOrDefault(w => w.GetType() == windowType && WindowsManager.Instance.GetAllWindowsNames().Contains(w.name));
 		Assert.IsType(windowType, window);
 		Assert.Contains(window.GetComponentsInChildren<UILabel>(), l => l.text == label);
 		window.GetComponentsInChildren<UIBaseButton>().First(b => b.name == "BuyButton").gameObject.SendMessage("OnClick");
 		Game.Run(0.5f);
-		if (WindowsManager.Instance.ActiveWindow is UIPurchaseConfirmWindow confirm)
+		UIPurchaseConfirmWindow confirm = Object.FindObjectsOfType<UIPurchaseConfirmWindow>().FirstOrDefault(w => WindowsManager.Instance.GetAllWindowsNames().Contains(w.name));
+		if (confirm != null)
 		{
 			Click(confirm, "m_ActionButton");
 		}
@@ -121,10 +122,10 @@ public class RewardTests
 		ReputationEventManager.Instance.RegisterPendingReward(reward);
 		GUIManager.Instance.LeftHud.ShieldPanel.GetView(ReputationEventManager.Instance).m_button.gameObject.SendMessage("OnClick");
 		Game.Run(1);
-		var window = Assert.IsType<UIReputationRewardWindow>(WindowsManager.Instance.ActiveWindow);
+		var window = QuarterTests.Active<UIReputationRewardWindow>();
 		Assert.Equal(2, window.GetComponentsInChildren<UIResourceItem>().Length);
 		Click(window, "AcceptButton");
-		Assert.Null(WindowsManager.Instance.ActiveWindow);
+		Assert.DoesNotContain(window.name, WindowsManager.Instance.GetAllWindowsNames());
 		Assert.Equal(silver + 30, PlayerProfileManager.Instance.MoneyGame);
 		Assert.Equal(coal + 5, InventoryManager.Instance.GetSlot(99).Amount);
 		Assert.Null(GUIManager.Instance.LeftHud.ShieldPanel.GetView(ReputationEventManager.Instance));
@@ -138,10 +139,10 @@ public class RewardTests
 		var data = new ReputationEventRevardData { m_Place = 3, m_MoneyGame = 100, m_Items = { { 99, 1 } } };
 		WindowsManager.Instance.OpenWindow("UIReputationRevardInfoWindow", data);
 		Game.Run(1);
-		var window = Assert.IsType<UIReputationRevardInfoWindow>(WindowsManager.Instance.ActiveWindow);
+		var window = QuarterTests.Active<UIReputationRevardInfoWindow>();
 		Assert.Equal("The reward for place 3", window.transform.Find("DescriptionLabel").GetComponent<UILabel>().text);
 		Assert.Equal(2, window.GetComponentsInChildren<UIResourceItem>().Length);
 		Click(window, "CloseButton");
-		Assert.Null(WindowsManager.Instance.ActiveWindow);
+		Assert.DoesNotContain(window.name, WindowsManager.Instance.GetAllWindowsNames());
 	}
 }

@@ -34,11 +34,12 @@ public class ServerTests
 	{
 		TutorialTests.FinishTutorials();
 		PlayerProfileManager player = PlayerProfileManager.Instance;
-		Game.Manager.Store();
+		Game.Manager.StoreImmediate();
+		int silver = player.MoneyGame; // as saved (the game goes on while the answer comes)
 		Game.Manager.StorageController.SendProfileToServer(true);
 		LoadProfileCommand load = Send(new LoadProfileCommand(player.UserId));
 		Assert.Equal(player.UserId, load.Metadata.UserId);
-		Assert.Equal(player.MoneyGame, load.Metadata.Silver);
+		Assert.Equal(silver, load.Metadata.Silver);
 		Assert.Equal(player.UserId, ((Dictionary<string, object>)((Dictionary<string, object>)load.Profile["PlayerProfileManager"])["player_data"])["user_id"]);
 		Assert.Null(Send(new LoadProfileCommand(Guid.NewGuid().ToString())).Profile);
 	}

@@ -10,9 +10,8 @@ public class ShopTests
 		TutorialTests.FinishTutorials();
 		WindowsManager.Instance.CloseAllWindows();
 		WindowsManager.Instance.OpenWindow("UIShopWindow", new UIShopWindow.Context { m_ShopSection = section });
-		for (int i = 0; i < 60 && !(WindowsManager.Instance.ActiveWindow is UIShopWindow); i++) Game.Run(0.1f);
+		var shop = QuarterTests.Active<UIShopWindow>();
 		Game.Run(0.2f);
-		var shop = (UIShopWindow)WindowsManager.Instance.ActiveWindow;
 		shop.ItemPanels.Single(p => p.ItemData != null && p.ItemData.m_itemId == itemId).BuyButton.gameObject.SendMessage("OnClick");
 		for (int i = 0; i < 10 && WindowsManager.Instance.ActiveWindow is UIShopWindow; i++) Game.Run(0.1f);
 		if (WindowsManager.Instance.ActiveWindow is UIPurchaseConfirmWindow confirm)
@@ -78,12 +77,12 @@ public class ShopTests
 		WindowsManager.Instance.CloseAllWindows();
 		WindowsManager.Instance.OpenWindow("UIShopWindow", new UIShopWindow.Context { m_ShopSection = ShopSection.Administrator });
 		Game.Run(1);
-		var shop = Assert.IsType<UIShopWindow>(WindowsManager.Instance.ActiveWindow);
+		var shop = QuarterTests.Active<UIShopWindow>();
 		for (int i = 0; i < 2; i++)
 		{
 			shop.ItemPanels.Single(p => p.ItemData != null && p.ItemData.m_itemId == 602).BuyButton.gameObject.SendMessage("OnClick");
 			Game.Run(0.5f);
-			Assert.IsType<UIPurchaseConfirmWindow>(WindowsManager.Instance.ActiveWindow).transform.Find("m_ActionButton").gameObject.SendMessage("OnClick");
+			QuarterTests.Active<UIPurchaseConfirmWindow>().transform.Find("m_ActionButton").gameObject.SendMessage("OnClick");
 			Game.Run(0.5f);
 			Assert.Equal(new[] { "UIShopWindow" }, WindowsManager.Instance.GetAllWindowsNames());
 		}
@@ -101,13 +100,13 @@ public class ShopTests
 		WindowsManager.Instance.CloseAllWindows();
 		WindowsManager.Instance.OpenWindow("UIShopWindow", new UIShopWindow.Context { m_ShopSection = ShopSection.Special });
 		Game.Run(1);
-		var shop = Assert.IsType<UIShopWindow>(WindowsManager.Instance.ActiveWindow);
+		var shop = QuarterTests.Active<UIShopWindow>();
 		shop.ItemPanels.Single(p => p.ItemData != null && p.ItemData.m_itemId == 704).BuyButton.gameObject.SendMessage("OnClick");
 		Game.Run(0.5f);
-		var preview = Assert.IsType<UIBuyGoldTrainWindow>(WindowsManager.Instance.ActiveWindow);
+		var preview = QuarterTests.Active<UIBuyGoldTrainWindow>();
 		preview.GetComponentInChildren<UIGoldTrainWindowBottomPanel>().m_BuyButton.gameObject.SendMessage("OnClick");
 		Game.Run(0.5f);
-		Assert.IsType<UIPurchaseConfirmWindow>(WindowsManager.Instance.ActiveWindow).transform.Find("m_ActionButton").gameObject.SendMessage("OnClick");
+		QuarterTests.Active<UIPurchaseConfirmWindow>().transform.Find("m_ActionButton").gameObject.SendMessage("OnClick");
 		Game.Run(1);
 		Assert.Equal(0, PlayerProfileManager.Instance.MoneyReal);
 		Assert.Equal(engines + 1, TransportManager.Instance.Engines.Count(e => e.ItemData.m_itemId == 17));
@@ -136,7 +135,7 @@ public class ShopTests
 		int went = 0;
 		Assert.False(Tools.CheckWithdraw(new Pay { m_Items = new[] { new ItemPrice(75, wood + 30) } }, null, null, () => went++));
 		Game.Run(1);
-		Assert.IsType<UITinyShopWindow>(WindowsManager.Instance.ActiveWindow).GetComponentInChildren<UITinyShopWindowItem>().transform.Find("BuyButton").gameObject.SendMessage("OnClick");
+		QuarterTests.Active<UITinyShopWindow>().GetComponentInChildren<UITinyShopWindowItem>().transform.Find("BuyButton").gameObject.SendMessage("OnClick");
 		Game.Run(1);
 		Assert.Equal(1, went); // the purchase goes on once
 		Assert.Equal(wood + 30, TransportTests.Amount(75));

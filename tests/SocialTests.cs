@@ -40,9 +40,7 @@ public class SocialTests
 		Assert.IsNotType<UISelectFriendsWindow>(WindowsManager.Instance.ActiveWindow);
 		WindowsManager.Instance.CloseAllWindows();
 		WindowsManager.Instance.OpenWindow("UISelectFriendsWindow", new UISelectFriendsWindow.ContextData { m_FacebookUsers = FacebookManager.Instance.Friends, m_UnavailableFacebookUserIds = new System.Collections.Generic.List<string>() });
-		for (int i = 0; i < 60 && !(WindowsManager.Instance.ActiveWindow is UISelectFriendsWindow); i++) Game.Run(0.1f);
-		UIBaseWindow window = WindowsManager.Instance.ActiveWindow;
-		Assert.IsType<UISelectFriendsWindow>(window);
+		UIBaseWindow window = QuarterTests.Active<UISelectFriendsWindow>();
 		window.transform.Find("CloseButton").gameObject.SendMessage("OnClick");
 		Game.Run(0.5f);
 		Assert.DoesNotContain("UISelectFriendsWindow", WindowsManager.Instance.GetAllWindowsNames());

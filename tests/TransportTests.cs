@@ -13,9 +13,8 @@ public class TransportTests
 		TutorialTests.FinishTutorials();
 		WindowsManager.Instance.CloseAllWindows();
 		WindowsManager.Instance.OpenWindow("UICraftWindow", new UICraftWindow.ContextData(), true, false);
-		for (int i = 0; i < 60 && !(WindowsManager.Instance.ActiveWindow is UICraftWindow); i++) Game.Run(0.1f);
+		var window = QuarterTests.Active<UICraftWindow>();
 		Game.Run(0.2f);
-		var window = (UICraftWindow)WindowsManager.Instance.ActiveWindow;
 		window.SectionSelector.SectionButtons.Single(b => b.SectionId == (int)section).gameObject.SendMessage("OnClick");
 		Game.Run(0.2f);
 		Assert.True(window.ItemSelector.Widgets.Single(w => ((BaseItem)w.Data).m_itemId == itemId).gameObject.activeInHierarchy);
@@ -65,7 +64,7 @@ public class TransportTests
 		UIMineWindow mineWindow = QuarterTests.Open<UIMineWindow>(mine);
 		mineWindow.GetComponentsInChildren<UIContractPanelBig>().First(p => p.ContractPanelItemData.Contract.ItemData.m_itemId == 3136).m_TransportButton.SendMessage("OnClick");
 		Game.Run(1);
-		var window = Assert.IsType<UITransportWindow>(WindowsManager.Instance.ActiveWindow);
+		var window = QuarterTests.Active<UITransportWindow>();
 		window.ItemPanels.First(p => p.InventoryItem.Item.m_itemId == 16).PanelView.DefaultButton.SendMessage("OnClick");
 		Game.Run(0.5f);
 
@@ -95,15 +94,14 @@ public class TransportTests
 		WindowsManager.Instance.CloseAllWindows();
 		GUIManager.Instance.BottomHudPanel.RightPanel.m_DepoButton.gameObject.SendMessage("OnClick");
 		Game.Run(1);
-		var depot = Assert.IsType<UIDepoWindow>(WindowsManager.Instance.ActiveWindow);
+		var depot = QuarterTests.Active<UIDepoWindow>();
 		TutorialTests.FinishTutorials(); // the depot's tutorial, on its first opening
 		depot.transform.Find("Sections/Hangar").gameObject.SendMessage("OnClick");
 		Game.Run(0.5f);
 		UIItemPanel assemble = depot.GetComponentsInChildren<UIItemPanel>().First(p => p.gameObject.activeInHierarchy && p.PanelType == UIItemPanel.UIItemPanelType.assemble);
 		Assert.Equal(TransportInventorySection.Air, assemble.Section);
 		assemble.GetComponent<UIItemPanelView>().m_MainButton.gameObject.SendMessage("OnClick");
-		for (int i = 0; i < 60 && !(WindowsManager.Instance.ActiveWindow is UICraftWindow); i++) Game.Run(0.1f);
-		var craft = Assert.IsType<UICraftWindow>(WindowsManager.Instance.ActiveWindow);
+		var craft = QuarterTests.Active<UICraftWindow>();
 		Assert.Equal(UICraftWindow.WindowSection.Air, craft.CurrentSection);
 		WindowsManager.Instance.CloseAllWindows();
 	}
@@ -122,7 +120,7 @@ public class TransportTests
 		WindowsManager.Instance.CloseAllWindows();
 		GUIManager.Instance.BottomHudPanel.RightPanel.m_DepoButton.gameObject.SendMessage("OnClick");
 		Game.Run(1);
-		var depot = Assert.IsType<UIDepoWindow>(WindowsManager.Instance.ActiveWindow);
+		var depot = QuarterTests.Active<UIDepoWindow>();
 		TutorialTests.FinishTutorials();
 		depot.HiglightEngineById(washed.Id, false);
 		Game.Run(1);
@@ -130,7 +128,7 @@ public class TransportTests
 		Assert.True(panel.m_SpecialButton.gameObject.activeInHierarchy);
 		panel.m_SpecialButton.gameObject.SendMessage("OnClick");
 		Game.Run(1);
-		var exchange = Assert.IsType<UIExchangeEngineWindow>(WindowsManager.Instance.ActiveWindow);
+		var exchange = QuarterTests.Active<UIExchangeEngineWindow>();
 		exchange.DefaultButton.gameObject.SendMessage("OnClick");
 		Game.Run(1);
 		Assert.DoesNotContain(washed, TransportManager.Instance.Engines);

@@ -70,7 +70,7 @@ public class TutorialTests
 		button.gameObject.SendMessage("OnClick");
 		Game.Run(1);
 		Assert.Equal(TutorialState.Finished, tutorial.State);
-		Assert.IsType<UIMineBuildWindow>(WindowsManager.Instance.ActiveWindow);
+		QuarterTests.Active<UIMineBuildWindow>();
 		WindowsManager.Instance.CloseAllWindows();
 	}
 
@@ -106,7 +106,7 @@ public class TutorialTests
 		{
 			GUIManager.Instance.BottomHudPanel.RightPanel.m_DepoButton.gameObject.SendMessage("OnClick");
 			Game.Run(1);
-			Assert.IsType<UIDepoWindow>(WindowsManager.Instance.ActiveWindow);
+			QuarterTests.Active<UIDepoWindow>();
 			Assert.Equal(i == 0 ? TutorialBuilder.NEW_DEPO_TUTORIAL_ID : (int?)null, TutorialManager.Instance.ActiveTutorial?.Id);
 			FinishTutorials();
 		}

@@ -17,6 +17,20 @@ public class TutorialTests
 		Assert.Null(TutorialManager.Instance.ActiveTutorial);
 	}
 
+	// Plays a running tutorial as its messages say (clicks the tutorial button wherever it shows) until it is over, and
+	// checks that it got through its phases to the last: a failing phase would end it early.
+	internal static void DriveToEnd(Tutorial tutorial, IEnumerable<TutorialPhase> source, float seconds = 60)
+	{
+		var phases = new List<string>();
+		tutorial.PhaseFinishEvent += (t, p) => phases.Add(p.GetType().Name);
+		for (float time = 0; time < seconds && tutorial.State != TutorialState.Finished; time += 0.5f, Game.Run(0.5f))
+			GUIManager.Instance.TutorialButton.GetComponentsInChildren<UITutorialButton>().FirstOrDefault(b => b.gameObject.activeInHierarchy)?.gameObject.SendMessage("OnClick");
+		List<string> all = source.Select(p => p.GetType().Name).ToList();
+		Assert.NotEmpty(phases);
+		Assert.Equal(all.Skip(all.Count - phases.Count), phases); // those done before the drive began aside
+		Assert.Equal(TutorialState.Finished, tutorial.State);
+	}
+
 	[Fact]
 	public void TheFirstTutorialRunsItsPhasesInOrderBlocksSavingAndDoesNotRestartOnceDone()
 	{
@@ -110,6 +124,27 @@ public class TutorialTests
 			Assert.Equal(i == 0 ? TutorialBuilder.NEW_DEPO_TUTORIAL_ID : (int?)null, TutorialManager.Instance.ActiveTutorial?.Id);
 			FinishTutorials();
 		}
+		WindowsManager.Instance.CloseAllWindows();
+	}
+
+	[Fact]
+	public void TheDepotTutorialRunsToItsEndWithAFreeEngineInAStationSlotAndOneInReserve()
+	{
+		FinishTutorials();
+		MapPlay.Station(RouteManager.Instance.GetRoute(1)); // city 1001's train station: its slots
+		System.Func<bool, bool> free = exploitable => TransportManager.Instance.Engines.Any(e => e.Type == TransportType.Train && !e.Broken && !e.Occupied && e.Exploitable == exploitable);
+		for (int i = 0; i < 4 && !(free(true) && free(false)); i++)
+			TransportTests.NewEngine(16);
+		var profile = new Dictionary<string, object>();
+		TutorialManager.Instance.Store(profile);
+		profile["completed"] = ((List<object>)profile["completed"]).Where(id => (int)id != TutorialBuilder.NEW_DEPO_TUTORIAL_ID).ToList();
+		TutorialManager.Instance.Restore(profile);
+		GUIManager.Instance.BottomHudPanel.RightPanel.m_DepoButton.gameObject.SendMessage("OnClick");
+		Game.Run(0.2f);
+		Tutorial tutorial = TutorialManager.Instance.ActiveTutorial;
+		Assert.Equal(TutorialBuilder.NEW_DEPO_TUTORIAL_ID, tutorial.Id);
+		DriveToEnd(tutorial, new NewDepoTutorialPhases());
+		Assert.IsType<UIDepoWindow>(WindowsManager.Instance.ActiveWindow);
 		WindowsManager.Instance.CloseAllWindows();
 	}
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Drameren;
 using UnityEngine;
 using Xunit;
 
@@ -29,6 +30,25 @@ public class TutorialTests
 		Assert.NotEmpty(phases);
 		Assert.Equal(all.Skip(all.Count - phases.Count), phases); // those done before the drive began aside
 		Assert.Equal(TutorialState.Finished, tutorial.State);
+	}
+
+	// The tutorial started as the game starts it: not among the completed ones, and its quest among the actual quests (as
+	// when a stored profile has its parents closed); then played to its end. The actual quests are put back after.
+	internal static void PlayQuestTutorial(int tutorialId, int questItemId, IEnumerable<TutorialPhase> source, float seconds = 60)
+	{
+		FinishTutorials();
+		var profile = new Dictionary<string, object>();
+		TutorialManager.Instance.Store(profile);
+		profile["completed"] = ((List<object>)profile["completed"]).Where(id => (int)id != tutorialId).ToList();
+		TutorialManager.Instance.Restore(profile);
+		QuestManager.Instance.ActualQuests.Add(QuestManager.Instance.GetQuest(questItemId));
+		Game.Run(0.1f);
+		Tutorial tutorial = TutorialManager.Instance.ActiveTutorial;
+		Assert.Equal(tutorialId, tutorial?.Id);
+		DriveToEnd(tutorial, source, seconds);
+		WindowsManager.Instance.CloseAllWindows();
+		QuestManager.Instance.RefreshActualQuests();
+		FinishTutorials();
 	}
 
 	[Fact]
@@ -146,5 +166,14 @@ public class TutorialTests
 		DriveToEnd(tutorial, new NewDepoTutorialPhases());
 		Assert.IsType<UIDepoWindow>(WindowsManager.Instance.ActiveWindow);
 		WindowsManager.Instance.CloseAllWindows();
+	}
+
+	[Fact]
+	public void TheResearchTutorialRunsToItsEndFromItsQuest()
+	{
+		TransportTests.NewEngine(14); // the steam engine, not modified
+		PlayerProfileManager player = PlayerProfileManager.Instance; // at the level its quest asks, that opens the research
+		Tools.Deposit(new Pay { m_Experience = System.Math.Max(0, player.FindPlayerLevelDataForLevel(QuestManager.Instance.GetQuest(TutorialBuilder.RESEARCH_TUTORIAL_QUEST_ITEM_ID).ItemData.PlayerLevel).m_experience - player.Experience) }, GameTransactionContextType.quarter);
+		PlayQuestTutorial(TutorialBuilder.RESEARCH_TUTORIAL_ID, TutorialBuilder.RESEARCH_TUTORIAL_QUEST_ITEM_ID, new ResearchTutorialPhases(0));
 	}
 }

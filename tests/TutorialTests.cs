@@ -176,4 +176,10 @@ public class TutorialTests
 		Tools.Deposit(new Pay { m_Experience = System.Math.Max(0, player.FindPlayerLevelDataForLevel(QuestManager.Instance.GetQuest(TutorialBuilder.RESEARCH_TUTORIAL_QUEST_ITEM_ID).ItemData.PlayerLevel).m_experience - player.Experience) }, GameTransactionContextType.quarter);
 		PlayQuestTutorial(TutorialBuilder.RESEARCH_TUTORIAL_ID, TutorialBuilder.RESEARCH_TUTORIAL_QUEST_ITEM_ID, new ResearchTutorialPhases(0));
 	}
+
+	[Fact]
+	public void TheAirTutorialRunsToItsEndFromItsQuest()
+	{
+		PlayQuestTutorial(TutorialBuilder.AIR_TUTORIAL_ID, TutorialBuilder.AIR_TUTORIAL_QUEST_ITEM_ID, new AirTutorialPhases(0));
+	}
 }

@@ -63,15 +63,15 @@ public class ContractTests
 	{
 		BaseQuarterLogic airport = Built(108);
 		Tools.Deposit(new Pay { m_Items = new[] { new ItemPrice(746, 1) } }, GameTransactionContextType.contract);
-		CityScreenLogic city = CityScreenManager.Instance.GetCity(1001);
-		int reputation = city.m_reputation;
 		// the airport's window as the city screen opens it; its start button opens the air transport window
 		QuarterTests.Open<UIAirTransportQuarterWindow>(airport).DefaultButton.gameObject.SendMessage("OnClick");
 		Game.Run(1);
 		var window = Assert.IsType<UIAirTransportWindow>(WindowsManager.Instance.ActiveWindow);
 		var engine = (TransportEngine)window.m_EngineSelectionWidget.SelectedItem;
-		UIAirContractPanelItem panel = window.ContractPanels.First(p => p.Contract.State == ContractState.Idle);
-		var contract = (AirContract)panel.Contract;
+		UIAirContractPanelItem panel = window.ContractPanels.First(p => p.Contract.State == ContractState.Idle && p.Contract.ItemData.m_itemId == 4201);
+		var contract = (AirContract)panel.Contract; // the air contracts are the same in each airport: its city is the one it was made for
+		CityScreenLogic city = CityScreenManager.Instance.GetCity(contract.ContractData.m_CityItemId);
+		int reputation = city.m_reputation;
 		panel.transform.Find("InfoButton").gameObject.SendMessage("OnClick"); // the contract's info, then back
 		Game.Run(1);
 		Assert.Same(contract.ItemData, Assert.IsType<UIContractInfoWindow>(WindowsManager.Instance.ActiveWindow).WindowContext);
@@ -91,7 +91,7 @@ public class ContractTests
 
 		Assert.True(ContractRewardUtility.CollectContractReward(contract, Vector3.zero));
 		Assert.Equal(oil + 10, Amount(76));
-		Assert.Equal(System.Math.Min(reputation + Tools.GetReputationAmount(1001, new[] { new ItemPrice(76, 10) }), city.m_maxReputationForCurrentLevel), city.m_reputation);
+		Assert.Equal(System.Math.Min(reputation + Tools.GetReputationAmount(city.CityItemId, new[] { new ItemPrice(76, 10) }), city.m_maxReputationForCurrentLevel), city.m_reputation);
 		Game.Run(1);
 		Assert.False(engine.Occupied);
 	}

@@ -173,13 +173,20 @@ public class TutorialTests
 	{
 		TransportTests.NewEngine(14); // the steam engine, not modified
 		PlayerProfileManager player = PlayerProfileManager.Instance; // at the level its quest asks, that opens the research
+		var before = new Dictionary<string, object>();
+		player.Store(before);
 		Tools.Deposit(new Pay { m_Experience = System.Math.Max(0, player.FindPlayerLevelDataForLevel(QuestManager.Instance.GetQuest(TutorialBuilder.RESEARCH_TUTORIAL_QUEST_ITEM_ID).ItemData.PlayerLevel).m_experience - player.Experience) }, GameTransactionContextType.quarter);
 		PlayQuestTutorial(TutorialBuilder.RESEARCH_TUTORIAL_ID, TutorialBuilder.RESEARCH_TUTORIAL_QUEST_ITEM_ID, new ResearchTutorialPhases(0));
+		player.Restore(before); // back at the level the other tests know
 	}
 
 	[Fact]
 	public void TheAirTutorialRunsToItsEndFromItsQuest()
 	{
 		PlayQuestTutorial(TutorialBuilder.AIR_TUTORIAL_ID, TutorialBuilder.AIR_TUTORIAL_QUEST_ITEM_ID, new AirTutorialPhases(0));
+		// the flight it started (when there was a plane for it) lands and is paid, so the airports are free again
+		Game.Run(301);
+		foreach (Contract contract in ContractManager.Instance.AirContracts.Where(c => c.State == ContractState.WaitingForClose))
+			ContractRewardUtility.CollectContractReward(contract, Vector3.zero);
 	}
 }

@@ -28,7 +28,7 @@ public class TutorialTests
 			GUIManager.Instance.TutorialButton.GetComponentsInChildren<UITutorialButton>().FirstOrDefault(b => b.gameObject.activeInHierarchy)?.gameObject.SendMessage("OnClick");
 		List<string> all = source.Select(p => p.GetType().Name).ToList();
 		Assert.NotEmpty(phases);
-		Assert.Equal(all.Skip(all.Count - phases.Count), phases); // those done before the drive began aside
+		Assert.Equal(string.Join(", ", all.Skip(all.Count - phases.Count)), string.Join(", ", phases)); // those done before the drive began aside
 		Assert.Equal(TutorialState.Finished, tutorial.State);
 	}
 
@@ -188,5 +188,17 @@ public class TutorialTests
 		Game.Run(301);
 		foreach (Contract contract in ContractManager.Instance.AirContracts.Where(c => c.State == ContractState.WaitingForClose))
 			ContractRewardUtility.CollectContractReward(contract, Vector3.zero);
+	}
+
+	[Fact]
+	public void TheMineEmployeeTutorialRunsToItsEndFromItsQuest()
+	{
+		MapPlay.CloseWindows();
+		MapPlay.WorkingMine(1); // group 1's coal mine works on its route, so group 10's new coal mine waits for its administrator
+		MapPlay.Mine(14, MineState.WaitAdministrator);
+		TransportTests.NewEngine(16); // and a train for its contracts, in the station's slot
+		QuarterTests.Give(0, 0, new ItemPrice(201, 1));
+		PlayQuestTutorial(TutorialBuilder.MINE_EMPLOYE_TUTORIAL_ID, TutorialBuilder.MINE_EMPLOYE_TUTORIAL_QUEST_ITEM_ID, new MineEmployeeTutorialPhases(0));
+		MapPlay.Reset();
 	}
 }

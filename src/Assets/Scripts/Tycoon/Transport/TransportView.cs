@@ -30,6 +30,7 @@ public class TransportView : MonoBehaviour
 		GameObject prefab = Drameren.Tools.CreateTransportPrefab(itemId, defaultName);
 		GameObject segment = prefab != null ? Drameren.Tools.Instantiate(prefab, gameObject) : new GameObject(defaultName);
 		segment.transform.parent = transform;
+		segment.AddComponent<TransportSegment>().View = this;
 		m_Segments.Add(segment.transform);
 	}
 

@@ -210,7 +210,7 @@ public class MineTests : System.IDisposable
 		MapPlay.CloseWindows();
 		MapPlay.Zone(3802, true);
 		MapPlay.WorkingMine(1);
-		MineLogic mine = MapPlay.Mine(13, MineState.Building, 0, 1);
+		MineLogic mine = MapPlay.Mine(14, MineState.Building, 0, 1);
 		Game.Run(2);
 		Assert.Equal(MineState.WaitAdministrator, mine.State);
 		Tools.Deposit(new Pay { m_Items = new List<ItemPrice> { new ItemPrice(601, 1) } }, GameTransactionContextType.mine);

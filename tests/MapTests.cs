@@ -105,7 +105,7 @@ public class MapTests : System.IDisposable
 		GameManager game = Game.Manager;
 
 		Assert.Equal(new[] { 11, 12, 13, 14 }, game.m_mineContainer.GetMinesLogic().Select(m => m.Id).OrderBy(i => i));
-		Assert.Equal(new[] { 1, 2, 38, 182 }, game.m_cityMapContainer.GetCities().Select(c => c.Profile.m_Id).OrderBy(i => i));
+		Assert.Equal(new[] { 1, 2, 37, 38, 182 }, game.m_cityMapContainer.GetCities().Select(c => c.Profile.m_Id).OrderBy(i => i));
 		Assert.Equal(8, RouteManager.Instance.Routes.Count());
 		Assert.Single(game.m_BridgeContainer.Bridges);
 		Assert.Single(game.m_MapBuildingContainer.Buildings);

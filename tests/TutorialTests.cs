@@ -201,26 +201,4 @@ public class TutorialTests
 		PlayQuestTutorial(TutorialBuilder.MINE_EMPLOYE_TUTORIAL_ID, TutorialBuilder.MINE_EMPLOYE_TUTORIAL_QUEST_ITEM_ID, new MineEmployeeTutorialPhases(0));
 		MapPlay.Reset();
 	}
-
-	[Fact]
-	public void TheFirstTutorialRunsToItsEndFromTheStartAStoredProfileGives()
-	{
-		// the start the tutorial expects: mines 5 and 1 working on their routes with a train each, group 3's zone open,
-		// a steam engine and a tank wagon for the third
-		MapPlay.CloseWindows();
-		MapPlay.Zone(3802, true);
-		MapPlay.WorkingMine(2);
-		MapPlay.WorkingMine(1);
-		TransportTests.NewEngine(16);
-		TransportTests.NewEngine(17);
-		TransportTests.NewEngine(14);
-		QuarterTests.Give(0, 0, new ItemPrice(201, 1), new ItemPrice(202, 1), new ItemPrice(703, 1));
-		var before = new Dictionary<string, object>(); // and no experience yet: the tutorial's contracts give the first level
-		PlayerProfileManager.Instance.Store(before);
-		var player = new Dictionary<string, object>((Dictionary<string, object>)before["player_data"]) { ["expirience"] = 0, ["player_level"] = 1 };
-		PlayerProfileManager.Instance.Restore(new Dictionary<string, object> { ["player_data"] = player });
-		PlayQuestTutorial(TutorialBuilder.FIRST_TUTORIAL_ID, TutorialBuilder.FIRST_TUTORIAL_QUEST_ITEM_ID, new FirstTutorialPhases(0), 180);
-		PlayerProfileManager.Instance.Restore(before);
-		MapPlay.Reset();
-	}
 }

@@ -114,9 +114,9 @@ public class MapTests : System.IDisposable
 	{
 		GameManager game = Game.Manager;
 
-		Assert.Equal(new[] { 11, 12, 13 }, game.m_mineContainer.GetMinesLogic().Select(m => m.Id).OrderBy(i => i));
-		Assert.Equal(2, game.m_cityMapContainer.GetCities().Length);
-		Assert.Equal(7, RouteManager.Instance.Routes.Count());
+		Assert.Equal(new[] { 11, 12, 13, 14 }, game.m_mineContainer.GetMinesLogic().Select(m => m.Id).OrderBy(i => i));
+		Assert.Equal(new[] { 1, 2, 37, 38, 182 }, game.m_cityMapContainer.GetCities().Select(c => c.Profile.m_Id).OrderBy(i => i));
+		Assert.Equal(8, RouteManager.Instance.Routes.Count());
 		Assert.Single(game.m_BridgeContainer.Bridges);
 		Assert.Single(game.m_MapBuildingContainer.Buildings);
 		Assert.Equal(2, game.m_MapQuarterContainer.Buildings.Count);
@@ -258,7 +258,7 @@ public class MineTests : System.IDisposable
 		MapPlay.CloseWindows();
 		MapPlay.Zone(3802, true);
 		MapPlay.WorkingMine(1);
-		MineLogic mine = MapPlay.Mine(13, MineState.Building, 0, 1);
+		MineLogic mine = MapPlay.Mine(14, MineState.Building, 0, 1);
 		Game.Run(2);
 		Assert.Equal(MineState.WaitAdministrator, mine.State);
 		Tools.Deposit(new Pay { m_Items = new List<ItemPrice> { new ItemPrice(601, 1) } }, GameTransactionContextType.mine);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Drameren;
 using UnityEngine;
 using Xunit;
 
@@ -15,6 +16,39 @@ public class TutorialTests
 			TutorialManager.Instance.ActiveTutorial?.Discard();
 		}
 		Assert.Null(TutorialManager.Instance.ActiveTutorial);
+	}
+
+	// Plays a running tutorial as its messages say (clicks the tutorial button wherever it shows) until it is over, and
+	// checks that it got through its phases to the last: a failing phase would end it early.
+	internal static void DriveToEnd(Tutorial tutorial, IEnumerable<TutorialPhase> source, float seconds = 60)
+	{
+		var phases = new List<string>();
+		tutorial.PhaseFinishEvent += (t, p) => phases.Add(p.GetType().Name);
+		for (float time = 0; time < seconds && tutorial.State != TutorialState.Finished; time += 0.5f, Game.Run(0.5f))
+			GUIManager.Instance.TutorialButton.GetComponentsInChildren<UITutorialButton>().FirstOrDefault(b => b.gameObject.activeInHierarchy)?.gameObject.SendMessage("OnClick");
+		List<string> all = source.Select(p => p.GetType().Name).ToList();
+		Assert.NotEmpty(phases);
+		Assert.Equal(string.Join(", ", all.Skip(all.Count - phases.Count)), string.Join(", ", phases)); // those done before the drive began aside
+		Assert.Equal(TutorialState.Finished, tutorial.State);
+	}
+
+	// The tutorial started as the game starts it: not among the completed ones, and its quest among the actual quests (as
+	// when a stored profile has its parents closed); then played to its end. The actual quests are put back after.
+	internal static void PlayQuestTutorial(int tutorialId, int questItemId, IEnumerable<TutorialPhase> source, float seconds = 60)
+	{
+		FinishTutorials();
+		var profile = new Dictionary<string, object>();
+		TutorialManager.Instance.Store(profile);
+		profile["completed"] = ((List<object>)profile["completed"]).Where(id => (int)id != tutorialId).ToList();
+		TutorialManager.Instance.Restore(profile);
+		QuestManager.Instance.ActualQuests.Add(QuestManager.Instance.GetQuest(questItemId));
+		Game.Run(0.1f);
+		Tutorial tutorial = TutorialManager.Instance.ActiveTutorial;
+		Assert.Equal(tutorialId, tutorial?.Id);
+		DriveToEnd(tutorial, source, seconds);
+		WindowsManager.Instance.CloseAllWindows();
+		QuestManager.Instance.RefreshActualQuests();
+		FinishTutorials();
 	}
 
 	[Fact]
@@ -111,5 +145,60 @@ public class TutorialTests
 			FinishTutorials();
 		}
 		WindowsManager.Instance.CloseAllWindows();
+	}
+
+	[Fact]
+	public void TheDepotTutorialRunsToItsEndWithAFreeEngineInAStationSlotAndOneInReserve()
+	{
+		FinishTutorials();
+		MapPlay.Station(RouteManager.Instance.GetRoute(1)); // city 1001's train station: its slots
+		System.Func<bool, bool> free = exploitable => TransportManager.Instance.Engines.Any(e => e.Type == TransportType.Train && !e.Broken && !e.Occupied && e.Exploitable == exploitable);
+		for (int i = 0; i < 4 && !(free(true) && free(false)); i++)
+			TransportTests.NewEngine(16);
+		var profile = new Dictionary<string, object>();
+		TutorialManager.Instance.Store(profile);
+		profile["completed"] = ((List<object>)profile["completed"]).Where(id => (int)id != TutorialBuilder.NEW_DEPO_TUTORIAL_ID).ToList();
+		TutorialManager.Instance.Restore(profile);
+		GUIManager.Instance.BottomHudPanel.RightPanel.m_DepoButton.gameObject.SendMessage("OnClick");
+		Game.Run(0.2f);
+		Tutorial tutorial = TutorialManager.Instance.ActiveTutorial;
+		Assert.Equal(TutorialBuilder.NEW_DEPO_TUTORIAL_ID, tutorial.Id);
+		DriveToEnd(tutorial, new NewDepoTutorialPhases());
+		Assert.IsType<UIDepoWindow>(WindowsManager.Instance.ActiveWindow);
+		WindowsManager.Instance.CloseAllWindows();
+	}
+
+	[Fact]
+	public void TheResearchTutorialRunsToItsEndFromItsQuest()
+	{
+		TransportTests.NewEngine(14); // the steam engine, not modified
+		PlayerProfileManager player = PlayerProfileManager.Instance; // at the level its quest asks, that opens the research
+		var before = new Dictionary<string, object>();
+		player.Store(before);
+		Tools.Deposit(new Pay { m_Experience = System.Math.Max(0, player.FindPlayerLevelDataForLevel(QuestManager.Instance.GetQuest(TutorialBuilder.RESEARCH_TUTORIAL_QUEST_ITEM_ID).ItemData.PlayerLevel).m_experience - player.Experience) }, GameTransactionContextType.quarter);
+		PlayQuestTutorial(TutorialBuilder.RESEARCH_TUTORIAL_ID, TutorialBuilder.RESEARCH_TUTORIAL_QUEST_ITEM_ID, new ResearchTutorialPhases(0));
+		player.Restore(before); // back at the level the other tests know
+	}
+
+	[Fact]
+	public void TheAirTutorialRunsToItsEndFromItsQuest()
+	{
+		PlayQuestTutorial(TutorialBuilder.AIR_TUTORIAL_ID, TutorialBuilder.AIR_TUTORIAL_QUEST_ITEM_ID, new AirTutorialPhases(0));
+		// the flight it started (when there was a plane for it) lands and is paid, so the airports are free again
+		Game.Run(301);
+		foreach (Contract contract in ContractManager.Instance.AirContracts.Where(c => c.State == ContractState.WaitingForClose))
+			ContractRewardUtility.CollectContractReward(contract, Vector3.zero);
+	}
+
+	[Fact]
+	public void TheMineEmployeeTutorialRunsToItsEndFromItsQuest()
+	{
+		MapPlay.CloseWindows();
+		MapPlay.WorkingMine(1); // group 1's coal mine works on its route, so group 10's new coal mine waits for its administrator
+		MapPlay.Mine(14, MineState.WaitAdministrator);
+		TransportTests.NewEngine(16); // and a train for its contracts, in the station's slot
+		QuarterTests.Give(0, 0, new ItemPrice(201, 1));
+		PlayQuestTutorial(TutorialBuilder.MINE_EMPLOYE_TUTORIAL_ID, TutorialBuilder.MINE_EMPLOYE_TUTORIAL_QUEST_ITEM_ID, new MineEmployeeTutorialPhases(0));
+		MapPlay.Reset();
 	}
 }

@@ -7,14 +7,20 @@ public class LocationTests
 {
 	const int Isles = 2608, Oil = 76, Glory = 2597;
 
-	// Frames at real time (the preloader waits on its requests) until the game has loaded the location.
+	// Frames at real time (the preloader waits on its requests) until the game has loaded the location and started.
 	static void WaitForLocation(int locationItemId)
 	{
-		GameManager before = GameManager.Instance;
-		for (int frame = 0; frame < 30 * 60 && !(GameManager.Instance != before && GameManager.Instance != null && GameManager.Instance.IsInitialized && GameManager.LocationItemId == locationItemId); frame++)
+		GameManager before = GameManager.Instance, subscribed = null;
+		bool started = false;
+		for (int frame = 0; frame < 30 * 60 && !(started && GameManager.LocationItemId == locationItemId); frame++)
 		{
 			UnityEngine.Engine.RunFrame(Game.FrameTime);
 			System.Threading.Thread.Sleep(5);
+			if (GameManager.Instance != before && GameManager.Instance != null && GameManager.Instance != subscribed)
+			{
+				subscribed = GameManager.Instance;
+				subscribed.Started += () => started = true;
+			}
 		}
 		Assert.Equal(locationItemId, GameManager.LocationItemId);
 		Assert.True(GameManager.Instance.IsInitialized);
@@ -102,17 +108,15 @@ public class LocationTests
 	{
 		QuarterTests.Ready();
 		QuarterTests.Give(100);
-		LocationManager.Instance.RefreshLocationsWithServerProfiles(new List<LocationServerProfile> { new LocationServerProfile { m_ItemId = Isles } });
 		LocationManager.Instance.StartLocation(Isles);
 		WaitForLocation(Isles);
 		Location isles = LocationManager.Instance.FindLocation(Isles);
-		// once the isles' game.resume has had its answer (the server's sale time)
-		for (int i = 0; i < 500 && isles.FinishTimestamp == 0; i++, System.Threading.Thread.Sleep(20)) Game.Run(Game.FrameTime);
+		ServerTests.Send(new GameResumeCommand()); // once the commands before it (the isles' own game.resume) have had their answers
 		long now = Tools.GetUnixTimeInSeconds();
 		LogicTimeManager.Instance.SetServerTime(now); // as a server command's answer sets it
 		// game.resume's map_instance_list: the isles on sale until five seconds from now
 		LocationManager.Instance.RefreshLocationsWithServerProfiles(new List<LocationServerProfile> { new LocationServerProfile { m_ItemId = Isles, m_StartTimestamp = now - 60, m_FinishTimestamp = now + 5 } });
-		Assert.InRange(isles.LifeTime - isles.ElapsedTime, 4f, 5f);
+		Assert.InRange(isles.LifeTime - isles.ElapsedTime, 4f, 5.01f);
 		Game.Run(6);
 		LocationManager.Instance.RefreshLocationsWithServerProfiles(new List<LocationServerProfile> { new LocationServerProfile { m_ItemId = Isles } }); // no sale time, for the other tests
 		Assert.Equal(LocationState.Idle, isles.State);

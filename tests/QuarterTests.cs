@@ -90,6 +90,8 @@ public class QuarterTests
 		{
 			return; // the administration was upgraded: the zone is open
 		}
+		Fresh(104); // the zone as a stored profile at this level has it
+		foreach (BuildingZoneLogic zone in city.BuildingZones) zone.UpdateState();
 		var error = new OptionalOut<GameError>();
 		Assert.False(city.StartBuildingQuarter(104, error));
 		Assert.Equal(GameErrorCode.InvalidState, error.Value.Code);

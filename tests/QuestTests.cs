@@ -32,10 +32,14 @@ public class QuestTests
 			foreach (QuestTask task in quest.Tasks) task.RapidComplete();
 			Assert.Equal(QuestState.Completed, quest.State);
 			int silver = PlayerProfileManager.Instance.MoneyGame, experience = PlayerProfileManager.Instance.Experience;
-			// its shield on the left HUD takes it: the finish window shows it while its reward is given
+			// its shield on the left HUD opens the finish window, whose button takes it
 			for (int i = 0; i < 10; i++, Game.Run(0.2f)) WindowsManager.Instance.CloseAllWindows();
 			GUIManager.Instance.LeftHud.ShieldPanel.GetView(quest).m_button.gameObject.SendMessage("OnClick");
-			Assert.Same(quest, MapPlay.Window<UIQuestFinishWindow>().m_quest);
+			UIQuestFinishWindow finish = QuarterTests.Active<UIQuestFinishWindow>();
+			Assert.Same(quest, finish.m_quest);
+			Assert.Equal(3, finish.GetComponentsInChildren<UIQuestRewardPanel>().Length); // its silver, experience and item
+			Assert.Equal(QuestState.Completed, quest.State);
+			QuarterTests.ClickToClose(finish, finish.DefaultButton.gameObject);
 			Assert.Equal(QuestState.Closed, quest.State);
 			Assert.Equal(silver + quest.ItemData.m_RewardGameMoney, PlayerProfileManager.Instance.MoneyGame);
 			Assert.Equal(experience + quest.ItemData.m_RewardExperience, PlayerProfileManager.Instance.Experience);

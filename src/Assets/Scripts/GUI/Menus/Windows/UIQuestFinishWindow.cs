@@ -66,6 +66,16 @@ public class UIQuestFinishWindow : UIBaseWindow,
         m_crossButton.OnButtonClick -= OnCloseButtonClicked;
         m_ScrollLeft.OnButtonClick -= OnScrollLeft;
         m_ScrollRight.OnButtonClick -= OnScrollRight;
+
+        // the quest is taken: its reward is given and it closes, as PhaseCloseCompletedQuests does
+        if (m_quest.State == QuestState.Completed)
+        {
+            foreach (Drop drop in m_quest.CreateDrop())
+            {
+                drop.Collect();
+            }
+            m_quest.Close();
+        }
     }
 
     private void OnCloseButtonClicked(UIBaseControl obj)

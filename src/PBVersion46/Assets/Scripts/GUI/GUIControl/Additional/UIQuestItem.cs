@@ -66,21 +66,10 @@ public class UIQuestItem : MonoBehaviour, ITestScriptEntity
 		Open(m_Quest);
 	}
 
-	// Opens the quest's window; a completed quest is taken: the finish window shows it while its reward is given
-	// and it closes, as PhaseCloseCompletedQuests does.
+	// Opens the quest's window, or for a completed quest the finish window that gives its reward.
 	public static void Open(Quest quest)
 	{
-		if (quest.State != QuestState.Completed)
-		{
-			WindowsManager.Instance.OpenWindow("UIQuestWindow", quest, true, false);
-			return;
-		}
-		WindowsManager.Instance.OpenWindow("UIQuestFinishWindow", quest, true, false);
-		foreach (Drop drop in quest.CreateDrop())
-		{
-			drop.Collect();
-		}
-		quest.Close();
+		WindowsManager.Instance.OpenWindow(quest.State == QuestState.Completed ? "UIQuestFinishWindow" : "UIQuestWindow", quest, true, false);
 	}
 
 	public void SetVisualMainInfo(bool show)

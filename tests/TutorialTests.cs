@@ -129,6 +129,19 @@ public class TutorialTests
 	}
 
 	[Fact]
+	public void TheOldDurabilityTutorialRunsToItsEndFromItsQuest()
+	{
+		TransportTests.NewEngine(16); // a train for the depot to show
+		PlayQuestTutorial(TutorialBuilder.OLD_DURABILITY_TUTORIAL_ID, TutorialBuilder.OLD_DURABILITY_TUTORIAL_ID, new OldDurabilityTutorialPhases());
+	}
+
+	[Fact]
+	public void TheOldQuarterWindowTutorialRunsToItsEndFromItsQuest()
+	{
+		PlayQuestTutorial(TutorialBuilder.OLD_QUARTER_WINDOW_TUTORIAL_ID, TutorialBuilder.OLD_QUARTER_WINDOW_TUTORIAL_ID, new OldQuarterWindowTutorialPhases());
+	}
+
+	[Fact]
 	public void TheDepotsFirstOpeningStartsTheDepotTutorialAndOnlyOnce()
 	{
 		FinishTutorials();

@@ -136,6 +136,13 @@ public class TutorialTests
 	}
 
 	[Fact]
+	public void TheOldDismantleTutorialRunsToItsEndFromItsQuest()
+	{
+		TransportTests.NewEngine(16); // an engine to dismantle
+		PlayQuestTutorial(TutorialBuilder.OLD_DISMANTLE_TUTORIAL_ID, TutorialBuilder.OLD_DISMANTLE_TUTORIAL_ID, new OldDismantleTutorialPhases());
+	}
+
+	[Fact]
 	public void TheOldQuarterWindowTutorialRunsToItsEndFromItsQuest()
 	{
 		PlayQuestTutorial(TutorialBuilder.OLD_QUARTER_WINDOW_TUTORIAL_ID, TutorialBuilder.OLD_QUARTER_WINDOW_TUTORIAL_ID, new OldQuarterWindowTutorialPhases());

@@ -143,6 +143,24 @@ public class TutorialTests
 	}
 
 	[Fact]
+	public void TheOldResearchTutorialRunsToItsEndFromItsQuest()
+	{
+		PlayAtResearchLevel(() => PlayQuestTutorial(TutorialBuilder.OLD_RESEARCH_TUTORIAL_ID, TutorialBuilder.OLD_RESEARCH_TUTORIAL_ID, new OldResearchTutorialPhases()));
+	}
+
+	// At the level the research quest asks, that opens the research; back at the level the other tests know after.
+	static void PlayAtResearchLevel(System.Action play)
+	{
+		FinishTutorials();
+		PlayerProfileManager player = PlayerProfileManager.Instance;
+		var before = new Dictionary<string, object>();
+		player.Store(before);
+		Tools.Deposit(new Pay { m_Experience = System.Math.Max(0, player.FindPlayerLevelDataForLevel(QuestManager.Instance.GetQuest(TutorialBuilder.RESEARCH_TUTORIAL_QUEST_ITEM_ID).ItemData.PlayerLevel).m_experience - player.Experience) }, GameTransactionContextType.quarter);
+		play();
+		player.Restore(before);
+	}
+
+	[Fact]
 	public void TheOldQuarterWindowTutorialRunsToItsEndFromItsQuest()
 	{
 		PlayQuestTutorial(TutorialBuilder.OLD_QUARTER_WINDOW_TUTORIAL_ID, TutorialBuilder.OLD_QUARTER_WINDOW_TUTORIAL_ID, new OldQuarterWindowTutorialPhases());
@@ -192,12 +210,7 @@ public class TutorialTests
 	public void TheResearchTutorialRunsToItsEndFromItsQuest()
 	{
 		TransportTests.NewEngine(14); // the steam engine, not modified
-		PlayerProfileManager player = PlayerProfileManager.Instance; // at the level its quest asks, that opens the research
-		var before = new Dictionary<string, object>();
-		player.Store(before);
-		Tools.Deposit(new Pay { m_Experience = System.Math.Max(0, player.FindPlayerLevelDataForLevel(QuestManager.Instance.GetQuest(TutorialBuilder.RESEARCH_TUTORIAL_QUEST_ITEM_ID).ItemData.PlayerLevel).m_experience - player.Experience) }, GameTransactionContextType.quarter);
-		PlayQuestTutorial(TutorialBuilder.RESEARCH_TUTORIAL_ID, TutorialBuilder.RESEARCH_TUTORIAL_QUEST_ITEM_ID, new ResearchTutorialPhases(0));
-		player.Restore(before); // back at the level the other tests know
+		PlayAtResearchLevel(() => PlayQuestTutorial(TutorialBuilder.RESEARCH_TUTORIAL_ID, TutorialBuilder.RESEARCH_TUTORIAL_QUEST_ITEM_ID, new ResearchTutorialPhases(0)));
 	}
 
 	[Fact]

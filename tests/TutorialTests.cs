@@ -161,6 +161,13 @@ public class TutorialTests
 	}
 
 	[Fact]
+	public void TheAutohealTutorialRunsToItsEndFromItsQuest()
+	{
+		TransportTests.NewEngine(16); // a train without its repairer
+		PlayQuestTutorial(TutorialBuilder.UPDATE_22_AUTOHEAL_TUTORIAL_ID, TutorialBuilder.UPDATE_22_AUTOHEAL_TUTORIAL_ID, new Update22AutohealTutorialPhases());
+	}
+
+	[Fact]
 	public void TheOldQuarterWindowTutorialRunsToItsEndFromItsQuest()
 	{
 		PlayQuestTutorial(TutorialBuilder.OLD_QUARTER_WINDOW_TUTORIAL_ID, TutorialBuilder.OLD_QUARTER_WINDOW_TUTORIAL_ID, new OldQuarterWindowTutorialPhases());

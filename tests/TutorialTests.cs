@@ -168,6 +168,12 @@ public class TutorialTests
 	}
 
 	[Fact]
+	public void TheChestTutorialRunsToItsEndFromItsQuest()
+	{
+		PlayQuestTutorial(TutorialBuilder.UPDATE_22_CHEST_TUTORIAL_ID, TutorialBuilder.UPDATE_22_CHEST_TUTORIAL_ID, new Update22ChestTutorialPhases());
+	}
+
+	[Fact]
 	public void TheOldQuarterWindowTutorialRunsToItsEndFromItsQuest()
 	{
 		PlayQuestTutorial(TutorialBuilder.OLD_QUARTER_WINDOW_TUTORIAL_ID, TutorialBuilder.OLD_QUARTER_WINDOW_TUTORIAL_ID, new OldQuarterWindowTutorialPhases());

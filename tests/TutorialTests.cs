@@ -191,6 +191,13 @@ public class TutorialTests
 	}
 
 	[Fact]
+	public void TheCraftTutorialRunsToItsEndFromItsQuest()
+	{
+		// the crates 3640 (from the contract's drop and the shop) show their gears in the crate window; the steam engine is assembled from a gear
+		PlayQuestTutorial(TutorialBuilder.CRAFT_TUTORIAL_ID, TutorialBuilder.CRAFT_TUTORIAL_QUEST_ITEM_ID, new CraftTutorialPhases(0));
+	}
+
+	[Fact]
 	public void TheMineEmployeeTutorialRunsToItsEndFromItsQuest()
 	{
 		MapPlay.CloseWindows();

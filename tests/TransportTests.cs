@@ -35,6 +35,24 @@ public class TransportTests
 	static int Engines(int itemId) { return TransportManager.Instance.Engines.Count(e => e.ItemData.m_itemId == itemId); }
 
 	[Fact]
+	public void AnEngineGotAfterTheDepotWasRestoredAgainShowsOneNewTransportWindow()
+	{
+		TutorialTests.FinishTutorials();
+		WindowsManager.Instance.CloseAllWindows();
+		var profile = new Dictionary<string, object>();
+		TransportManager.Instance.Store(profile);
+		TransportManager.Instance.Restore(profile); // as a location left and entered again restores it
+		int windows = 0;
+		System.Action<UIBaseWindow> opened = w => windows += w is UINewTransportWindow ? 1 : 0;
+		WindowsManager.Instance.OnWindowCreate += opened;
+		QuarterTests.Give(0, 0, new ItemPrice(16, 1));
+		Game.Run(1.5f);
+		WindowsManager.Instance.OnWindowCreate -= opened;
+		WindowsManager.Instance.CloseAllWindows();
+		Assert.Equal(1, windows);
+	}
+
+	[Fact]
 	public void BuyingAnEngineInTheCraftWindowTakesItsPricePutsItInTheDepotAndIsRefusedWithoutMoney()
 	{
 		QuarterTests.TakeAllMoney();

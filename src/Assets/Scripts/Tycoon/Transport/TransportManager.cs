@@ -748,6 +748,7 @@ public class TransportManager : BaseManager, IStorable, ITickable
              || slot.Item is WagonItem);
         foreach (InventorySlot slot in slots)
         {
+            slot.OnItemAdd -= OnTransportOrWagonItemAddedToInventory;
             slot.OnItemAdd += OnTransportOrWagonItemAddedToInventory;
         }
     }

@@ -97,8 +97,9 @@ public class RewardTests
 		Assert.IsType(windowType, window);
 		Assert.Contains(window.GetComponentsInChildren<UILabel>(), l => l.text == label);
 		window.GetComponentsInChildren<UIBaseButton>().First(b => b.name == "BuyButton").gameObject.SendMessage("OnClick");
+		UIPurchaseConfirmWindow confirm = null; // a gold price is confirmed first
+		for (int i = 0; i < 30 && confirm == null && goldPrice > 0; i++, Game.Run(0.1f)) confirm = Object.FindObjectsOfType<UIPurchaseConfirmWindow>().FirstOrDefault(w => WindowsManager.Instance.GetAllWindowsNames().Contains(w.name));
 		Game.Run(0.5f);
-		UIPurchaseConfirmWindow confirm = Object.FindObjectsOfType<UIPurchaseConfirmWindow>().FirstOrDefault(w => WindowsManager.Instance.GetAllWindowsNames().Contains(w.name));
 		if (confirm != null)
 		{
 			Click(confirm, "m_ActionButton");

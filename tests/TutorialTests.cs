@@ -136,6 +136,12 @@ public class TutorialTests
 	}
 
 	[Fact]
+	public void TheOldCraftTutorialRunsToItsEndFromItsQuest()
+	{
+		PlayQuestTutorial(TutorialBuilder.OLD_CRAFT_TUTORIAL_ID, TutorialBuilder.OLD_CRAFT_TUTORIAL_ID, new OldCraftTutorialPhases());
+	}
+
+	[Fact]
 	public void TheOldDismantleTutorialRunsToItsEndFromItsQuest()
 	{
 		TransportTests.NewEngine(16); // an engine to dismantle

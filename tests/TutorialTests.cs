@@ -128,24 +128,21 @@ public class TutorialTests
 		WindowsManager.Instance.CloseAllWindows();
 	}
 
-	[Fact]
-	public void TheOldDurabilityTutorialRunsToItsEndFromItsQuest()
+	// The tutorials that a quest starts and that need no more than an engine of theirs (0: none) in the depot.
+	[Theory]
+	[InlineData(TutorialBuilder.OLD_DURABILITY_TUTORIAL_ID, typeof(OldDurabilityTutorialPhases), 16)]
+	[InlineData(TutorialBuilder.OLD_DISMANTLE_TUTORIAL_ID, typeof(OldDismantleTutorialPhases), 16)]
+	[InlineData(TutorialBuilder.UPDATE_22_AUTOHEAL_TUTORIAL_ID, typeof(Update22AutohealTutorialPhases), 16)]
+	[InlineData(TutorialBuilder.OLD_CRAFT_TUTORIAL_ID, typeof(OldCraftTutorialPhases), 0)]
+	[InlineData(TutorialBuilder.UPDATE_22_CHEST_TUTORIAL_ID, typeof(Update22ChestTutorialPhases), 0)]
+	[InlineData(TutorialBuilder.OLD_QUARTER_WINDOW_TUTORIAL_ID, typeof(OldQuarterWindowTutorialPhases), 0)]
+	public void AQuestStartedTutorialRunsToItsEndFromItsQuest(int tutorialId, System.Type phases, int engineItemId)
 	{
-		TransportTests.NewEngine(16); // a train for the depot to show
-		PlayQuestTutorial(TutorialBuilder.OLD_DURABILITY_TUTORIAL_ID, TutorialBuilder.OLD_DURABILITY_TUTORIAL_ID, new OldDurabilityTutorialPhases());
-	}
-
-	[Fact]
-	public void TheOldCraftTutorialRunsToItsEndFromItsQuest()
-	{
-		PlayQuestTutorial(TutorialBuilder.OLD_CRAFT_TUTORIAL_ID, TutorialBuilder.OLD_CRAFT_TUTORIAL_ID, new OldCraftTutorialPhases());
-	}
-
-	[Fact]
-	public void TheOldDismantleTutorialRunsToItsEndFromItsQuest()
-	{
-		TransportTests.NewEngine(16); // an engine to dismantle
-		PlayQuestTutorial(TutorialBuilder.OLD_DISMANTLE_TUTORIAL_ID, TutorialBuilder.OLD_DISMANTLE_TUTORIAL_ID, new OldDismantleTutorialPhases());
+		if (engineItemId != 0)
+		{
+			TransportTests.NewEngine(engineItemId);
+		}
+		PlayQuestTutorial(tutorialId, tutorialId, (IEnumerable<TutorialPhase>)System.Activator.CreateInstance(phases));
 	}
 
 	[Fact]
@@ -164,25 +161,6 @@ public class TutorialTests
 		Tools.Deposit(new Pay { m_Experience = System.Math.Max(0, player.FindPlayerLevelDataForLevel(QuestManager.Instance.GetQuest(TutorialBuilder.RESEARCH_TUTORIAL_QUEST_ITEM_ID).ItemData.PlayerLevel).m_experience - player.Experience) }, GameTransactionContextType.quarter);
 		play();
 		player.Restore(before);
-	}
-
-	[Fact]
-	public void TheAutohealTutorialRunsToItsEndFromItsQuest()
-	{
-		TransportTests.NewEngine(16); // a train without its repairer
-		PlayQuestTutorial(TutorialBuilder.UPDATE_22_AUTOHEAL_TUTORIAL_ID, TutorialBuilder.UPDATE_22_AUTOHEAL_TUTORIAL_ID, new Update22AutohealTutorialPhases());
-	}
-
-	[Fact]
-	public void TheChestTutorialRunsToItsEndFromItsQuest()
-	{
-		PlayQuestTutorial(TutorialBuilder.UPDATE_22_CHEST_TUTORIAL_ID, TutorialBuilder.UPDATE_22_CHEST_TUTORIAL_ID, new Update22ChestTutorialPhases());
-	}
-
-	[Fact]
-	public void TheOldQuarterWindowTutorialRunsToItsEndFromItsQuest()
-	{
-		PlayQuestTutorial(TutorialBuilder.OLD_QUARTER_WINDOW_TUTORIAL_ID, TutorialBuilder.OLD_QUARTER_WINDOW_TUTORIAL_ID, new OldQuarterWindowTutorialPhases());
 	}
 
 	[Fact]

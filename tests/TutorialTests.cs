@@ -238,4 +238,41 @@ public class TutorialTests
 		PlayQuestTutorial(TutorialBuilder.MINE_EMPLOYE_TUTORIAL_ID, TutorialBuilder.MINE_EMPLOYE_TUTORIAL_QUEST_ITEM_ID, new MineEmployeeTutorialPhases(0));
 		MapPlay.Reset();
 	}
+
+	// Entering the airship fair (3103) makes its quest 3207 actual, which starts the air event tutorial: the town, the
+	// workshops, the mines (133 works on its air route and shows its store), the hangar's window and the quest's info button.
+	// The fair is then won with its steel, as only one event location runs at a time.
+	[Fact]
+	public void TheAirEventTutorialRunsToItsEndFromItsQuestInTheAirshipFair()
+	{
+		const int Fair = 3103;
+		FinishTutorials();
+		var profile = new Dictionary<string, object>();
+		TutorialManager.Instance.Store(profile);
+		profile["completed"] = ((List<object>)profile["completed"]).Where(id => (int)id != TutorialBuilder.AIR_EVENT_TUTORIAL_ID).ToList();
+		TutorialManager.Instance.Restore(profile);
+		QuarterTests.Give(200);
+		LocationManager.Instance.StartLocation(Fair);
+		try
+		{
+			for (int frame = 0; frame < 30 * 60 && TutorialManager.Instance?.ActiveTutorial?.Id != TutorialBuilder.AIR_EVENT_TUTORIAL_ID; frame++, System.Threading.Thread.Sleep(5))
+				UnityEngine.Engine.RunFrame(Game.FrameTime);
+			Assert.Equal(Fair, GameManager.LocationItemId);
+			DriveToEnd(TutorialManager.Instance.ActiveTutorial, new AirEventTutorialPhases());
+			Assert.IsType<UIQuestWindow>(WindowsManager.Instance.ActiveWindow);
+			WindowsManager.Instance.CloseAllWindows();
+			Tools.Deposit(new Pay { m_Items = new[] { new ItemPrice(100, 20) } }, GameTransactionContextType.location);
+			MapPlay.Field<UIBaseButton>(MapPlay.Window<UILocationVictoryWinterWindow>(), "m_CloseButton").gameObject.SendMessage("OnClick");
+			LocationTests.WaitForLocation(Location.DEFAULT_ITEM_ID);
+		}
+		finally
+		{
+			if (GameManager.LocationItemId != Location.DEFAULT_ITEM_ID)
+			{
+				GameManager.Instance.LoadLocation(Location.DEFAULT_ITEM_ID);
+				LocationTests.WaitForLocation(Location.DEFAULT_ITEM_ID);
+			}
+		}
+		Assert.Equal(LocationState.Idle, LocationManager.Instance.FindLocation(Fair).State);
+	}
 }

@@ -247,10 +247,6 @@ public class TutorialTests
 	{
 		const int Fair = 3103;
 		FinishTutorials();
-		var profile = new Dictionary<string, object>();
-		TutorialManager.Instance.Store(profile);
-		profile["completed"] = ((List<object>)profile["completed"]).Where(id => (int)id != TutorialBuilder.AIR_EVENT_TUTORIAL_ID).ToList();
-		TutorialManager.Instance.Restore(profile);
 		QuarterTests.Give(200);
 		LocationManager.Instance.StartLocation(Fair);
 		try

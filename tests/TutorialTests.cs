@@ -227,6 +227,40 @@ public class TutorialTests
 		PlayQuestTutorial(TutorialBuilder.CRAFT_TUTORIAL_ID, TutorialBuilder.CRAFT_TUTORIAL_QUEST_ITEM_ID, new CraftTutorialPhases(0));
 	}
 
+	// The winter pass: its first quest has the railway from mine group 92 to the oil field built; the tutorial's quest
+	// follows it, and the tutorial shows that railway among the pass's mines, then the polar express.
+	[Fact]
+	public void TheSnowEventTutorialRunsToItsEndFromItsQuestInTheWinterPass()
+	{
+		FinishTutorials();
+		QuarterTests.Give(200); // the pass's price
+		LocationManager.Instance.StartLocation(Location.CHRISTMAS_ITEM_ID);
+		try
+		{
+			LocationTests.WaitForLocation(Location.CHRISTMAS_ITEM_ID);
+			Quest railway = QuestManager.Instance.GetQuest(7120);
+			Assert.Equal(new[] { railway }, QuestManager.Instance.ActualQuests);
+			MapPlay.Silver(100);
+			RouteManager.Instance.GetRoute(7110).StartBuilding();
+			Game.Run(61);
+			Assert.Equal(QuestState.Completed, railway.State);
+			WindowsManager.Instance.CloseAllWindows();
+			Object.FindObjectsOfType<UIQuestItem>().First(i => i.Quest == railway).MainButton.gameObject.SendMessage("OnClick");
+			UIQuestFinishWindow finish = QuarterTests.Active<UIQuestFinishWindow>();
+			QuarterTests.ClickToClose(finish, finish.DefaultButton.gameObject);
+			Game.Run(0.5f);
+			Tutorial tutorial = TutorialManager.Instance.ActiveTutorial;
+			Assert.Equal(TutorialBuilder.SNOW_EVENT_TUTORIAL_ID, tutorial?.Id);
+			DriveToEnd(tutorial, new SnowEventTutorialPhases(0));
+		}
+		finally
+		{
+			WindowsManager.Instance.CloseAllWindows();
+			GameManager.Instance.LoadLocation(Location.DEFAULT_ITEM_ID);
+			LocationTests.WaitForLocation(Location.DEFAULT_ITEM_ID);
+		}
+	}
+
 	[Fact]
 	public void TheMineEmployeeTutorialRunsToItsEndFromItsQuest()
 	{

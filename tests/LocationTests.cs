@@ -137,9 +137,10 @@ public class LocationTests
 		LocationManager.Instance.StartLocation(Location.CHRISTMAS_ITEM_ID);
 		WaitForLocation(Location.CHRISTMAS_ITEM_ID);
 		Location winter = LocationManager.Instance.FindLocation(Location.CHRISTMAS_ITEM_ID);
+		int won = winter.TotalVictoryCount; // the snow tutorial's test wins it too
 		Tools.Deposit(new Pay { m_Items = new[] { new ItemPrice(Oil, 50) } }, GameTransactionContextType.location);
 		Game.Run(2);
-		Assert.Equal(1, winter.TotalVictoryCount);
+		Assert.Equal(won + 1, winter.TotalVictoryCount);
 
 		UIBaseWindow victory = MapPlay.Window<UILocationVictoryWinterWindow>();
 		Assert.Equal("You won!", Label(victory, "MessageLabel"));

@@ -228,19 +228,19 @@ public class TutorialTests
 	}
 
 	// The winter pass: its first quest has the railway from mine group 92 to the oil field built; the tutorial's quest
-	// follows it, and the tutorial shows that railway among the pass's mines, then the polar express.
+	// follows it, and the tutorial shows that railway among the pass's mines, then the polar express. The pass is then
+	// won with its oil, as only one event location runs at a time.
 	[Fact]
 	public void TheSnowEventTutorialRunsToItsEndFromItsQuestInTheWinterPass()
 	{
 		FinishTutorials();
-		QuarterTests.Give(200); // the pass's price
+		QuarterTests.Give(300); // the pass's price and the railway's
 		LocationManager.Instance.StartLocation(Location.CHRISTMAS_ITEM_ID);
 		try
 		{
 			LocationTests.WaitForLocation(Location.CHRISTMAS_ITEM_ID);
 			Quest railway = QuestManager.Instance.GetQuest(7120);
 			Assert.Equal(new[] { railway }, QuestManager.Instance.ActualQuests);
-			MapPlay.Silver(100);
 			RouteManager.Instance.GetRoute(7110).StartBuilding();
 			Game.Run(61);
 			Assert.Equal(QuestState.Completed, railway.State);
@@ -252,13 +252,20 @@ public class TutorialTests
 			Tutorial tutorial = TutorialManager.Instance.ActiveTutorial;
 			Assert.Equal(TutorialBuilder.SNOW_EVENT_TUTORIAL_ID, tutorial?.Id);
 			DriveToEnd(tutorial, new SnowEventTutorialPhases(0));
+			WindowsManager.Instance.CloseAllWindows();
+			Tools.Deposit(new Pay { m_Items = new[] { new ItemPrice(76, 50) } }, GameTransactionContextType.location);
+			MapPlay.Field<UIBaseButton>(MapPlay.Window<UILocationVictoryWinterWindow>(), "m_CloseButton").gameObject.SendMessage("OnClick");
+			LocationTests.WaitForLocation(Location.DEFAULT_ITEM_ID);
 		}
 		finally
 		{
-			WindowsManager.Instance.CloseAllWindows();
-			GameManager.Instance.LoadLocation(Location.DEFAULT_ITEM_ID);
-			LocationTests.WaitForLocation(Location.DEFAULT_ITEM_ID);
+			if (GameManager.LocationItemId != Location.DEFAULT_ITEM_ID)
+			{
+				GameManager.Instance.LoadLocation(Location.DEFAULT_ITEM_ID);
+				LocationTests.WaitForLocation(Location.DEFAULT_ITEM_ID);
+			}
 		}
+		Assert.Equal(LocationState.Idle, LocationManager.Instance.FindLocation(Location.CHRISTMAS_ITEM_ID).State); // won with its oil: another event location can start
 	}
 
 	[Fact]

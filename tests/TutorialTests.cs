@@ -227,6 +227,47 @@ public class TutorialTests
 		PlayQuestTutorial(TutorialBuilder.CRAFT_TUTORIAL_ID, TutorialBuilder.CRAFT_TUTORIAL_QUEST_ITEM_ID, new CraftTutorialPhases(0));
 	}
 
+	// The winter pass: its first quest has the railway from mine group 92 to the oil field built; the tutorial's quest
+	// follows it, and the tutorial shows that railway among the pass's mines, then the polar express. The pass is then
+	// won with its oil, as only one event location runs at a time.
+	[Fact]
+	public void TheSnowEventTutorialRunsToItsEndFromItsQuestInTheWinterPass()
+	{
+		FinishTutorials();
+		QuarterTests.Give(300); // the pass's price and the railway's
+		LocationManager.Instance.StartLocation(Location.CHRISTMAS_ITEM_ID);
+		try
+		{
+			LocationTests.WaitForLocation(Location.CHRISTMAS_ITEM_ID);
+			Quest railway = QuestManager.Instance.GetQuest(7120);
+			Assert.Equal(new[] { railway }, QuestManager.Instance.ActualQuests);
+			RouteManager.Instance.GetRoute(7110).StartBuilding();
+			Game.Run(61);
+			Assert.Equal(QuestState.Completed, railway.State);
+			WindowsManager.Instance.CloseAllWindows();
+			Object.FindObjectsOfType<UIQuestItem>().First(i => i.Quest == railway).MainButton.gameObject.SendMessage("OnClick");
+			UIQuestFinishWindow finish = QuarterTests.Active<UIQuestFinishWindow>();
+			QuarterTests.ClickToClose(finish, finish.DefaultButton.gameObject);
+			Game.Run(0.5f);
+			Tutorial tutorial = TutorialManager.Instance.ActiveTutorial;
+			Assert.Equal(TutorialBuilder.SNOW_EVENT_TUTORIAL_ID, tutorial?.Id);
+			DriveToEnd(tutorial, new SnowEventTutorialPhases(0));
+			WindowsManager.Instance.CloseAllWindows();
+			Tools.Deposit(new Pay { m_Items = new[] { new ItemPrice(76, 50) } }, GameTransactionContextType.location);
+			MapPlay.Field<UIBaseButton>(MapPlay.Window<UILocationVictoryWinterWindow>(), "m_CloseButton").gameObject.SendMessage("OnClick");
+			LocationTests.WaitForLocation(Location.DEFAULT_ITEM_ID);
+		}
+		finally
+		{
+			if (GameManager.LocationItemId != Location.DEFAULT_ITEM_ID)
+			{
+				GameManager.Instance.LoadLocation(Location.DEFAULT_ITEM_ID);
+				LocationTests.WaitForLocation(Location.DEFAULT_ITEM_ID);
+			}
+		}
+		Assert.Equal(LocationState.Idle, LocationManager.Instance.FindLocation(Location.CHRISTMAS_ITEM_ID).State); // won with its oil: another event location can start
+	}
+
 	[Fact]
 	public void TheMineEmployeeTutorialRunsToItsEndFromItsQuest()
 	{

@@ -8,7 +8,7 @@ public class LocationTests
 	const int Isles = 2608, Oil = 76, Glory = 2597;
 
 	// Frames at real time (the preloader waits on its requests) until the game has loaded the location and started.
-	static void WaitForLocation(int locationItemId)
+	internal static void WaitForLocation(int locationItemId)
 	{
 		GameManager before = GameManager.Instance, subscribed = null;
 		bool started = false;

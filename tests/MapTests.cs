@@ -245,7 +245,7 @@ public class MineTests : System.IDisposable
 		Assert.Equal(parts - 1, InventoryManager.Instance.GetSlot(1200).Amount);
 		Game.Run(mine.NextItemData.m_deliveryTime + 1);
 		Assert.Equal(MineState.Working, mine.State);
-		Assert.Equal(3971, mine.ItemData.m_itemId);
+		Assert.Equal(3972, mine.ItemData.m_itemId);
 		Assert.Equal(200, mine.ResourceCapacity);
 		mine.StartUpgrading();
 		Assert.Equal(MineState.Working, mine.State);

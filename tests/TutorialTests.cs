@@ -41,7 +41,9 @@ public class TutorialTests
 		TutorialManager.Instance.Store(profile);
 		profile["completed"] = ((List<object>)profile["completed"]).Where(id => (int)id != tutorialId).ToList();
 		TutorialManager.Instance.Restore(profile);
-		QuestManager.Instance.ActualQuests.Add(QuestManager.Instance.GetQuest(questItemId));
+		Quest quest = QuestManager.Instance.GetQuest(questItemId);
+		if (!QuestManager.Instance.ActualQuests.Contains(quest))
+			QuestManager.Instance.ActualQuests.Add(quest);
 		Game.Run(0.1f);
 		Tutorial tutorial = TutorialManager.Instance.ActiveTutorial;
 		Assert.Equal(tutorialId, tutorial?.Id);
@@ -225,6 +227,25 @@ public class TutorialTests
 	{
 		// the crates 3640 (from the contract's drop and the shop) show their gears in the crate window; the steam engine is assembled from a gear
 		PlayQuestTutorial(TutorialBuilder.CRAFT_TUTORIAL_ID, TutorialBuilder.CRAFT_TUTORIAL_QUEST_ITEM_ID, new CraftTutorialPhases(0));
+	}
+
+	[Fact]
+	public void TheCoffeeEventTutorialRunsToItsEndFromItsQuestInTheCoffeeHarvest()
+	{
+		QuarterTests.Ready();
+		QuarterTests.Give(200);
+		LocationManager.Instance.StartLocation(Location.COFFEE_EVENT_ITEM_ID);
+		try
+		{
+			LocationTests.WaitForLocation(Location.COFFEE_EVENT_ITEM_ID);
+			Assert.Contains(QuestManager.Instance.ActualQuests, q => q.ItemData.m_itemId == TutorialBuilder.COFFEE_EVENT_TUTORIAL_QUEST_ITEM_ID); // the game made it actual there
+			PlayQuestTutorial(TutorialBuilder.COFFEE_EVENT_TUTORIAL_ID, TutorialBuilder.COFFEE_EVENT_TUTORIAL_QUEST_ITEM_ID, new CoffeeEventTutorialPhases(0), 120);
+		}
+		finally
+		{
+			GameManager.Instance.LoadLocation(Location.DEFAULT_ITEM_ID);
+			LocationTests.WaitForLocation(Location.DEFAULT_ITEM_ID);
+		}
 	}
 
 	[Fact]

@@ -234,6 +234,8 @@ public class TutorialTests
 	{
 		QuarterTests.Ready();
 		QuarterTests.Give(200);
+		var locations = new Dictionary<string, object>();
+		((IStorable)LocationManager.Instance).Store(locations);
 		LocationManager.Instance.StartLocation(Location.COFFEE_EVENT_ITEM_ID);
 		try
 		{
@@ -245,6 +247,7 @@ public class TutorialTests
 		{
 			GameManager.Instance.LoadLocation(Location.DEFAULT_ITEM_ID);
 			LocationTests.WaitForLocation(Location.DEFAULT_ITEM_ID);
+			((IStorable)LocationManager.Instance).Restore(locations); // not running any more: the other event locations can start
 		}
 	}
 

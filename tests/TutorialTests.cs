@@ -41,7 +41,9 @@ public class TutorialTests
 		TutorialManager.Instance.Store(profile);
 		profile["completed"] = ((List<object>)profile["completed"]).Where(id => (int)id != tutorialId).ToList();
 		TutorialManager.Instance.Restore(profile);
-		QuestManager.Instance.ActualQuests.Add(QuestManager.Instance.GetQuest(questItemId));
+		Quest quest = QuestManager.Instance.GetQuest(questItemId);
+		if (!QuestManager.Instance.ActualQuests.Contains(quest))
+			QuestManager.Instance.ActualQuests.Add(quest);
 		Game.Run(0.1f);
 		Tutorial tutorial = TutorialManager.Instance.ActiveTutorial;
 		Assert.Equal(tutorialId, tutorial?.Id);
@@ -266,6 +268,28 @@ public class TutorialTests
 			}
 		}
 		Assert.Equal(LocationState.Idle, LocationManager.Instance.FindLocation(Location.CHRISTMAS_ITEM_ID).State); // won with its oil: another event location can start
+	}
+
+	[Fact]
+	public void TheCoffeeEventTutorialRunsToItsEndFromItsQuestInTheCoffeeHarvest()
+	{
+		QuarterTests.Ready();
+		QuarterTests.Give(200);
+		var locations = new Dictionary<string, object>();
+		((IStorable)LocationManager.Instance).Store(locations);
+		LocationManager.Instance.StartLocation(Location.COFFEE_EVENT_ITEM_ID);
+		try
+		{
+			LocationTests.WaitForLocation(Location.COFFEE_EVENT_ITEM_ID);
+			Assert.Contains(QuestManager.Instance.ActualQuests, q => q.ItemData.m_itemId == TutorialBuilder.COFFEE_EVENT_TUTORIAL_QUEST_ITEM_ID); // the game made it actual there
+			PlayQuestTutorial(TutorialBuilder.COFFEE_EVENT_TUTORIAL_ID, TutorialBuilder.COFFEE_EVENT_TUTORIAL_QUEST_ITEM_ID, new CoffeeEventTutorialPhases(0), 120);
+		}
+		finally
+		{
+			GameManager.Instance.LoadLocation(Location.DEFAULT_ITEM_ID);
+			LocationTests.WaitForLocation(Location.DEFAULT_ITEM_ID);
+			((IStorable)LocationManager.Instance).Restore(locations); // not running any more: the other event locations can start
+		}
 	}
 
 	[Fact]

@@ -85,6 +85,36 @@ public class LocationTests
 		WaitForLocation(Location.DEFAULT_ITEM_ID);
 	}
 
+	// Plays in an event location started as its window's Start starts it, then wins it with the given items and takes
+	// its victory window's Close home (only one event location runs at a time); home again whatever happened, and at
+	// the player's level before (its rewards would open the features that other tests find shut).
+	internal static void PlayEventLocation<TVictory>(int locationItemId, ItemPrice win, string victoryWindow, System.Action play) where TVictory : UIBaseWindow
+	{
+		var player = new Dictionary<string, object>();
+		PlayerProfileManager.Instance.Store(player);
+		LocationManager.Instance.StartLocation(locationItemId);
+		try
+		{
+			play();
+			WindowsManager.Instance.CloseAllWindows();
+			Tools.Deposit(new Pay { m_Items = new[] { win } }, GameTransactionContextType.location);
+			TVictory victory = MapPlay.Window<TVictory>();
+			Assert.Equal(victoryWindow, victory.name);
+			MapPlay.Field<UIBaseButton>(victory, "m_CloseButton").gameObject.SendMessage("OnClick");
+			WaitForLocation(Location.DEFAULT_ITEM_ID);
+		}
+		finally
+		{
+			if (GameManager.LocationItemId != Location.DEFAULT_ITEM_ID)
+			{
+				GameManager.Instance.LoadLocation(Location.DEFAULT_ITEM_ID);
+				WaitForLocation(Location.DEFAULT_ITEM_ID);
+			}
+			PlayerProfileManager.Instance.Restore(player);
+		}
+		Assert.Equal(LocationState.Idle, LocationManager.Instance.FindLocation(locationItemId).State);
+	}
+
 	static string Label(UIBaseWindow window, string path)
 	{
 		return window.transform.Find(path).GetComponent<UILabel>().text;

@@ -201,7 +201,7 @@ public class TutorialTests
 		Tutorial tutorial = TutorialManager.Instance.ActiveTutorial;
 		Assert.Equal(TutorialBuilder.NEW_DEPO_TUTORIAL_ID, tutorial.Id);
 		DriveToEnd(tutorial, new NewDepoTutorialPhases());
-		Assert.IsType<UIDepoWindow>(WindowsManager.Instance.ActiveWindow);
+		QuarterTests.Active<UIDepoWindow>(); // still open when the tutorial is over (the server may have opened another over it)
 		WindowsManager.Instance.CloseAllWindows();
 	}
 
@@ -237,8 +237,7 @@ public class TutorialTests
 	{
 		FinishTutorials();
 		QuarterTests.Give(300); // the pass's price and the railway's
-		LocationManager.Instance.StartLocation(Location.CHRISTMAS_ITEM_ID);
-		try
+		LocationTests.PlayEventLocation<UILocationVictoryWinterWindow>(Location.CHRISTMAS_ITEM_ID, new ItemPrice(76, 50), "UILocationVictoryWinterWindow", () =>
 		{
 			LocationTests.WaitForLocation(Location.CHRISTMAS_ITEM_ID);
 			Quest railway = QuestManager.Instance.GetQuest(7120);
@@ -254,42 +253,22 @@ public class TutorialTests
 			Tutorial tutorial = TutorialManager.Instance.ActiveTutorial;
 			Assert.Equal(TutorialBuilder.SNOW_EVENT_TUTORIAL_ID, tutorial?.Id);
 			DriveToEnd(tutorial, new SnowEventTutorialPhases(0));
-			WindowsManager.Instance.CloseAllWindows();
-			Tools.Deposit(new Pay { m_Items = new[] { new ItemPrice(76, 50) } }, GameTransactionContextType.location);
-			MapPlay.Field<UIBaseButton>(MapPlay.Window<UILocationVictoryWinterWindow>(), "m_CloseButton").gameObject.SendMessage("OnClick");
-			LocationTests.WaitForLocation(Location.DEFAULT_ITEM_ID);
-		}
-		finally
-		{
-			if (GameManager.LocationItemId != Location.DEFAULT_ITEM_ID)
-			{
-				GameManager.Instance.LoadLocation(Location.DEFAULT_ITEM_ID);
-				LocationTests.WaitForLocation(Location.DEFAULT_ITEM_ID);
-			}
-		}
-		Assert.Equal(LocationState.Idle, LocationManager.Instance.FindLocation(Location.CHRISTMAS_ITEM_ID).State); // won with its oil: another event location can start
+		});
 	}
 
+	// The coffee harvest: entering it makes its quest 4038 actual, which starts the coffee tutorial; the harvest is then
+	// won with its coal, and its own victory window takes the player home.
 	[Fact]
 	public void TheCoffeeEventTutorialRunsToItsEndFromItsQuestInTheCoffeeHarvest()
 	{
 		QuarterTests.Ready();
 		QuarterTests.Give(200);
-		var locations = new Dictionary<string, object>();
-		((IStorable)LocationManager.Instance).Store(locations);
-		LocationManager.Instance.StartLocation(Location.COFFEE_EVENT_ITEM_ID);
-		try
+		LocationTests.PlayEventLocation<UILocationVictoryWindow>(Location.COFFEE_EVENT_ITEM_ID, new ItemPrice(99, 60), "UICoffeeLocationVictoryWindow", () =>
 		{
 			LocationTests.WaitForLocation(Location.COFFEE_EVENT_ITEM_ID);
 			Assert.Contains(QuestManager.Instance.ActualQuests, q => q.ItemData.m_itemId == TutorialBuilder.COFFEE_EVENT_TUTORIAL_QUEST_ITEM_ID); // the game made it actual there
 			PlayQuestTutorial(TutorialBuilder.COFFEE_EVENT_TUTORIAL_ID, TutorialBuilder.COFFEE_EVENT_TUTORIAL_QUEST_ITEM_ID, new CoffeeEventTutorialPhases(0), 120);
-		}
-		finally
-		{
-			GameManager.Instance.LoadLocation(Location.DEFAULT_ITEM_ID);
-			LocationTests.WaitForLocation(Location.DEFAULT_ITEM_ID);
-			((IStorable)LocationManager.Instance).Restore(locations); // not running any more: the other event locations can start
-		}
+		});
 	}
 
 	[Fact]
@@ -313,27 +292,13 @@ public class TutorialTests
 		const int Fair = 3103;
 		FinishTutorials();
 		QuarterTests.Give(200);
-		LocationManager.Instance.StartLocation(Fair);
-		try
+		LocationTests.PlayEventLocation<UILocationVictoryWinterWindow>(Fair, new ItemPrice(100, 20), "UILocationVictoryWinterWindow", () =>
 		{
 			for (int frame = 0; frame < 30 * 60 && TutorialManager.Instance?.ActiveTutorial?.Id != TutorialBuilder.AIR_EVENT_TUTORIAL_ID; frame++, System.Threading.Thread.Sleep(5))
 				UnityEngine.Engine.RunFrame(Game.FrameTime);
 			Assert.Equal(Fair, GameManager.LocationItemId);
 			DriveToEnd(TutorialManager.Instance.ActiveTutorial, new AirEventTutorialPhases());
 			Assert.IsType<UIQuestWindow>(WindowsManager.Instance.ActiveWindow);
-			WindowsManager.Instance.CloseAllWindows();
-			Tools.Deposit(new Pay { m_Items = new[] { new ItemPrice(100, 20) } }, GameTransactionContextType.location);
-			MapPlay.Field<UIBaseButton>(MapPlay.Window<UILocationVictoryWinterWindow>(), "m_CloseButton").gameObject.SendMessage("OnClick");
-			LocationTests.WaitForLocation(Location.DEFAULT_ITEM_ID);
-		}
-		finally
-		{
-			if (GameManager.LocationItemId != Location.DEFAULT_ITEM_ID)
-			{
-				GameManager.Instance.LoadLocation(Location.DEFAULT_ITEM_ID);
-				LocationTests.WaitForLocation(Location.DEFAULT_ITEM_ID);
-			}
-		}
-		Assert.Equal(LocationState.Idle, LocationManager.Instance.FindLocation(Fair).State);
+		});
 	}
 }

@@ -145,6 +145,17 @@ public class TutorialTests
 		PlayQuestTutorial(tutorialId, tutorialId, (IEnumerable<TutorialPhase>)System.Activator.CreateInstance(phases));
 	}
 
+	// As when the update that brought the reward came: an engine fully upgraded, its reward not yet taken (the tutorial
+	// shows such an engine before any other, and an engine whose reward was taken has none to show).
+	[Fact]
+	public void TheMaxUpgradeTutorialRunsToItsEndAtAFullyUpgradedEnginesReward()
+	{
+		TransportEngine engine = TransportTests.NewEngine(16);
+		engine.Modification.Level = engine.Modification.MaxLevel;
+		PlayQuestTutorial(TutorialBuilder.UPDATE_22_MAX_UPGRADE_TUTORIAL_ID, TutorialBuilder.UPDATE_22_MAX_UPGRADE_TUTORIAL_ID, new Update22MaxUpgradeTutorialPhases());
+		engine.Modification.Level = 0;
+	}
+
 	[Fact]
 	public void TheOldResearchTutorialRunsToItsEndFromItsQuest()
 	{

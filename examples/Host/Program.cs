@@ -106,7 +106,8 @@ public static class Program
 		Thread.Sleep((int)(FrameTime * 1000));
 	}
 
-	// What the screen shows: the open windows and their active labels, and the HUD's labels.
+	// What the screen shows: the open windows and their active labels, the HUD's labels, and a tutorial's message and
+	// the button it asks to be clicked.
 	static void Screen()
 	{
 		WindowsManager windows = WindowsManager.Instance;
@@ -119,6 +120,9 @@ public static class Program
 			GameObject go = gui?.GetLayer(layer);
 			if (go != null) PrintLabels(layer.ToString(), go);
 		}
+		if (gui?.TutorialMessage != null && gui.TutorialMessage.gameObject.activeInHierarchy) PrintLabels("tutorial message", gui.TutorialMessage.gameObject);
+		UITutorialButton button = gui?.TutorialButton?.GetComponentsInChildren<UITutorialButton>().FirstOrDefault(b => b.gameObject.activeInHierarchy);
+		if (button != null) Console.WriteLine("[screen] tutorial button: " + PathIn(null, button.transform));
 	}
 
 	static string PathIn(Transform root, Transform t) { return t == root || t.parent == root ? t.name : PathIn(root, t.parent) + "/" + t.name; }

@@ -120,7 +120,7 @@ public static class Program
 			GameObject go = gui?.GetLayer(layer);
 			if (go != null) PrintLabels(layer.ToString(), go);
 		}
-		if (gui?.TutorialMessage != null && gui.TutorialMessage.gameObject.activeInHierarchy) PrintLabels("tutorial message", gui.TutorialMessage.gameObject);
+		if (TutorialManager.Instance?.ActiveTutorial != null && gui.TutorialMessage != null && gui.TutorialMessage.gameObject.activeInHierarchy) PrintLabels("tutorial message", gui.TutorialMessage.gameObject);
 		UITutorialButton button = gui?.TutorialButton?.GetComponentsInChildren<UITutorialButton>().FirstOrDefault(b => b.gameObject.activeInHierarchy);
 		if (button != null) Console.WriteLine("[screen] tutorial button: " + PathIn(null, button.transform));
 	}

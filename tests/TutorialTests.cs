@@ -300,14 +300,13 @@ public class TutorialTests
 	[Fact]
 	public void TheAirEventTutorialRunsToItsEndFromItsQuestInTheAirshipFair()
 	{
-		const int Fair = 3103;
 		FinishTutorials();
 		QuarterTests.Give(200);
-		LocationTests.PlayEventLocation<UILocationVictoryWinterWindow>(Fair, new ItemPrice(100, 20), "UILocationVictoryWinterWindow", () =>
+		LocationTests.PlayEventLocation<UILocationVictoryWinterWindow>(Location.AIR_EVENT_ITEM_ID, new ItemPrice(100, 20), "UILocationVictoryWinterWindow", () =>
 		{
 			for (int frame = 0; frame < 30 * 60 && TutorialManager.Instance?.ActiveTutorial?.Id != TutorialBuilder.AIR_EVENT_TUTORIAL_ID; frame++, System.Threading.Thread.Sleep(5))
 				UnityEngine.Engine.RunFrame(Game.FrameTime);
-			Assert.Equal(Fair, GameManager.LocationItemId);
+			Assert.Equal(Location.AIR_EVENT_ITEM_ID, GameManager.LocationItemId);
 			DriveToEnd(TutorialManager.Instance.ActiveTutorial, new AirEventTutorialPhases());
 			Assert.IsType<UIQuestWindow>(WindowsManager.Instance.ActiveWindow);
 		});

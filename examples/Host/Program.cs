@@ -132,5 +132,7 @@ public static class Program
 		Console.WriteLine("[screen] " + title + ":");
 		foreach (UILabel label in root.GetComponentsInChildren<UILabel>().Where(l => !string.IsNullOrEmpty(l.text)))
 			Console.WriteLine("[screen]   " + PathIn(root.transform, label.transform) + ": " + label.text.Replace("\n", " / "));
+		foreach (UISlider slider in root.GetComponentsInChildren<UISlider>())
+			Console.WriteLine("[screen]   " + PathIn(root.transform, slider.transform) + ": slider at " + slider.sliderValue.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
 	}
 }

@@ -107,8 +107,11 @@ namespace UnityEngine
 		{
 			MethodInfo[] ms = FindMethods(b.GetType(), name);
 			if (ms.Length == 0) return false;
-			MethodInfo m = ms.FirstOrDefault(x => x.GetParameters().Length == 1 && value != null && x.GetParameters()[0].ParameterType.IsInstanceOfType(value))
-				?? ms.FirstOrDefault(x => x.GetParameters().Length == 0);
+			MethodInfo m = ms.FirstOrDefault(x => x.GetParameters().Length == 1 && value != null && x.GetParameters()[0].ParameterType.IsInstanceOfType(value));
+			// a text (the host's argument) reaches a number parameter as that number, as a slider hands its value on
+			if (m == null && value is string text && (m = ms.FirstOrDefault(x => x.GetParameters().Length == 1 && Number(text, x.GetParameters()[0].ParameterType) != null)) != null)
+				value = Number(text, m.GetParameters()[0].ParameterType);
+			m ??= ms.FirstOrDefault(x => x.GetParameters().Length == 0);
 			if (m == null) return false;
 			try
 			{
@@ -116,6 +119,14 @@ namespace UnityEngine
 			}
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
 			return true;
+		}
+
+		// The number a text gives for a number type; null for another type or a text that is no such number.
+		static object Number(string text, Type type)
+		{
+			if (type.IsEnum || Type.GetTypeCode(type) < TypeCode.SByte || Type.GetTypeCode(type) > TypeCode.Decimal) return null;
+			try { return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture); }
+			catch (Exception e) when (e is FormatException || e is OverflowException) { return null; }
 		}
 		#endregion
 

@@ -70,6 +70,20 @@ public class RewardTests
 		drops.AutocollectEnabled = true;
 	}
 
+	// Each drop flies to its place on the HUD: silver, gold and experience to their counters, a transport to the depot.
+	[Fact]
+	public void ADropFliesToItsCounterOnTheHud()
+	{
+		Game.Boot();
+		GUIManager gui = GUIManager.Instance;
+		Transform hud = gui.TopHud.transform;
+		var points = new Dictionary<Drop, Transform> { { new GameMoneyDrop(1, GameTransactionContextType.mapEvent, 0), hud.Find("Silver") },
+			{ new RealMoneyDrop(1, GameTransactionContextType.mapEvent, 0), hud.Find("Gold") }, { new ExperienceDrop(1), hud.Find("Experience") },
+			{ new ItemDrop(1, 747, false, GameTransactionContextType.mapEvent, 0), gui.BottomHudPanel.RightPanel.m_DepoButton.transform } };
+		foreach (var point in points)
+			Assert.Same(point.Value, gui.GetDropCollectionPoint(point.Key.GetCollectionPointId()));
+	}
+
 	// What the player has of an item: in the inventory, or used (a transport).
 	static int Owned(int itemId)
 	{

@@ -97,4 +97,23 @@ public class QuestTests
 		Assert.Equal(QuestState.Completed, quest.State);
 		SetGold(gold);
 	}
+
+	// A dialog quest's window, opened as GUIManager opens it when the quest activates, closes the quest and gives what
+	// its data holds.
+	[Fact]
+	public void ADialogQuestsWindowClosesItsQuestAndGivesWhatItsDataHolds()
+	{
+		TutorialTests.FinishTutorials();
+		Quest quest = ActivateCopy(5301);
+		Assert.Equal(QuestCategory.Dialog, quest.ItemData.m_Category);
+		int silver = PlayerProfileManager.Instance.MoneyGame, experience = PlayerProfileManager.Instance.Experience;
+		UIDialogWindow window = QuarterTests.Open<UIDialogWindow>(quest);
+		Game.Run(2);
+		window.m_skipButton.gameObject.SendMessage("OnClick");
+		Game.Run(3);
+		Assert.DoesNotContain(window.name, WindowsManager.Instance.GetAllWindowsNames());
+		Assert.Equal(QuestState.Closed, quest.State);
+		Assert.Equal(silver + quest.ItemData.m_RewardGameMoney, PlayerProfileManager.Instance.MoneyGame);
+		Assert.Equal(experience + quest.ItemData.m_RewardExperience, PlayerProfileManager.Instance.Experience);
+	}
 }

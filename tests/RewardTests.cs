@@ -93,7 +93,7 @@ public class RewardTests
 	// An offer as the server sends it: read by NewOffer.Parse, taken in by NewOfferManager and opened by it.
 	[Theory]
 	[InlineData(31, 99, 50, 0, 3, typeof(UIOfferWindow), "Buy for 3")]
-	[InlineData(21, 99, 10, 100, 0, typeof(UIOfferWindowSpecial), "Buy for 100")]
+	[InlineData(7, 99, 10, 100, 0, typeof(UIOfferWindowSpecial), "Buy for 100")]
 	[InlineData(32, 746, 1, 0, 20, typeof(UIBuyGoldTrainWindow), "Skywhale")]
 	public void AnOfferOpensItsWindowAndBuyingItTakesItsPriceAndGivesItsItems(int id, int itemId, int amount, int silverPrice, int goldPrice, System.Type windowType, string label)
 	{

@@ -64,7 +64,7 @@ public class ServerTests
 		NewOfferManager offers = NewOfferManager.Instance;
 		RunUntil(() => offers.Offers.Count > 0);
 		Assert.Contains(offers.Offers, o => o.InAppPriceProductId != "");
-		NewOffer offer = offers.Offers.Single(o => o.InAppPriceProductId == "");
+		NewOffer offer = offers.Offers.Single(o => o.InGamePriceSilver > 0);
 		QuarterTests.Give(offer.InGamePriceSilver);
 		int silver = PlayerProfileManager.Instance.MoneyGame, resource = InventoryManager.Instance.GetSlot(OfferResource).Amount;
 		Assert.True(offers.ApplyOffer(offer.Id));

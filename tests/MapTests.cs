@@ -475,3 +475,58 @@ public class RouteTests : System.IDisposable
 		Assert.True(RouteManager.Instance.SelectionModeActive);
 	}
 }
+
+public class MapEventTests : System.IDisposable
+{
+	public void Dispose() { MapPlay.Reset(); }
+
+	// The player at the given level, as a stored profile at that level has it.
+	static void Level(Dictionary<string, object> profile, int level)
+	{
+		var data = new Dictionary<string, object>((Dictionary<string, object>)profile["player_data"]) { ["player_level"] = level };
+		PlayerProfileManager.Instance.Restore(new Dictionary<string, object> { { "player_data", data } });
+	}
+
+	// The manager's slots ticked past their longest time: each puts an event on the map if one may come.
+	static MapEvent[] TimeUp()
+	{
+		MapEventsManager.Instance.Tick(GameManager.Instance.m_globalParameters.GetFloat(GlobalParameters.Type.MapEventMaxTime) * 60 + 1);
+		return Object.FindObjectsOfType<MapEvent>().Where(e => e.ItemData != null).ToArray();
+	}
+
+	[Fact]
+	public void FromItsLevelARunningTrainContractGetsAMapEventWhoseHelpIsPaidAndRewarded()
+	{
+		MapPlay.CloseWindows();
+		MineLogic mine = MapPlay.WorkingMine(1);
+		Tools.Deposit(new Pay { m_Items = new[] { new ItemPrice(16, 1), new ItemPrice(201, 2) } }, GameTransactionContextType.mine);
+		QuarterTests.Open<UIMineWindow>(mine).GetComponentsInChildren<UIContractPanelBig>().First(p => p.ContractPanelItemData.IsStartButtonEnabled).m_StartButton.SendMessage("OnClick");
+		WindowsManager.Instance.CloseAllWindows();
+		Contract contract = RouteManager.Instance.GetRoute(1).ActiveContract;
+		Assert.Equal(ContractState.InProgress, contract.State);
+		PlayerProfileManager player = PlayerProfileManager.Instance;
+		var profile = new Dictionary<string, object>();
+		player.Store(profile);
+		int level = GameManager.Instance.m_globalParameters.GetInt(GlobalParameters.Type.NonBreakTransportPlayerLevel);
+		Level(profile, level - 1);
+		Assert.Empty(TimeUp());
+
+		Level(profile, level);
+		MapPlay.Silver(100);
+		int things = InventoryManager.Instance.GetSlot(3001).Amount;
+		MapEvent mapEvent = Assert.Single(TimeUp());
+		Assert.Equal(3901, mapEvent.ItemData.m_itemId);
+		MapPlay.Click(mapEvent);
+		MapPlay.Click(MapPlay.Window<UIMapEventWindow>().m_StartButton);
+		Assert.Equal(50, player.MoneyGame);
+		MapPlay.Click(MapPlay.Window<UIMapEventResultWindow>().m_OKButton);
+		Game.Run(10); // the reward's drops collected
+		Assert.Equal(250, player.MoneyGame);
+		Assert.Equal(things + 1, InventoryManager.Instance.GetSlot(3001).Amount);
+		Assert.True(mapEvent == null);
+
+		player.Restore(profile);
+		Game.Run(61); // the contract delivered and collected, for the tests that use this route next
+		Assert.True(ContractRewardUtility.CollectContractReward(contract, Vector3.zero));
+	}
+}

@@ -146,4 +146,29 @@ public class RewardTests
 		Click(window, "CloseButton");
 		Assert.DoesNotContain(window.name, WindowsManager.Instance.GetAllWindowsNames());
 	}
+
+	[Fact]
+	public void APromoCodeByDeepLinkGivesItsRewardOnceAndAnUnknownOneNothing()
+	{
+		TutorialTests.FinishTutorials();
+		WindowsManager.Instance.CloseAllWindows();
+		PlayerProfileManager player = PlayerProfileManager.Instance;
+		int silver = player.MoneyGame, gold = player.MoneyReal;
+		// the desktop's deep-link stand-in never has one: the link as the manager reads it after its scheme
+		System.Action<string> deeplink = code => typeof(DeepLinkingManager).GetMethod("ProcessDeeplink", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.Invoke(DeepLinkingManager.Instance, new object[] { "//promocode/" + code });
+		deeplink("TRANSPORT");
+		ServerTests.RunUntil(() => WindowsManager.Instance.IsWindowExistsOrEqueued("UIPurchaseCompleteWindowEx"));
+		Assert.Equal(silver + 1000, player.MoneyGame);
+		Assert.Equal(gold + 5, player.MoneyReal);
+		WindowsManager.Instance.CloseAllWindows();
+
+		deeplink("TRANSPORT");
+		deeplink("NOSUCHCODE");
+		ServerTests.Send(new ServerPendingRewardCommand(new List<long>())); // answered after them: the commands go out in turn
+		Game.Run(0.5f);
+		Assert.Equal(silver + 1000, player.MoneyGame);
+		Assert.Equal(gold + 5, player.MoneyReal);
+		Assert.False(WindowsManager.Instance.IsWindowExistsOrEqueued("UIPurchaseCompleteWindowEx"));
+	}
 }

@@ -130,4 +130,34 @@ public class ServerTests
 		Assert.Equal(40, data.m_TopDataList.Single(p => p.m_UserID == me).m_Score);
 		Assert.Equal(City, data.GetRewardByPlace(1).m_CityItemId);
 	}
+
+	[Fact]
+	public void AStatisticsReportIsTakenByTheServerAndABatchThatCannotReachItStaysToBeSentAgain()
+	{
+		QuarterTests.Ready();
+		Assert.True(StatisticsBatcher.SmallBatchModeEnabled); // a beginner's reports go out one by one
+		RunUntil(() => StatisticsBatchFilesCache.GetOldestFilePath() == null, 30); // the batches before sent
+		Func<bool> reporting = () => MapPlay.Field<bool>(StatisticsManager.Instance, "m_ReportingInProgress");
+		string host = new Uri(GameConfig.GetActiveConfig().ServerPath).Host, server = UnityEngine.Engine.HostMap[host];
+		var closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		closed.Start();
+		closed.Stop();
+		UnityEngine.Engine.HostMap[host] = closed.LocalEndpoint.ToString(); // nothing listens there
+		string batch;
+		try
+		{
+			StatisticsManager.Instance.ReportGameLoadingTime(1);
+			batch = StatisticsBatchFilesCache.GetOldestFilePath();
+			Assert.StartsWith(StatisticsBatchFilesCache.Folder, batch);
+			RunUntil(reporting, 15);
+			RunUntil(() => !reporting());
+			Assert.True(System.IO.File.Exists(batch));
+		}
+		finally
+		{
+			UnityEngine.Engine.HostMap[host] = server;
+		}
+		RunUntil(() => !System.IO.File.Exists(batch));
+		Assert.False(System.IO.File.Exists(batch));
+	}
 }

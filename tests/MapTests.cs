@@ -500,6 +500,7 @@ public class MapEventTests : System.IDisposable
 		MapPlay.CloseWindows();
 		MineLogic mine = MapPlay.WorkingMine(1);
 		Tools.Deposit(new Pay { m_Items = new[] { new ItemPrice(16, 1), new ItemPrice(201, 2) } }, GameTransactionContextType.mine);
+		MapPlay.Silver(100); // the contract's start price
 		QuarterTests.Open<UIMineWindow>(mine).GetComponentsInChildren<UIContractPanelBig>().First(p => p.ContractPanelItemData.IsStartButtonEnabled).m_StartButton.SendMessage("OnClick");
 		WindowsManager.Instance.CloseAllWindows();
 		Contract contract = RouteManager.Instance.GetRoute(1).ActiveContract;

@@ -24,20 +24,22 @@ public class QuestTests
 	public void AnActualQuestWhoseTasksAreDoneIsRewardedClosedAndOpensItsChildren()
 	{
 		TutorialTests.FinishTutorials();
-		Quest quest = QuestManager.Instance.GetQuest(408);
-		if (quest.State != QuestState.Closed)
+		// the plot's first quest not closed yet: 408 in a new game, its child 3680 once the first tutorial has closed 408
+		Quest quest = new[] { 408, 3680 }.Select(QuestManager.Instance.GetQuest).First(q => q.State != QuestState.Closed);
+		Quest child = QuestManager.Instance.GetQuest(quest.ItemData.m_itemId == 408 ? 3680 : 3685);
 		{
 			Assert.Contains(quest, QuestManager.Instance.ActualQuests);
-			Assert.DoesNotContain(QuestManager.Instance.GetQuest(3680), QuestManager.Instance.ActualQuests);
+			Assert.DoesNotContain(child, QuestManager.Instance.ActualQuests);
 			foreach (QuestTask task in quest.Tasks) task.RapidComplete();
 			Assert.Equal(QuestState.Completed, quest.State);
 			int silver = PlayerProfileManager.Instance.MoneyGame, experience = PlayerProfileManager.Instance.Experience;
-			// its shield on the left HUD opens the finish window, whose button takes it
+			// its shield on the left HUD (a tutorial quest's) or its item in the quest panel opens the finish window, whose button takes it
 			for (int i = 0; i < 10; i++, Game.Run(0.2f)) WindowsManager.Instance.CloseAllWindows();
-			GUIManager.Instance.LeftHud.ShieldPanel.GetView(quest).m_button.gameObject.SendMessage("OnClick");
+			UIHUDShieldView shield = GUIManager.Instance.LeftHud.ShieldPanel.GetView(quest);
+			(shield != null ? shield.m_button.gameObject : UnityEngine.Object.FindObjectsOfType<UIQuestItem>().First(i => i.Quest == quest).MainButton.gameObject).SendMessage("OnClick");
 			UIQuestFinishWindow finish = QuarterTests.Active<UIQuestFinishWindow>();
 			Assert.Same(quest, finish.m_quest);
-			Assert.Equal(3, finish.GetComponentsInChildren<UIQuestRewardPanel>().Length); // its silver, experience and item
+			Assert.Equal(2 + quest.ItemData.m_RewardItems.Length, finish.GetComponentsInChildren<UIQuestRewardPanel>().Length); // its silver, experience and items
 			Assert.Equal(QuestState.Completed, quest.State);
 			QuarterTests.ClickToClose(finish, finish.DefaultButton.gameObject);
 			Assert.Equal(QuestState.Closed, quest.State);
@@ -45,19 +47,19 @@ public class QuestTests
 			Assert.Equal(experience + quest.ItemData.m_RewardExperience, PlayerProfileManager.Instance.Experience);
 			var stored = new System.Collections.Generic.Dictionary<string, object>();
 			QuestManager.Instance.Store(stored);
-			Assert.Equal(1, stored.GetData("quests").GetData("408")["closed"]);
+			Assert.Equal(1, stored.GetData("quests").GetData(quest.ItemData.m_itemId.ToString())["closed"]);
 		}
 		Game.Run(1.5f);
-		TutorialTests.FinishTutorials();
 		Assert.DoesNotContain(quest, QuestManager.Instance.ActualQuests);
-		Quest child = QuestManager.Instance.GetQuest(3680);
 		Assert.Contains(child, QuestManager.Instance.ActualQuests);
 		Assert.DoesNotContain(QuestManager.Instance.GetQuest(491), QuestManager.Instance.ActualQuests);
-		// its item in the quest panel opens its window (once the dialogs its start shows are closed)
+		TutorialTests.FinishTutorials();
+		// an active quest's item in the quest panel opens its window (once the dialogs its start shows are closed)
 		for (int i = 0; i < 10; i++, Game.Run(0.2f)) WindowsManager.Instance.CloseAllWindows();
-		UnityEngine.Object.FindObjectsOfType<UIQuestItem>().First(i => i.Quest == child).MainButton.gameObject.SendMessage("OnClick");
+		UIQuestItem item = UnityEngine.Object.FindObjectsOfType<UIQuestItem>().First(i => i.Quest != null && i.Quest.State == QuestState.Active);
+		item.MainButton.gameObject.SendMessage("OnClick");
 		Game.Run(1);
-		Assert.Same(child, QuarterTests.Active<UIQuestWindow>().Quest);
+		Assert.Same(item.Quest, QuarterTests.Active<UIQuestWindow>().Quest);
 		WindowsManager.Instance.CloseAllWindows();
 	}
 

@@ -99,6 +99,8 @@ public class RewardTests
 	{
 		TutorialTests.FinishTutorials();
 		WindowsManager.Instance.CloseAllWindows();
+		NewOfferManager.Instance.DoNotLoadOffersFormServer = true; // no list from the server replaces the offer meanwhile
+		ServerTests.Send(new ServerPendingRewardCommand(new List<long>())); // answered after a list already asked for
 		NewOffer offer = NewOffer.Parse((Dictionary<string, object>)Json.Deserialize("{\"id\":" + id + ",\"money_game\":" + silverPrice + ",\"money_real\":" + goldPrice
 			+ ",\"service_market_name\":\"\",\"left_time\":3600,\"close_on_execute\":1,\"name_key\":\"bank_manager_action\",\"desc_key\":\"bank_manager_sale\",\"items\":{\"" + itemId + "\":" + amount + "}}"));
 		NewOfferManager.Instance.ProcessServerOffers(new List<NewOffer>(NewOfferManager.Instance.Offers) { offer });
@@ -124,6 +126,7 @@ public class RewardTests
 		Assert.DoesNotContain(offer, NewOfferManager.Instance.Offers);
 		Assert.DoesNotContain(window.name, WindowsManager.Instance.GetAllWindowsNames());
 		WindowsManager.Instance.CloseAllWindows();
+		NewOfferManager.Instance.DoNotLoadOffersFormServer = false;
 	}
 
 	[Fact]

@@ -96,10 +96,10 @@ public class TutorialTests
 	public void AClickPhasePassesTheTutorialButtonsClickOnToItsTarget()
 	{
 		FinishTutorials();
-		MapPlay.Mine(11, MineState.WaitingForBuilding); // group 1's mine, not built
+		MapPlay.Mine(14, MineState.WaitingForBuilding); // group 10's mine, not built
 		WindowsManager.Instance.CloseAllWindows();
 		Game.Run(1);
-		var tutorial = new Tutorial(1, new TutorialPhase[] { new PhaseClickMapMine(1) });
+		var tutorial = new Tutorial(1, new TutorialPhase[] { new PhaseClickMapMine(10) });
 		tutorial.Start();
 		Game.Run(1);
 		UITutorialButton button = GUIManager.Instance.TutorialButton.GetComponentsInChildren<UITutorialButton>().Single(b => b.gameObject.activeSelf);
@@ -240,30 +240,20 @@ public class TutorialTests
 		PlayQuestTutorial(TutorialBuilder.CRAFT_TUTORIAL_ID, TutorialBuilder.CRAFT_TUTORIAL_QUEST_ITEM_ID, new CraftTutorialPhases(0));
 	}
 
-	// The winter pass: its first quest has the railway from mine group 92 to the oil field built; the tutorial's quest
-	// follows it, and the tutorial shows that railway among the pass's mines, then the polar express. The pass is then
-	// won with its oil, as only one event location runs at a time.
+	// The winter pass: entering it makes its quest 2716 actual, which starts the snow tutorial: the railway from the prebuilt
+	// mine group 92 to the oil field, working from the start, among the pass's mines, then the polar express. The pass is
+	// then won with its oil, as only one event location runs at a time.
 	[Fact]
 	public void TheSnowEventTutorialRunsToItsEndFromItsQuestInTheWinterPass()
 	{
-		FinishTutorials();
-		QuarterTests.Give(300); // the pass's price and the railway's
+		QuarterTests.Ready();
+		QuarterTests.Give(200); // the pass's price
 		LocationTests.PlayEventLocation<UILocationVictoryWinterWindow>(Location.CHRISTMAS_ITEM_ID, new ItemPrice(76, 50), "UILocationVictoryWinterWindow", () =>
 		{
 			LocationTests.WaitForLocation(Location.CHRISTMAS_ITEM_ID);
-			Quest railway = QuestManager.Instance.GetQuest(7120);
-			Assert.Equal(new[] { railway }, QuestManager.Instance.ActualQuests);
-			RouteManager.Instance.GetRoute(7110).StartBuilding();
-			Game.Run(61);
-			Assert.Equal(QuestState.Completed, railway.State);
-			WindowsManager.Instance.CloseAllWindows();
-			Object.FindObjectsOfType<UIQuestItem>().First(i => i.Quest == railway).MainButton.gameObject.SendMessage("OnClick");
-			UIQuestFinishWindow finish = QuarterTests.Active<UIQuestFinishWindow>();
-			QuarterTests.ClickToClose(finish, finish.DefaultButton.gameObject);
-			Game.Run(0.5f);
-			Tutorial tutorial = TutorialManager.Instance.ActiveTutorial;
-			Assert.Equal(TutorialBuilder.SNOW_EVENT_TUTORIAL_ID, tutorial?.Id);
-			DriveToEnd(tutorial, new SnowEventTutorialPhases(0));
+			Assert.Equal(RouteState.Working, RouteManager.Instance.GetRoute(7110).State);
+			Assert.Contains(QuestManager.Instance.ActualQuests, q => q.ItemData.m_itemId == TutorialBuilder.SNOW_EVENT_TUTORIAL_QUEST_ITEM_ID); // the game made it actual there
+			PlayQuestTutorial(TutorialBuilder.SNOW_EVENT_TUTORIAL_ID, TutorialBuilder.SNOW_EVENT_TUTORIAL_QUEST_ITEM_ID, new SnowEventTutorialPhases(0));
 		});
 	}
 
@@ -310,5 +300,25 @@ public class TutorialTests
 			DriveToEnd(TutorialManager.Instance.ActiveTutorial, new AirEventTutorialPhases());
 			Assert.IsType<UIQuestWindow>(WindowsManager.Instance.ActiveWindow);
 		});
+	}
+}
+
+// Runs right after the boot (Game.Order), while the profile is the one a new player gets.
+public class FirstTutorialTests
+{
+	[Fact]
+	public void TheFirstTutorialRunsFromANewProfileToItsLastPhase()
+	{
+		Game.Boot();
+		Tutorial tutorial = TutorialManager.Instance.ActiveTutorial;
+		Assert.Equal(TutorialBuilder.FIRST_TUTORIAL_ID, tutorial?.Id);
+		TutorialTests.DriveToEnd(tutorial, new FirstTutorialPhases(0), 400);
+		Assert.True(TutorialManager.Instance.IsFirstTutorialCompleted());
+		WindowsManager.Instance.CloseAllWindows();
+		// its last order, sped up, waits at mine 1 for the player's tap, which collects it
+		RouteLogic route = RouteManager.Instance.GetRoute(1);
+		Assert.Equal(ContractState.WaitingForClose, route.ActiveContract.State);
+		MapPlay.Click(MineManager.Instance.GetMine(11));
+		Assert.Null(route.ActiveContract);
 	}
 }

@@ -112,9 +112,14 @@ public abstract class RouteLogic : MonoBehaviour, IRapidObject, IStorable
         TransportManager.Instance.OnTransportUnRegister += OnTransportChanged;
     }
 
+    // дорога предстроенного рудника к его городу (первая из его дорог) уже построена
     protected virtual RouteState InitialState
     {
-        get { return RouteState.WaitingForBuilding; }
+        get
+        {
+            MineLogic mine = TailNode as MineLogic;
+            return mine != null && mine.IsBuilt && mine.Routes[0] == this && MineManager.Instance.GetMineGroup(mine.GroupId).PrebuildFlag ? RouteState.Working : RouteState.WaitingForBuilding;
+        }
     }
 
     // узлы, зарегистрированные позже маршрута (кварталы на карте), привязываются при первом обращении

@@ -122,7 +122,12 @@ public static class Program
 		}
 		if (TutorialManager.Instance?.ActiveTutorial != null && gui.TutorialMessage != null && gui.TutorialMessage.gameObject.activeInHierarchy) PrintLabels("tutorial message", gui.TutorialMessage.gameObject);
 		UITutorialButton button = gui?.TutorialButton?.GetComponentsInChildren<UITutorialButton>().FirstOrDefault(b => b.gameObject.activeInHierarchy);
-		if (button != null) Console.WriteLine("[screen] tutorial button: " + PathIn(null, button.transform));
+		if (button == null) return;
+		// with several buttons of that name (a phase that points at two mines), the path names it by its index among the active ones
+		string path = PathIn(null, button.transform);
+		if (Find(path) != button.gameObject)
+			path += "[" + Enumerable.Range(0, button.transform.parent.childCount).Select(button.transform.parent.GetChild).Where(t => t.name == button.name && t.gameObject.activeInHierarchy).ToList().IndexOf(button.transform) + "]";
+		Console.WriteLine("[screen] tutorial button: " + path);
 	}
 
 	static string PathIn(Transform root, Transform t) { return t == root || t.parent == root ? t.name : PathIn(root, t.parent) + "/" + t.name; }

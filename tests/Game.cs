@@ -34,9 +34,7 @@ public static class Game
 		// until the game has started, and then the seconds before WindowsManager opens its first windows
 		for (int frame = 0, after = 0; frame < 30 * 60 && after < 3 / FrameTime + 1; frame++, after += s_Started ? 1 : 0)
 		{
-			// paced at real time while the game waits on its web requests
-			UnityEngine.Engine.RunFrame(FrameTime);
-			System.Threading.Thread.Sleep((int)(FrameTime * 1000));
+			Frame();
 			if (GameManager.Instance != null && GameManager.Instance != subscribed)
 			{
 				subscribed = GameManager.Instance;
@@ -61,6 +59,13 @@ public static class Game
 		s_Server = Scenes.StartServer();
 		Scenes.Register();
 		Application.LoadLevel(Scenes.Preloader);
+	}
+
+	// One frame, paced at real time while the game waits on its web requests.
+	internal static void Frame()
+	{
+		UnityEngine.Engine.RunFrame(FrameTime);
+		System.Threading.Thread.Sleep((int)(FrameTime * 1000));
 	}
 
 	// Runs the game's frames for the given time.

@@ -22,23 +22,16 @@ public class PreloaderTests
 		Game.Load();
 		Game.Server.Dispose(); // nothing answers at the server's address
 		System.Func<string> label = () => UnityEngine.Object.FindObjectOfType<Preloader>()?.m_LoadingLabel.GetComponent<UnityEngine.TextMesh>().text;
-		for (int frame = 0; frame < 300 && label() != LocMan.GetConstantStr("DOWNLOAD_ERROR"); frame++) Frame();
+		for (int frame = 0; frame < 300 && label() != LocMan.GetConstantStr("DOWNLOAD_ERROR"); frame++) Game.Frame();
 		Assert.Equal(LocMan.GetConstantStr("DOWNLOAD_ERROR"), label());
-		for (int frame = 0; frame < 30; frame++) Frame();
+		for (int frame = 0; frame < 30; frame++) Game.Frame();
 		Assert.Null(GameManager.Instance);
 
 		Game.Server = Scenes.StartServer();
 		UnityEngine.Engine.Touching = true;
-		Frame();
+		Game.Frame();
 		UnityEngine.Engine.Touching = false;
 		Game.Boot();
 		Assert.True(GameManager.Instance.IsInitialized);
-	}
-
-	// a frame paced at real time, while the game waits on its web requests
-	static void Frame()
-	{
-		UnityEngine.Engine.RunFrame(Game.FrameTime);
-		System.Threading.Thread.Sleep((int)(Game.FrameTime * 1000));
 	}
 }

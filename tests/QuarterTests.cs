@@ -61,15 +61,33 @@ public class QuarterTests
 	}
 
 	[Fact]
-	public void AQuarterIsBuiltInItsZoneOnItsTimerAndTakesTheZone()
+	public void AQuarterIsBuiltInItsZoneForItsPriceOnItsTimerAndTakesTheZone()
 	{
 		City(1001);
 		BaseQuarterLogic residential = Fresh(102);
+		Pay price = residential.m_item.GetPrice();
+		ItemPrice wood = price.m_Items.Single();
+		Assert.True(price.m_GameMoney > 0);
+		TakeAllMoney();
+		Give(price.m_GameMoney - 1, 0, wood);
+		int items = InventoryManager.Instance.GetSlot(wood.m_ItemId).Amount;
 		var window = Open<UIBuildingWindow>(new UIBuildingWindow.ContextData { m_CityId = residential.CityScreenLogic.CityLogic.Id, m_BuildingZoneItemId = 1101 });
 		Assert.Equal(new[] { 102, 103 }, window.ListItems.Select(i => i.Quarter.m_id).OrderBy(id => id));
+		UIBaseButton build = window.ListItems.Single(i => i.Quarter == residential).BuildButton;
 
-		window.ListItems.Single(i => i.Quarter == residential).BuildButton.SendMessage("OnClick");
+		build.SendMessage("OnClick"); // a silver short: the bank opens, nothing is built or taken
+		Assert.Equal(QuarterState.WaitForBuilding, residential.State);
+		Assert.True(WindowsManager.Instance.IsWindowExistsOrEqueued("UIBankWindow"));
+		Assert.Equal(price.m_GameMoney - 1, PlayerProfileManager.Instance.MoneyGame);
+		Assert.Equal(items, InventoryManager.Instance.GetSlot(wood.m_ItemId).Amount);
+
+		Give(1);
+		Game.Run(0.5f);
+		build.SendMessage("OnClick");
+		WindowsManager.Instance.CloseAllWindows();
 		Assert.Equal(QuarterState.Building, residential.State);
+		Assert.Equal(0, PlayerProfileManager.Instance.MoneyGame);
+		Assert.Equal(items - wood.m_Amount, InventoryManager.Instance.GetSlot(wood.m_ItemId).Amount);
 		Assert.Equal(BuildingZoneState.Builded, residential.CityScreenLogic.GetBuildingZoneByItemId(1101).State);
 		Game.Run(30);
 		Assert.Equal(QuarterState.Building, residential.State);

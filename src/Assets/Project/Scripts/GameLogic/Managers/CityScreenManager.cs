@@ -351,10 +351,19 @@ public class CityScreenManager : BaseManager, IStorable, ITickable
 			m_Manager = manager;
 		}
 
+		/// <summary>Постройка квартала игроком: за цену квартала.</summary>
 		public bool StartBuildingQuarter(int quarterId, OptionalOut<GameError> error = null)
 		{
 			BaseQuarterLogic quarter = m_Manager.FindQuarter(quarterId);
-			return quarter != null && quarter.CityScreenLogic.StartBuildingQuarter(quarterId, error);
+			if (quarter == null || !quarter.CityScreenLogic.CheckStartBuildingQuarter(quarterId, error))
+				return false;
+			Drameren.Pay price = quarter.m_item.GetPrice();
+			if (!Drameren.Tools.CheckPayWithdraw(price, error))
+				return false;
+			int moneyBefore = PlayerProfileManager.Instance.PurchasedMoneyReal;
+			Drameren.Tools.Withdraw(price, GameTransactionContextType.quarter, quarter.m_item.m_itemId);
+			StatisticsManager.Instance.ReportQuarterBuildUpgradeStart(quarter.CityScreenLogic.m_item.m_itemId, quarter.m_item.m_itemId, price, Mathf.Abs(PlayerProfileManager.Instance.PurchasedMoneyReal - moneyBefore));
+			return quarter.CityScreenLogic.StartBuildingQuarter(quarterId, error);
 		}
 	}
 }

@@ -293,18 +293,16 @@ public class ContractTests
 	}
 
 	[Fact]
-	public void WagonsTheEngineDoesNotCarryWellBringHalfTheReward()
+	public void TheStartsTimberTrainBringsAWoodContractsFullRewardAndAWagonTheEngineDoesNotCarryWellHalf()
 	{
 		QuarterTests.Ready();
-		QuarterTests.Give(0, 0, new ItemPrice(16, 1), new ItemPrice(201, 1), new ItemPrice(202, 1));
-		TransportEngine engine = TransportManager.Instance.Engines.Last(e => e.ItemData.m_itemId == 16);
-		TransportWagon efficient = TransportManager.Instance.Wagons.First(w => w.ItemData.m_itemId == 201);
-		TransportWagon other = TransportManager.Instance.Wagons.First(w => w.ItemData.m_itemId == 202);
+		QuarterTests.Give(0, 0, new ItemPrice(16, 1), new ItemPrice(14, 1), new ItemPrice(202, 1)); // the start's timber train, and the steam engine
+		TransportWagon timber = TransportManager.Instance.Wagons.First(w => w.ItemData.m_itemId == 202);
 		var contract = new Contract(new ContractData(null, PrefabData<ItemManager>.Instance.GetItem(3136) as ContractItem, 1002, (MineLogic)null));
 
-		contract.ApplyTransport(engine, new[] { efficient });
+		contract.ApplyTransport(TransportManager.Instance.Engines.Last(e => e.ItemData.m_itemId == 16), new[] { timber });
 		Assert.Equal(10, contract.GetFixedReward().m_Items.Single().m_Amount);
-		contract.ApplyTransport(engine, new[] { other });
+		contract.ApplyTransport(TransportManager.Instance.Engines.Last(e => e.ItemData.m_itemId == 14), new[] { timber });
 		Assert.Equal(5, contract.GetFixedReward().m_Items.Single().m_Amount);
 	}
 

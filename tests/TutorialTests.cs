@@ -273,14 +273,21 @@ public class TutorialTests
 	}
 
 	[Fact]
-	public void TheMineEmployeeTutorialRunsToItsEndFromItsQuest()
+	public void TheMineEmployeeTutorialRunsToItsEndFromItsQuestAndTheMineWorksWithTheManagerFromItsDrop()
 	{
 		MapPlay.CloseWindows();
 		MapPlay.WorkingMine(1); // group 1's coal mine works on its route, so group 10's new coal mine waits for its administrator
-		MapPlay.Mine(14, MineState.WaitAdministrator);
+		MineLogic mine = MapPlay.Mine(14, MineState.WaitAdministrator);
+		MapPlay.Route(mine.Routes.First().Id, RouteState.Working);
 		TransportTests.NewEngine(16); // and a train for its contracts, in the station's slot
 		QuarterTests.Give(0, 0, new ItemPrice(201, 1));
+		InventorySlot managers = InventoryManager.Instance.GetSlot(mine.GetAcceptableAdministratorItemId());
+		Tools.Withdraw(new Pay { m_Items = new[] { new ItemPrice(managers.Item.m_itemId, managers.Amount) } }, GameTransactionContextType.mine, 0);
+		UIMineAdminWindow window = QuarterTests.Open<UIMineAdminWindow>(mine); // an empty slot's find button leads to the mines whose contract drops one
+		QuarterTests.ClickToClose(window, window.MineAdminItems[0].m_infoButton.gameObject);
 		PlayQuestTutorial(TutorialBuilder.MINE_EMPLOYE_TUTORIAL_ID, TutorialBuilder.MINE_EMPLOYE_TUTORIAL_QUEST_ITEM_ID, new MineEmployeeTutorialPhases(0));
+		Assert.Equal(MineState.Working, mine.State);
+		Assert.Equal(0, managers.Amount); // the one that mine 1's contract dropped went to the mine
 		MapPlay.Reset();
 	}
 

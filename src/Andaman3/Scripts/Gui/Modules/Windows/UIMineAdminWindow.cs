@@ -161,6 +161,7 @@ public class UIMineAdminWindow : UIBaseWindow, IDefaultButtonContainer, ITestScr
             }
 
             adminTag.OnChange += OnItemChanged;
+            adminTag.m_infoButton.OnButtonClick += OnInfoButtonClick;
         }
         
         m_adminList.repositionNow = true;

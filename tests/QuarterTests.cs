@@ -73,7 +73,11 @@ public class QuarterTests
 		int items = InventoryManager.Instance.GetSlot(wood.m_ItemId).Amount;
 		var window = Open<UIBuildingWindow>(new UIBuildingWindow.ContextData { m_CityId = residential.CityScreenLogic.CityLogic.Id, m_BuildingZoneItemId = 1101 });
 		Assert.Equal(new[] { 102, 103 }, window.ListItems.Select(i => i.Quarter.m_id).OrderBy(id => id));
-		UIBaseButton build = window.ListItems.Single(i => i.Quarter == residential).BuildButton;
+		UIQarterListItem listItem = window.ListItems.Single(i => i.Quarter == residential);
+		UIBaseButton build = listItem.BuildButton;
+		UILabel[] amounts = listItem.transform.Find("Resources").GetComponentsInChildren<UILabel>().Where(l => l.name == "AmountLabel").ToArray();
+		Assert.Equal(new[] { price.m_GameMoney.ToString(), wood.m_Amount.ToString() }, amounts.Select(l => l.text)); // the price, its silver lacking
+		Assert.Equal(Color.red, amounts[0].color);
 
 		build.SendMessage("OnClick"); // a silver short: the bank opens, nothing is built or taken
 		Assert.Equal(QuarterState.WaitForBuilding, residential.State);

@@ -167,9 +167,11 @@ public class UIResourceItem : MonoBehaviour
 		return m_MineStorage != null ? items + m_MineStorage.GetItemsAmount(m_ItemId) : items;
 	}
 
+	// Each Init sets an amount and shows it; EnablePrice = false after Init hides it again.
 	private void SetView(string name, int iconId)
 	{
 		m_name = name;
+		EnablePrice = true;
 		if (m_resourceIcon != null)
 		{
 			m_resourceIcon.TextureId = iconId;

@@ -4,6 +4,6 @@ using System;
 public enum TransportTransferType
 {
   None = 0,
-  Passengers = 0,
-  Cargo = 0,
+  Passengers = 1,
+  Cargo = 2,
 }

@@ -41,7 +41,7 @@ public class UIReputationEventWindowMoveContent : MonoBehaviour
 	{
 		m_CurrentIndex = 0;
 		m_CustomDraggablePanel.ResetPosition();
-    m_CustomDraggablePanelStartPosition = m_CustomDraggablePanel.transform.localPosition.x;
+    m_CustomDraggablePanelStartPosition = m_CustomDraggablePanel.transform.localPosition.y;
     
 		foreach (var slot in m_Slots)
 		{

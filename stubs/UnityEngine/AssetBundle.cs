@@ -16,6 +16,7 @@ namespace UnityEngine
 
 		public string[] GetAllAssetNames() => new string[0];
 		public Object LoadAsset(string name) => null;
+		public Object LoadAsset(string name, System.Type type) => null;
 		public AssetBundleRequest LoadAssetAsync(string name) => new AssetBundleRequest { isDone = true };
 		public void Unload(bool unloadAllLoadedObjects) { m_Destroyed = true; }
 	}

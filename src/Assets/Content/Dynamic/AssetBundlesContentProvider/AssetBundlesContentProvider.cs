@@ -140,7 +140,7 @@ namespace TransportEmpire.AssetBundlesContentProvider
 			if (m_AssetsPathsDictionary.ContainsKey(lowerPath))
 			{
 				AssetBundleAssetData data = m_AssetsPathsDictionary[lowerPath];
-				content = data.AssetBundle.LoadAsset(data.AssetPath);
+				content = data.AssetBundle.LoadAsset(data.AssetPath, type);
 			}
 			else
 				content = Resources.Load(path, type);

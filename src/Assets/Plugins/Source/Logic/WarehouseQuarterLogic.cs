@@ -45,7 +45,8 @@ public class WarehouseQuarterLogic : BaseQuarterLogic, IBonusItemAmountLimitProv
     public int GetBonusAmount(int itemId)
     {
         int amount = 0;
-        foreach (QuarterBonus tokenBonus in m_item.m_bonuses)
+        if (m_item.m_bonuses != null)
+            foreach (QuarterBonus tokenBonus in m_item.m_bonuses)
                 if (tokenBonus != null && tokenBonus.ItemId == itemId)
                     amount += tokenBonus.Amount;
         return amount;
@@ -53,7 +54,7 @@ public class WarehouseQuarterLogic : BaseQuarterLogic, IBonusItemAmountLimitProv
     
     public int GetNextUpgradeBonusAmount(int itemId)
     {
-        if (m_itemNextUpgrade == null)
+        if (m_itemNextUpgrade == null || m_itemNextUpgrade.m_bonuses == null)
         {
         	return 0;
         }

@@ -103,6 +103,7 @@ public class ReputationEventCityData : IStorable
 		
 		m_CityID = gameData.GetInt("CityID");
 		m_RemainingUpdateTime = gameData.GetFloat("RemainingUpdateTime");
+		m_ExpirationTime = gameData.GetLong("ExpirationTime");
 
 		List<object> oldRewardList = gameData.GetList("OldRewardList");
 		if(oldRewardList != null)

@@ -43,10 +43,12 @@ namespace Drameren
 			}
 			if (p.m_CityReputations != null)
 			{
+				List<CityReputation> list2 = new List<CityReputation>();
 				foreach (CityReputation cityReputation in p.m_CityReputations)
 				{
-					cityReputation.Amount = Mathf.CeilToInt((float)cityReputation.Amount * multipyerReputation);
+					list2.Add(new CityReputation(cityReputation.CityItemId, cityReputation.ResourceId, Mathf.CeilToInt((float)cityReputation.Amount * multipyerReputation)));
 				}
+				result.m_CityReputations = list2.ToArray();
 			}
 			return result;
 		}
@@ -197,6 +199,15 @@ namespace Drameren
 			else
 			{
 				result.m_Items = null;
+			}
+			if (this.m_CityReputations != null)
+			{
+				List<CityReputation> list2 = new List<CityReputation>();
+				foreach (CityReputation cityReputation in this.m_CityReputations)
+				{
+					list2.Add(new CityReputation(cityReputation.CityItemId, cityReputation.ResourceId, cityReputation.Amount));
+				}
+				result.m_CityReputations = list2.ToArray();
 			}
 			return result;
 		}

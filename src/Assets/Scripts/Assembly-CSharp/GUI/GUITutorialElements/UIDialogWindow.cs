@@ -187,6 +187,7 @@ public class UIDialogWindow : UIBaseWindow, ITestScriptEntity
 
     private void OnClick()
     {
+        loaded = false;
         m_currentPhrase++;
         if (m_currentPhrase >= m_currentDialog.m_Phrases.Length)
         {
@@ -200,6 +201,7 @@ public class UIDialogWindow : UIBaseWindow, ITestScriptEntity
 
     private void OnSkip()
     {
+        loaded = false;
         StartCoroutine(FinishDialog());
     }
 

@@ -58,6 +58,10 @@ public class GameErrorHandler
 		errorContext.m_Message = error.GetMessage();
 		errorContext.m_Buttons.Add(button);
 		WindowsManager.Instance.OpenWindow("UIInfoWindowEx", errorContext, false, false);
+		if (callback != null)
+		{
+			callback(GameErrorHandleResult.NotRecovered);
+		}
 	}
 
 	private static void HandleInsufficientFundsError(InsufficientFundsError error, System.Action<GameErrorHandleResult> callback)
@@ -165,6 +169,10 @@ public class GameErrorHandler
 		errorContext.m_Buttons.Add(findResourceButton);
 		errorContext.m_Buttons.Add(buyResourceButton);
 		WindowsManager.Instance.OpenWindow("UIInfoWindowEx", errorContext, false, false);
+		if (callback != null)
+		{
+			callback(GameErrorHandleResult.NotRecovered);
+		}
 	}
 	
 	private static void HandleRequireEnginesError(RequireEnginesError error, System.Action<GameErrorHandleResult> callback)
@@ -195,6 +203,10 @@ public class GameErrorHandler
 		errorContext.m_Message = error.GetMessage();
 		errorContext.m_Buttons.Add(findEngineButton);
 		WindowsManager.Instance.OpenWindow("UIInfoWindowEx", errorContext, false, false);
+		if (callback != null)
+		{
+			callback(GameErrorHandleResult.NotRecovered);
+		}
 	}
 	
 	private static void HandleRequireCityLevelError(RequireCityLevelError error, System.Action<GameErrorHandleResult> callback)
@@ -214,6 +226,10 @@ public class GameErrorHandler
 		errorContext.m_Message = error.GetMessage();
 		errorContext.m_Buttons.Add(upgradeCityButton);
 		WindowsManager.Instance.OpenWindow("UIInfoWindowEx", errorContext, false, false);
+		if (callback != null)
+		{
+			callback(GameErrorHandleResult.NotRecovered);
+		}
 	}
 	
 	private static void HandleRequireResearchError(RequireResearchError error, System.Action<GameErrorHandleResult> callback)

@@ -279,7 +279,7 @@ public sealed class Quest : IComparable<Quest>
 		{
 			return 1;
 		}
-		if (State == QuestState.Completed && other.State == QuestState.Completed)
+		if ((State == QuestState.Completed) == (other.State == QuestState.Completed))
 		{
 			if (Timestamp == other.Timestamp)
 			{

@@ -140,7 +140,7 @@ namespace TransportEmpire.AssetBundlesContentProvider
 			}
 			if (!succeeded) yield break;
 
-			string[] assetBundlesNames = localAssetBundlesMetas.Select((kvp) => kvp.Key).ToArray();
+			string[] assetBundlesNames = localAssetBundlesMetas.Select((kvp) => kvp.Key).Union(remoteAssetBundlesMetas.Select((kvp) => kvp.Key)).ToArray();
 
 			Dictionary<string, AssetBundleMeta> mergedAssetBundlesMetas = new Dictionary<string, AssetBundleMeta>();
 

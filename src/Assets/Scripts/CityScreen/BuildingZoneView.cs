@@ -32,7 +32,7 @@ public class BuildingZoneView : MonoBehaviour, IHoverable
 
     private void OnEnable()
     {
-        if (m_Shield != null && m_zoneState == BuildingZoneState.LevelRequiered)
+        if (m_Shield != null && m_zoneState == BuildingZoneState.WaitForBuild)
         {
             m_Shield.State = ShieldState.BuildingZone;
         }

@@ -771,10 +771,7 @@ public class QuarterView : MonoBehaviour, IHoverable
 
     private void SetTimerVisibility(bool value)
     {
-        if (!value)
-        {
-            if (m_TimeLabel != null)
-                m_TimeLabel.gameObject.SetActive(value);
-        }
+        if (m_TimeLabel != null)
+            m_TimeLabel.gameObject.SetActive(value);
     }
 }

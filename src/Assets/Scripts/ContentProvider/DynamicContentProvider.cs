@@ -66,7 +66,10 @@ public abstract class DynamicContentProvider : MonoBehaviour
                 Object asset = GetAssetFromAsyncRequest(loadingDescriptor.Operation);
                 if (loadingDescriptor.MarkedAsCanceled)
                 {
-                    Resources.UnloadAsset(asset);
+                    if (!(asset is GameObject) && !(asset is Component))
+                    {
+                        Resources.UnloadAsset(asset);
+                    }
                 }
                 else
                 {

@@ -75,6 +75,7 @@ public class UIPlayerProfileWindow : UIBaseWindow
 		m_Header.Refresh();
 		m_ButtonsGrid.SetActive(true);
 		m_LoadingPanel.SetActive(false);
+		m_Resources.SetActive(true);
 		InitResourceProductivities();
 		InitTransport();
         InitCities();

@@ -111,6 +111,16 @@ public class TutorialTests
 	}
 
 	[Fact]
+	public void AWaitForClickPhaseGoesOnByItselfAfterItsDelay()
+	{
+		FinishTutorials();
+		var tutorial = new Tutorial(1, new TutorialPhase[] { new PhaseWaitForClick(1) });
+		tutorial.Start();
+		Game.Run(2);
+		Assert.Equal(TutorialState.Finished, tutorial.State);
+	}
+
+	[Fact]
 	public void TheDurabilityTutorialLeadsFromTheHudThroughTheDepotToTheEnginesRepairSection()
 	{
 		TransportTests.NewEngine(16);

@@ -64,6 +64,7 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
 		{
+			if (type == typeof(MonoBehaviour)) { Debug.LogError("AddComponent: the bare MonoBehaviour is no script and can't be added"); return null; }
 			foreach (object r in type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (var f in r.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 					if (f.GetValue(r) is Type need && GetComponent(need) == null) AddComponent(need);

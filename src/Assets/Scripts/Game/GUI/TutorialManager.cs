@@ -15,6 +15,8 @@ public class PhaseWaitForClick : TutorialPhase
 
 	private const float FOCUS_SIZE = 10.0f;
 
+	internal class CoroutineHost : MonoBehaviour { }
+
 	private MonoBehaviour m_CoroutineHost;
 
 	private float m_AutoskipDelay;
@@ -38,7 +40,7 @@ public class PhaseWaitForClick : TutorialPhase
 		GUIManager.Instance.TutorialButton.ButtonClicked += OnTutorialButtonClicked;
 
 		// создаем объект для обработки Coroutine
-		m_CoroutineHost = new GameObject("PhaseWaitForClick_COROUTINE_HOST").AddComponent<MonoBehaviour>();
+		m_CoroutineHost = new GameObject("PhaseWaitForClick_COROUTINE_HOST").AddComponent<CoroutineHost>();
 		m_CoroutineHost.StartCoroutine(CompleteCoroutine(m_AutoskipDelay));
 	}
 
@@ -98,7 +100,7 @@ public abstract class PhaseWaitForContractsCompletition : TutorialPhase
 			}
 
 			// создаем объект для обработки Coroutine
-			m_CoroutineHost = new GameObject("PhaseWaitForContractsCompletition_COROUTINE_HOST").AddComponent<MonoBehaviour>();
+			m_CoroutineHost = new GameObject("PhaseWaitForContractsCompletition_COROUTINE_HOST").AddComponent<PhaseWaitForClick.CoroutineHost>();
 			m_CoroutineHost.StartCoroutine(DiscardCoroutine(DEFAULT_DISCARD_DELAY));
 		}
 		else
@@ -234,7 +236,7 @@ public class PhaseWaitForWindow<T>: TutorialPhase where T: UIBaseWindow
 		else
 		{
 			// создаем объект для обработки Coroutine
-			m_CoroutineHost = new GameObject("PhaseWaitForWindow_COROUTINE_HOST").AddComponent<MonoBehaviour>();
+			m_CoroutineHost = new GameObject("PhaseWaitForWindow_COROUTINE_HOST").AddComponent<PhaseWaitForClick.CoroutineHost>();
 			m_CoroutineHost.StartCoroutine(DiscardCoroutine());
 		}
 	}

@@ -18,12 +18,12 @@ public class LocationPendingPayController
     {
         foreach (var pendingPay in PendingPays)
         {
-            if (pendingPay.m_LocationItemId == GameManager.LocationItemId)
+            if (pendingPay.m_LocationItemId == locationItemId)
             {
                 pendingPay.Deposit();
             }
         }
-        PendingPays.RemoveAll(arg => arg.m_LocationItemId == GameManager.LocationItemId);
+        PendingPays.RemoveAll(arg => arg.m_LocationItemId == locationItemId);
     }
 
     public Dictionary<string, object> Store()

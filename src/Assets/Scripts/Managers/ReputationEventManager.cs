@@ -417,6 +417,8 @@ public class ReputationEventManager : BaseManager, IStorable, ITickable
             m_StartEventTime = 0;
             m_TopPlayersData = new List<ReputationEventCityData>();
             m_RemainingEventTime = 0f;
+            DisconnectFromCities();
+            ConnectToCities();
             return false;
         }
 

@@ -65,9 +65,9 @@ public class MapBuildingView : MonoBehaviour, IHoverable
 			m_HoverSprites.AddRange(m_WorkingObject.GetComponentsInChildren<tk2dSprite>());
 		}
 
-		InventoryManager.Instance.OnItemAdd += (arg1, arg2) => Refresh();
-		InventoryManager.Instance.OnItemRemove += (arg1, arg2) => Refresh();
-		InventoryManager.Instance.OnBonusChange += (arg1, arg2) => Refresh();
+		InventoryManager.Instance.OnItemAdd += OnInventoryChanged;
+		InventoryManager.Instance.OnItemRemove += OnInventoryChanged;
+		InventoryManager.Instance.OnBonusChange += OnInventoryChanged;
 
 		CreateShield();
 		Refresh();
@@ -433,6 +433,24 @@ public class MapBuildingView : MonoBehaviour, IHoverable
 	public MapShield GetShield()
 	{
 		return m_MineShield;
+	}
+
+	private void OnInventoryChanged(InventorySlot slot, int amount)
+	{
+		Refresh();
+	}
+
+	void OnDestroy()
+	{
+		if (GameManager.Instance == null) return;
+
+		ContractManager contractManager = ContractManager.Instance;
+		contractManager.OnContractRegister -= OnContractRegistered;
+		contractManager.OnContractUnregister -= OnContractUnregistered;
+
+		InventoryManager.Instance.OnItemAdd -= OnInventoryChanged;
+		InventoryManager.Instance.OnItemRemove -= OnInventoryChanged;
+		InventoryManager.Instance.OnBonusChange -= OnInventoryChanged;
 	}
 
 	void LateUpdate()

@@ -142,7 +142,7 @@ public class MapTests : System.IDisposable
 		MapPlay.Click(MapPlay.Field<UIBaseButton>(window, "m_UpgradeButton"));
 		MapPlay.Click(MapPlay.Field<UIBaseButton>(MapPlay.Window<UIMapQuarterUpgradeWindow>(), "m_upgradeButton"));
 		Assert.Equal(MapQuarterState.Upgrading, quarter.State);
-		Assert.True(quarter.Rapid()); // an upgrade's timer does not run down (MapQuarterLogic.Tick counts the building only)
+		Game.Run(121); // the upgrade's timer runs down (3512's delivery time: 120 s)
 		Assert.Equal(3512, quarter.ItemData.m_itemId);
 
 		MapPlay.CloseWindows();

@@ -218,7 +218,7 @@ public sealed class MapQuarterLogic : MapStorageObjectLogic, IRapidObject, IUniq
 
     public void Tick(float deltaTime)
     {
-        if (RemainingTime > 0 && State == MapQuarterState.Building)
+        if (RemainingTime > 0 && (State == MapQuarterState.Building || State == MapQuarterState.Upgrading))
         {
             RemainingTime -= deltaTime;
 
@@ -236,6 +236,16 @@ public sealed class MapQuarterLogic : MapStorageObjectLogic, IRapidObject, IUniq
                     OnUpdateTime(RemainingTime);
                 }
                 CheckCompleteBuild();
+                break;
+            case MapQuarterState.Upgrading:
+                if (OnUpdateTime != null)
+                {
+                    OnUpdateTime(RemainingTime);
+                }
+                if (RemainingTime <= 0f)
+                {
+                    CompleteUpgrading();
+                }
                 break;
         }
     }
@@ -387,6 +397,7 @@ public sealed class MapQuarterLogic : MapStorageObjectLogic, IRapidObject, IUniq
     private void CompleteUpgrading()
     {
         m_Item = NextItemData;
+        m_NextItemData = null;
         RemainingTime = 0f;
         StartWorking();
         if (OnUpgradingComplete != null)

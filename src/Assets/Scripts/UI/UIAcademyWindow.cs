@@ -137,6 +137,7 @@ public class UIAcademyWindow : UIBaseWindow
             }
             else
             {
+                m_SelectedContract = null;
                 m_ResourceItem.gameObject.SetActive(false);
             }
         }
@@ -192,6 +193,7 @@ public class UIAcademyWindow : UIBaseWindow
         else
         {
             Debug.LogError("Cannot find any contract item in quarter");
+            m_SelectedContract = null;
             m_ResourceItem.gameObject.SetActive(false);
         }
     }
@@ -324,7 +326,7 @@ public class UIAcademyWindow : UIBaseWindow
 
     private void OnStartButtonClick(UIBaseControl obj)
     {
-        if (m_CurrentIndex >= 0 && m_CurrentIndex < m_AdminItemsForDisplay.Count)
+        if (m_CurrentIndex >= 0 && m_CurrentIndex < m_AdminItemsForDisplay.Count && m_SelectedContract != null)
         {
             var price = m_SelectedContract.GetStartPrice();
             if (Tools.CheckWithdraw(price, "shop_purpose_create_contract", QuarterLogic.m_item.m_itemNameKey, () => { OnStartButtonClick(obj); }, null, null))
@@ -374,6 +376,10 @@ public class UIAcademyWindow : UIBaseWindow
                 }
 
                 ItemPrice price2 = lack.m_Items.FirstOrDefault();
+                if (price2 == null)
+                {
+                    return;
+                }
                 var i = PrefabData<ItemManager>.Instance.GetItem(price2.m_ItemId);
                 if (i != null && i is ResourceItem)
                 {

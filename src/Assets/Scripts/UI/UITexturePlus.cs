@@ -242,6 +242,8 @@ public class UITexturePlus : MonoBehaviour {
 	void OnDestroy()
 	{
 		ReleaseTexture();
+		Drameren.Tools.Destroy(mesh);
+		Drameren.Tools.Destroy(m_Material);
 	}
 		
 	public void ReleaseTexture()

@@ -19,6 +19,7 @@ public class PeriodicAction
         AccumulatedTime += deltaTime;
         if (AccumulatedTime >= Interval)
         {
+            AccumulatedTime -= Interval;
             Invoke();
         }
     }

@@ -106,7 +106,7 @@ public class WaterRiver : MonoBehaviour
 			float firstScale = first.m_size * 1.0f / 512.0f*2.0f;
 			float secondScale = second.m_size * 1.0f / 512.0f * 2.0f;
 
-			float weight = dir.magnitude * 1.0f / 512.0f;
+			float weight = (secondPos - firstPos).magnitude * 1.0f / 512.0f;
 
 			meshUvs[i * 4 + 0] = new Vector2(firstScale, 0.0f);
 			meshUvs[i * 4 + 1] = new Vector2(secondScale, weight);

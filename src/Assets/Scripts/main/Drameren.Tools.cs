@@ -585,7 +585,10 @@ namespace Drameren
                         if (itemPrice.m_Amount > 0)
                         {
                             InventorySlot slot = InventoryManager.Instance.GetSlot(itemPrice.m_ItemId);
-                            slot.RemoveItems((int)itemPrice.m_Amount);
+                            if (slot != null)
+                            {
+                                slot.RemoveItems((int)itemPrice.m_Amount);
+                            }
                         }
                     }
                 }
@@ -685,7 +688,8 @@ namespace Drameren
             if (quarter.m_itemNextUpgrade != null)
             {
                 if (!quarter.m_itemNextUpgrade.m_IgnoreAdministrationLevel &&
-                    quarter.m_item.m_itemLevel >= quarter.CityScreenLogic.AdministartionQuarter.m_item.m_itemLevel)
+                    quarter.m_item.m_itemLevel >= quarter.CityScreenLogic.AdministartionQuarter.m_item.m_itemLevel &&
+                    quarter.m_item.m_type != QuarterItem.QuarterType.Administartion)
                 {
                     var message = LocMan.GetStrFormat("cannot_upgrade_quarter_need_administration_level", new object[] { quarter.CityScreenLogic.AdministartionQuarter.m_item.m_itemLevel + 1 });
                     UIInfoWindowEx.ContextData contextData = new UIInfoWindowEx.ContextData();

@@ -27,7 +27,10 @@ public class BackgroundTile : MonoBehaviour
 
 	void Start()
 	{
-		CreateMaterial();
+		if (m_CachedMaterial == null)
+		{
+			CreateMaterial();
+		}
 		// Let's check visibility because OnBecameVisible calls only before Start.
 		if (m_CachedRenderer.isVisible == false)
 		{

@@ -484,13 +484,13 @@ public sealed class MapBuildingLogic : MapObjectLogic, // Реализация �
     {
         int state = 0;
         gameData.TryGetInt("state", out state);
+        UpgradeLevel = gameData.GetInt("upgrade_level", 0);
+        RemainingTime = gameData.GetFloat("remaining_time", 0f);
         State = (MapBuildingState)state;
-        if (BuildingProfile != null && BuildingProfile.m_Prebuilded)
+        if (BuildingProfile != null && BuildingProfile.m_Prebuilded && State != MapBuildingState.Upgrading)
         {
             PrebuildMapBuilding();
         }
-        UpgradeLevel = gameData.GetInt("upgrade_level", 0);
-        RemainingTime = gameData.GetFloat("remaining_time", 0f);
         if (ItemData != null)
         {
             m_ContractItem = (PrefabData<ItemManager>.Instance.GetItem(ItemData.m_contractId) as ContractItem);

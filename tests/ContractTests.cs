@@ -245,6 +245,39 @@ public class ContractTests
 	}
 
 	[Fact]
+	public void TheOtherCityChosenInTheMineWindowGivesTheTransportWindowTheContractsOfItsRoute()
+	{
+		QuarterTests.Ready();
+		QuarterTests.Give(2000, 0, new ItemPrice(75, 20));
+		foreach (int id in new[] { 106, 206 }) // both cities' stations
+		{
+			BaseQuarterLogic station = CityScreenManager.Instance.FindQuarter(id);
+			if (station.State == QuarterState.WaitForBuilding)
+				station.CityScreenLogic.StartBuildingQuarter(id);
+			station.Rapid();
+		}
+		MineLogic mine = MineManager.Instance.GetMine(11);
+		mine.StartBuilding();
+		mine.Rapid();
+		foreach (int id in new[] { 1, 3 }) // the mine's routes to city 1001 and to city 1002
+		{
+			RouteLogic route = RouteManager.Instance.GetRoute(id);
+			route.StartBuilding();
+			route.Rapid();
+		}
+		Game.Run(2);
+
+		UIMineWindow mineWindow = QuarterTests.Open<UIMineWindow>(mine);
+		UICityShield shield = MapPlay.Field<System.Collections.Generic.List<CityConnectionInfo>>(mineWindow, "m_CityInfoList").Select(c => c.m_CityShield).Single(s => !s.IsOn);
+		MapPlay.Click(shield.m_LeftArrow.gameObject.activeSelf ? shield.m_LeftArrow : shield.m_RightArrow);
+		mineWindow.GetComponentsInChildren<UIContractPanelBig>().First().m_TransportButton.SendMessage("OnClick");
+		Game.Run(1);
+		var window = QuarterTests.Active<UITransportWindow>();
+		Assert.All(MapPlay.Field<System.Collections.Generic.List<Contract>>(window, "m_Contracts"), c => Assert.Equal((shield.Route.Id, ((CityLogic)shield.Destination).CityProfile.m_ItemId), (c.ContractData.m_RouteId, c.ContractData.m_CityItemId)));
+		WindowsManager.Instance.CloseAllWindows();
+	}
+
+	[Fact]
 	public void AResidentialContractTakesATrainToTheOtherCity()
 	{
 		QuarterTests.Ready();

@@ -358,7 +358,8 @@ public class UIMineWindow : UIBaseWindow, IDefaultButtonContainer, ITestScriptEn
                     }
                 }
 
-                m_contractContainer.Initialize(GetContractPanelsData());
+                m_contractPanelsItemData = GetContractPanelsData();
+                m_contractContainer.Initialize(m_contractPanelsItemData);
             }
         }
     }
@@ -378,6 +379,10 @@ public class UIMineWindow : UIBaseWindow, IDefaultButtonContainer, ITestScriptEn
     private void OnTransportButtonClicked(UIContractPanelBig obj)
     {
         var route = FindRoadToCity(Mine.Routes, m_CurrentDestinationNode);
+        if (route == null)
+        {
+            return;
+        }
         if (ContractManager.Instance.GetContract(route.Id) == null)
         {
             ShowTransportWindow(obj.ContractPanelItemData.Contract);
@@ -439,6 +444,7 @@ public class UIMineWindow : UIBaseWindow, IDefaultButtonContainer, ITestScriptEn
             var contractData = new ContractData(route, ci, cityItemId, Mine);
             contractPanelItemData.Contract = new Contract(contractData);
             results.Add(contractPanelItemData);
+            i++;
 
             if (ci.m_itemLevel > Mine.ItemData.m_itemLevel)
             {
@@ -691,6 +697,10 @@ public class UIMineWindow : UIBaseWindow, IDefaultButtonContainer, ITestScriptEn
         if (transportProfile == null)
         {
             var route = FindRoadToCity(Mine.Routes, m_CurrentDestinationNode);
+            if (route == null)
+            {
+                return;
+            }
             if (
                 !Tools.CheckIfFreeTransportExistsForContract(contract.ItemData) &&
                 TransportManager.Instance.ExploitController.GetFreeSlotsCount(route.TransportType) <= 0 &&
@@ -703,6 +713,11 @@ public class UIMineWindow : UIBaseWindow, IDefaultButtonContainer, ITestScriptEn
             return;
         }
 
+        var route2 = FindRoadToCity(Mine.Routes, m_CurrentDestinationNode);
+        if (route2 == null)
+        {
+            return;
+        }
         var price = contract.GetStartPrice();
         Drameren.Pay costsFromStorage;
         Drameren.Pay costsBuy;
@@ -720,7 +735,6 @@ public class UIMineWindow : UIBaseWindow, IDefaultButtonContainer, ITestScriptEn
         int buyedMoneyRealAmount = Mathf.Abs(PlayerProfileManager.Instance.PurchasedMoneyReal - oldPurchasedMoneyReal);
         StatisticsManager.Instance.ReportContractStart(contract.ItemData.m_itemId, costsBuy, buyedMoneyRealAmount);
 
-        var route2 = FindRoadToCity(Mine.Routes, m_CurrentDestinationNode);
         bool charge = route2.HeadNode != Mine;
         var transport = TransportManager.Instance.CreateTransport(route2.Id, transportProfile.m_engine, transportProfile.m_wagons, route2, contract, charge);
         if (transport != null
@@ -1026,7 +1040,7 @@ public class UIMineWindow : UIBaseWindow, IDefaultButtonContainer, ITestScriptEn
                 return false;
             case ComponentId.SelectRoad:
                 var button = (from a in m_CityInfoList
-                              where ((a.m_CityShield.Destination as CityLogic).ItemData.m_itemId == itemId)
+                              where (a.m_CityShield.Destination is CityLogic && (a.m_CityShield.Destination as CityLogic).ItemData.m_itemId == itemId)
                               select a).FirstOrDefault();
                 if (button != null)
                 {

@@ -80,7 +80,7 @@ public class UILocationDefeatWindow : UIBaseWindow
     {
         base.OnClosed();
 
-        if (GameManager.LocationItemId == m_Context.m_LocationItemId && GameManager.LocationItemId != Location.DEFAULT_ITEM_ID)
+        if (m_Context != null && GameManager.LocationItemId == m_Context.m_LocationItemId && GameManager.LocationItemId != Location.DEFAULT_ITEM_ID)
         {
             GameManager.Instance.LoadLocation(Location.DEFAULT_ITEM_ID);
         }

@@ -102,6 +102,9 @@ public class UIBonusQuarterUpgradeWindow : UIBaseWindow, IDefaultButtonContainer
         Tools.DestroyAllChildren(m_resourceList.transform);
         Tools.DestroyAllChildren(m_Time.transform);
 
+        if (m_quarter.m_itemNextUpgrade == null)
+            return;
+
         UIResourceItem item = Tools.CreateResourceItem(m_Time, "ResourceItem");
         item.Init(UIResourceItem.CLOCK, m_quarter.m_itemNextUpgrade.m_deliveryTime, true);
             

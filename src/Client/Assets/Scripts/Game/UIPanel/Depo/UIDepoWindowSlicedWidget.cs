@@ -276,6 +276,10 @@ public class UIDepoWindowSlicedWidget : MonoBehaviour
     }
     private void PushAllPanels()
     {
+        foreach (var slot in GetAllSlots())
+        {
+            slot.Destroy();
+        }
         foreach (var item in m_ItemPanelActive)
         {
             item.gameObject.SetActive(false);
@@ -692,6 +696,18 @@ public class UIDepoWindowSlot
     {
         if (RefreshSlot != null)
         {
+            if (m_UIInventoryItem != null)
+            {
+                m_UIInventoryItem.OnExploitChange -= PanelOnExploitChange;
+                m_UIInventoryItem.OnItemUse -= PanelOnItemUse;
+                m_UIInventoryItem.OnRefresh -= PanelOnRefresh;
+            }
+            if (m_UIRepairableItem != null)
+            {
+                m_UIRepairableItem.OnExploitChange -= PanelOnExploitChange;
+                m_UIRepairableItem.OnStartRepairing -= PanelOnStartRepairing;
+                m_UIRepairableItem.OnRepairComplete -= PanelOnRepairComplete;
+            }
             RefreshSlot(this);
         }
     }

@@ -115,8 +115,15 @@ public class UIQuestHudPanel : MonoBehaviour
         draggablePanel.ResetPosition();
 
         bool visible = draggablePanel.shouldMoveVertically;
-        m_ScrollDownButton.gameObject.SetActive(visible);
-        m_ScrollUpButton.gameObject.SetActive(visible);
+        if (m_ScrollDownButton != null)
+        {
+            m_ScrollDownButton.gameObject.SetActive(visible);
+        }
+
+        if (m_ScrollUpButton != null)
+        {
+            m_ScrollUpButton.gameObject.SetActive(visible);
+        }
     }
 
     private UIQuestHudPanelItem CreateQuestPanel()

@@ -35,7 +35,10 @@ public class UIRateGameWindow : UIBaseWindow, ITestScriptEntity
         }
 
         BaseItem characterItem = PrefabData<ItemManager>.Instance.GetItem(381);
-        CharacterUtility.CreateCharacterHalf(m_CharacterAnchor, characterItem.m_itemId);
+        if (characterItem != null)
+        {
+            CharacterUtility.CreateCharacterHalf(m_CharacterAnchor, characterItem.m_itemId);
+        }
         m_CharacterName.text = characterItem != null ? LocMan.GetStr(characterItem.m_itemNameKey) : string.Empty;
 
         OnStarCheckboxClick(m_Stars[0], false);

@@ -51,6 +51,7 @@ public class UIRapidContractWindow : UIBaseWindow, IDefaultButtonContainer, ITes
 	{
 		m_closeButton.OnButtonClick -= OnCloseButtonClick;
 		m_buildButton.OnButtonClick -= OnBuildButtonClick;
+		m_Contract.OnCloseRapidWindow -= ForceCloseWindow;
 	}
 
 	private void CreateRewardList()

@@ -103,6 +103,8 @@ public class UIRapidMultiContractWindow : UIBaseWindow, IDefaultButtonContainer
 		m_LeftRapidButton.OnButtonClick -= OnLeftRapidButtonClick;
 		m_RightCloseButton.OnButtonClick -= OnCloseButtonClick;
 		m_RightRapidButton.OnButtonClick -= OnRightRapidButtonClick;
+		m_LeftContract.OnCloseRapidWindow -= ForceCloseWindow;
+		m_RightContract.OnCloseRapidWindow -= ForceCloseWindow;
 	}
 
 	private void CreateRewardList(Contract contract, UIAllignedGridPlus container)

@@ -204,6 +204,11 @@ public class UICityWarehouseView : UIBaseWindow, ITestScriptEntity
         InventoryManager.Instance.OnItemAdd -= OnInventoryChange;
         InventoryManager.Instance.OnItemRemove -= OnInventoryChange;
 
+        if (m_logic != null)
+        {
+            m_logic.OnStartUpgrading -= OnStartUpgrading;
+        }
+
         if (m_closeButton != null)
         {
             m_closeButton.OnButtonClick -= OnButtonCloseClick;

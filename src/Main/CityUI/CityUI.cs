@@ -655,7 +655,7 @@ public class CityMapSprite : MapBuilding, IHoverable
         AdministrationQuarterLogic administration = this.m_cityScreenLogic.AdministartionQuarter;
         if (administration.CanTaxPull())
         {
-            DropManager.Instance.EmitDrop(this.m_shieldPosition.position, administration.BuildTaxDrop());
+            DropManager.Instance.EmitDrop((this.m_shieldPosition != null) ? this.m_shieldPosition.position : base.transform.position, administration.BuildTaxDrop());
             administration.TaxPull();
             SoundManager.Instance.PlaySound("sfx_023");
             return;
@@ -667,7 +667,7 @@ public class CityMapSprite : MapBuilding, IHoverable
         if (this.m_CurrentContract != null)
         {
             this.m_CurrentContract.Complete();
-            ContractRewardUtility.CollectContractReward(this.m_CurrentContract, this.m_shieldPosition.position, ContractRewardCollectionDropMode.EmitDrop, ContractRewardCollectionExcessMode.SellExcess);
+            ContractRewardUtility.CollectContractReward(this.m_CurrentContract, (this.m_shieldPosition != null) ? this.m_shieldPosition.position : base.transform.position, ContractRewardCollectionDropMode.EmitDrop, ContractRewardCollectionExcessMode.SellExcess);
             return;
         }
         this.OnClick();

@@ -468,6 +468,7 @@ public class MapShield : MonoBehaviour, IHoverable
   
         foreach (var s in m_HoverSprites)
         {
+            if (s == null) continue;
             float oldA = s.color.a;
             Color col = hover ? c : Color.white;
             col.a = oldA;

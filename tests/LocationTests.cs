@@ -179,6 +179,18 @@ public class LocationTests
 		WaitForLocation(Location.DEFAULT_ITEM_ID);
 	}
 
+	[Theory]
+	[InlineData("UILocationVictoryWindow")]
+	[InlineData("UILocationVictoryWinterWindow")]
+	public void AVictoryWindowWithoutItsLocationClosesAtOnceAndLeavesTheWindowsList(string victoryWindow)
+	{
+		QuarterTests.Ready();
+		WindowsManager.Instance.CloseAllWindows();
+		WindowsManager.Instance.OpenWindow(victoryWindow, null, true);
+		Game.Run(1);
+		Assert.DoesNotContain(victoryWindow, WindowsManager.Instance.GetAllWindowsNames());
+	}
+
 	[Fact]
 	public void ALocationIsNotStartedWithoutItsPrice()
 	{

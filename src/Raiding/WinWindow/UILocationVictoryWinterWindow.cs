@@ -75,7 +75,7 @@ public class UILocationVictoryWinterWindow : UIBaseWindow
     {
         base.OnClosed();
         FacebookManager.Instance.PlayerSharingEnabledChangeEvent -= OnSharingChange;
-        if (GameManager.LocationItemId == m_Context.m_LocationItemId && GameManager.LocationItemId != Location.DEFAULT_ITEM_ID)
+        if (m_Context != null && GameManager.LocationItemId == m_Context.m_LocationItemId && GameManager.LocationItemId != Location.DEFAULT_ITEM_ID)
         {
             GameManager.Instance.LoadLocation(Location.DEFAULT_ITEM_ID);
         }

@@ -62,6 +62,12 @@ public class AssetBundlesContentProvider : DynamicContentProvider
         }
 
         yield return StartCoroutine(LoadVersions(gameVersionAsInt));
+
+        if (m_AssetBundlesNames == null)
+        {
+            InitializingError = "couldn't get versions of asset bundles";
+            yield break;
+        }
         
         float progressPerBundle = 0.5f / m_AssetBundlesNames.Length;
 

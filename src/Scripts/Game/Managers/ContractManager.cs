@@ -542,7 +542,7 @@ public sealed class ContractManager : BaseManager, IStorable, ITickable
             {
                 if (contract.Restore(data))
                 {
-                    if (contract.State != ContractState.Idle || contract is AirContract || contract.State != ContractState.Closed)
+                    if ((contract.State != ContractState.Idle || contract is AirContract) && contract.State != ContractState.Closed)
                     {
                         RegisterContract(contract);
                     }

@@ -615,7 +615,7 @@ public class BaseQuarterLogic : IComparable<BaseQuarterLogic>, IRapidObject, ISt
         var itemManager = PrefabData<ItemManager>.Instance;
         if (itemManager != null)
         {
-            var path = itemManager.GetUpgradeSequenceNext(_item);
+            var path = itemManager.GetUpgradeSequenceNext(m_item);
             if (path.Count > 0)
             {
                 var lastItem = path[path.Count - 1];
@@ -625,7 +625,7 @@ public class BaseQuarterLogic : IComparable<BaseQuarterLogic>, IRapidObject, ISt
                 }
             }
         }
-        return _item.m_itemLevel;
+        return m_item.m_itemLevel;
     }
 
     #region IComparable implementation

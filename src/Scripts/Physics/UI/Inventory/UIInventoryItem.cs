@@ -92,6 +92,11 @@ public class UIInventoryItem : MonoBehaviour
 
     void OnDestroy()
     {
+        if (InventoryItem != null)
+        {
+            InventoryItem.OnRefresh -= OnUpdateInventoryItem;
+        }
+
         if (PanelView != null)
         {
             PanelView.OnMainButtonClick -= OnMainButtonClick;
@@ -109,6 +114,11 @@ public class UIInventoryItem : MonoBehaviour
 				string warningMessage = null,
 				bool useExploitable = false)
     {
+        if (InventoryItem != null)
+        {
+            InventoryItem.OnRefresh -= OnUpdateInventoryItem;
+        }
+
         InventoryItem = item;
         m_UseExploitable = useExploitable;
 

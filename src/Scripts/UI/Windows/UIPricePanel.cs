@@ -121,7 +121,7 @@ public class UIPricePanel : MonoBehaviour {
                 }
             }
 
-            if (price.m_GameMoney > 0) {
+            if (lack.m_GameMoney > 0) {
                 UIPricePanelItem res = panels.FirstOrDefault(x => x.m_IconID == 900004);
                 if (res != null) {
                     res.SetLackColor(true);

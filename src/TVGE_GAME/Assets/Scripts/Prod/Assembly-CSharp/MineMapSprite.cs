@@ -135,29 +135,47 @@ public class MineMapSprite : MonoBehaviour, IHoverable
 			FindActiveContractForTimeLabel();
 			InventoryManager.Instance.OnItemAdd += delegate
 			{
-				Refresh(force: false);
+				if (this != null)
+				{
+					Refresh(force: false);
+				}
 			};
 			InventoryManager.Instance.OnItemRemove += delegate
 			{
-				Refresh(force: false);
+				if (this != null)
+				{
+					Refresh(force: false);
+				}
 			};
 			InventoryManager.Instance.OnBonusChange += delegate
 			{
-				Refresh(force: false);
+				if (this != null)
+				{
+					Refresh(force: false);
+				}
 			};
 			GlobalMapZoneManager.Instance.ZoneOpenedStateChange += delegate
 			{
-				Refresh();
+				if (this != null)
+				{
+					Refresh();
+				}
 			};
 			foreach (RouteLogic route2 in Mine.Routes)
 			{
 				route2.StateChanged += delegate
 				{
-					Refresh();
+					if (this != null)
+					{
+						Refresh();
+					}
 				};
 				route2.OccupiedChanged += delegate
 				{
-					Refresh();
+					if (this != null)
+					{
+						Refresh();
+					}
 				};
 			}
 			RouteManager.Instance.SelectionModeActivated += OnSelectionModeActivated;

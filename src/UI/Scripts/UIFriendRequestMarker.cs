@@ -12,6 +12,15 @@ public class UIFriendRequestMarker : MonoBehaviour
         RefreshCounter();
     }
 
+    private void OnDestroy()
+    {
+        if (GameManager.Instance != null)
+        {
+            FacebookMineAdminManager.Instance.Change -= RefreshCounter;
+            GiftManager.Instance.Change -= RefreshCounter;
+        }
+    }
+
     private void RefreshCounter()
     {
         int amount =

@@ -577,11 +577,12 @@ public partial class  UISpritePlus : MonoBehaviour
                     m_spriteName = mSprite.name;
                 }
 
-                if (!string.IsNullOrEmpty(m_spriteName))
+                if (m_atlas != null && !string.IsNullOrEmpty(m_spriteName))
                 {
                     string s = m_spriteName;
                     m_spriteName = s;
-                    UpdateUVs(true);
+                    mSprite = m_atlas.GetSprite(s);
+                    UpdateGeometry();
                 }
             }
         }
@@ -606,7 +607,7 @@ public partial class  UISpritePlus : MonoBehaviour
             else if (m_spriteName != value)
             {
                 m_spriteName = value;
-                mSprite = m_atlas.GetSprite(m_spriteName);
+                mSprite = m_atlas != null ? m_atlas.GetSprite(m_spriteName) : null;
                 UpdateGeometry();
             }
         }

@@ -742,7 +742,7 @@ public class UIResidentialWindowEx : UIBaseWindow, IDefaultButtonContainer, ITes
 			return;
 		}
 		RouteLogic route = this.m_CurrentCityShield.Route;
-		TransportView transportView = TransportManager.Instance.CreateTransport(route.Id, transportProfile.m_engine, transportProfile.m_wagons, route, contract, true);
+		TransportView transportView = TransportManager.Instance.CreateTransport(route.Id, transportProfile.m_engine, transportProfile.m_wagons, route, contract, route.TailNode == this.CityScreen.CityLogic);
 		if (transportView != null && transportView.Segments[0] != null)
 		{
 			GameManager.Instance.m_MapCamera.StartFocusing(transportView.Segments[0].transform, Vector3.zero, 0.5f, 5f, true, true);

@@ -19,6 +19,7 @@ public class UIResourcePanelItem : MonoBehaviour
 	public event Action<int> OnSearchButtonClick;
 
     private int m_ItemId;
+    private InventorySlot m_Slot;
 
 	public int ItemId
 	{
@@ -36,10 +37,17 @@ public class UIResourcePanelItem : MonoBehaviour
 
 			if(InventoryManager.Instance != null)
 			{
+				if(m_Slot != null)
+				{
+					m_Slot.OnItemAdd -= OnUpdateItem;
+					m_Slot.OnItemRemove -= OnUpdateItem;
+					m_Slot.OnBonusChange -= OnUpdateItem;
+				}
 				InventorySlot slot = InventoryManager.Instance.GetSlot(m_ItemId);
 				slot.OnItemAdd += OnUpdateItem;
 				slot.OnItemRemove += OnUpdateItem;
 				slot.OnBonusChange += OnUpdateItem;
+				m_Slot = slot;
 
 				if(slot.AmountLimitEnabled)
 				{

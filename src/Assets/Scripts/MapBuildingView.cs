@@ -464,7 +464,7 @@ public class MapBuildingView : MonoBehaviour, IHoverable
 
 	private void SetTimerVisibility(bool value)
 	{
-		if (!value && m_TimeLabel != null)
+		if (m_TimeLabel != null)
 		{
 			m_TimeLabel.gameObject.SetActive(value);
 		}

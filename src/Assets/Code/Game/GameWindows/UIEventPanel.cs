@@ -19,6 +19,12 @@ public class UIEventPanel : MonoBehaviour
 		HandleOnFriendsUpdated();
 	}
 
+	void OnDestroy()
+	{
+		if (GameManager.Instance != null)
+			FacebookMineAdminManager.Instance.Change -= HandleOnFriendsUpdated;
+	}
+
 	void HandleOnFriendsUpdated()
 	{
 		if(FacebookMineAdminManager.Instance.FriendRequests.Count > 0 || FacebookMineAdminManager.Instance.FriendAccepted.Count > 0)

@@ -52,6 +52,11 @@ public class UIRapidCollectionTransportWindow : UIBaseWindow, ITestScriptEntity
         m_Timer.UpdateTime(m_Contract.Timer);
     }
 
+    protected override void OnClosed()
+    {
+        m_Contract.OnCloseRapidWindow -= ForceCloseWindow;
+    }
+
     private void Update()
     {
         m_Timer.UpdateTime(m_Contract.Timer);

@@ -28,6 +28,7 @@ public class UIAirTransportQuarterWindow : UIBaseWindow, IDefaultButtonContainer
         if (QuarterLogic.State != QuarterState.Working)
         {
             Close();
+            return;
         }
         QuarterLogic.OnStartUpgrading += OnStartUpgrading;
 
@@ -62,6 +63,7 @@ public class UIAirTransportQuarterWindow : UIBaseWindow, IDefaultButtonContainer
         m_UpgradeButton.OnButtonClick -= OnUpgradeButton;
         m_StartButton.OnButtonClick -= OnStartButtonClick;
         m_CloseButton.OnButtonClick -= OnCloseButtonPressed;
+        QuarterLogic.OnStartUpgrading -= OnStartUpgrading;
     }
 
     void OnStartUpgrading()

@@ -202,6 +202,10 @@ public class UIBonusQuarterWindow : UIBaseWindow
 
 	protected override void OnClosed()
 	{
+		if (this.QuarterLogic != null)
+		{
+			this.QuarterLogic.OnStartUpgrading -= new Action(this.OnStartUpgrading);
+		}
 	}
 
 	private void StartUpgrade()

@@ -92,7 +92,7 @@ public sealed class MapQuartersManager : BaseManager, IStorable, ITickable
         foreach (var quarter in this.Quarters)
         {
             if (quarter.MapQuarterProfile.m_Prebuilded
-                && quarter.State != MapQuarterState.Working)
+                && quarter.State != MapQuarterState.Working && quarter.State != MapQuarterState.Upgrading)
             {
                 quarter.StartWorking();
             }

@@ -75,6 +75,15 @@ public class MapQuarterView : MonoBehaviour {
         }
     }
 
+    void OnDestroy()
+    {
+        if (GameManager.Instance == null) return;
+
+        ContractManager.Instance.OnContractRegister -= OnContractRegistered;
+        ContractManager.Instance.OnContractUnregister -= OnContractUnregistered;
+        GameSettingsManager.Instance.ClockSettingChange -= HandleClockSettingChange;
+    }
+
     private void HandleClockSettingChange(bool obj)
     {
         RefreshTimerVisibility();

@@ -30,6 +30,11 @@ public class WaterRiver : MonoBehaviour
 		Rebuild();
 	}
 
+	void OnDestroy()
+	{
+		Drameren.Tools.Destroy(mesh);
+	}
+
 	public RiverSegment AddSegment()
 	{
 		RiverSegment seg = new RiverSegment();

@@ -21,6 +21,11 @@ public class WaterTile : MonoBehaviour
 		Build();
 	}
 
+	void OnDestroy()
+	{
+		Drameren.Tools.Destroy(mesh);
+	}
+
 	void Build()
 	{
 		Vector3[] VETICES = new Vector3[4];

@@ -40,6 +40,11 @@ public class BackgroundTile : MonoBehaviour
 		}
     }
 
+	void OnDestroy()
+	{
+		Drameren.Tools.Destroy(m_CachedMaterial);
+	}
+
 	private void CreateMaterial()
 	{
 		Material material = new Material(Shader.Find("Unlit/Texture"));

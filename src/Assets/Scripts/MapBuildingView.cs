@@ -65,9 +65,9 @@ public class MapBuildingView : MonoBehaviour, IHoverable
 			m_HoverSprites.AddRange(m_WorkingObject.GetComponentsInChildren<tk2dSprite>());
 		}
 
-		InventoryManager.Instance.OnItemAdd += (arg1, arg2) => Refresh();
-		InventoryManager.Instance.OnItemRemove += (arg1, arg2) => Refresh();
-		InventoryManager.Instance.OnBonusChange += (arg1, arg2) => Refresh();
+		InventoryManager.Instance.OnItemAdd += OnInventoryChanged;
+		InventoryManager.Instance.OnItemRemove += OnInventoryChanged;
+		InventoryManager.Instance.OnBonusChange += OnInventoryChanged;
 
 		CreateShield();
 		Refresh();
@@ -435,6 +435,24 @@ public class MapBuildingView : MonoBehaviour, IHoverable
 		return m_MineShield;
 	}
 
+	private void OnInventoryChanged(InventorySlot slot, int amount)
+	{
+		Refresh();
+	}
+
+	void OnDestroy()
+	{
+		if (GameManager.Instance == null) return;
+
+		ContractManager contractManager = ContractManager.Instance;
+		contractManager.OnContractRegister -= OnContractRegistered;
+		contractManager.OnContractUnregister -= OnContractUnregistered;
+
+		InventoryManager.Instance.OnItemAdd -= OnInventoryChanged;
+		InventoryManager.Instance.OnItemRemove -= OnInventoryChanged;
+		InventoryManager.Instance.OnBonusChange -= OnInventoryChanged;
+	}
+
 	void LateUpdate()
 	{
 		if (m_PendingRefresh)
@@ -446,7 +464,7 @@ public class MapBuildingView : MonoBehaviour, IHoverable
 
 	private void SetTimerVisibility(bool value)
 	{
-		if (!value && m_TimeLabel != null)
+		if (m_TimeLabel != null)
 		{
 			m_TimeLabel.gameObject.SetActive(value);
 		}

@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Collections.Generic;
 
-using MINETRO.I2.Locales;
+using I2.Loc;
 using Drameren;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-using MINETRO.I2.Locales;
+using I2.Loc;
 using System;
 
 namespace Drameren

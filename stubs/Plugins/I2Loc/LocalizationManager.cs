@@ -1,7 +1,7 @@
-// Stand-in for I2 Localization (MINETRO.I2.Locales, not rebuilt): terms per language, the term itself when it has no translation.
+// Stand-in for I2 Localization (I2.Loc, not rebuilt): terms per language, the term itself when it has no translation.
 using System.Collections.Generic;
 
-namespace MINETRO.I2.Locales
+namespace I2.Loc
 {
 	public static class LocalizationManager
 	{

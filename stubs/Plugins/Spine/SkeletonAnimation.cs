@@ -1,4 +1,4 @@
-// Stand-in for Spine's runtime (Spine, UnitySpine; not rebuilt): a skeleton component that keeps the animation set on each track.
+// Stand-in for Spine's runtime (Spine, Spine.Unity; not rebuilt): a skeleton component that keeps the animation set on each track.
 // The game imports both namespaces but calls none of their members.
 using System.Collections.Generic;
 
@@ -21,7 +21,7 @@ namespace Spine
 	}
 }
 
-namespace UnitySpine
+namespace Spine.Unity
 {
 	public class SkeletonAnimation : UnityEngine.MonoBehaviour
 	{

@@ -2,7 +2,7 @@ using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
 using Spine;
-using UnitySpine;
+using Spine.Unity;
 
 
 public class MessageManager : BaseManager

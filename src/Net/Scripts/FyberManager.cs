@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using DaVikingCode.AssetPacks;
+using DaVikingCode.AssetPacker;
 using UnityEngine;
 using System;
 

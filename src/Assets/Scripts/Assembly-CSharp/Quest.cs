@@ -66,25 +66,20 @@ public sealed class Quest : IComparable<Quest>
 					DiscardFlag = data.GetInt("discard") != 0;
 					Tasks = QuestTaskBuilder.Build(ItemData.m_TaskItemIds).ToArray();
 					Timestamp = data.GetLong("timestamp");
-					Dictionary<string, object> data2 = data.GetData("tasks");
-					QuestTask[] tasks = Tasks;
-					foreach (QuestTask questTask in tasks)
+					Dictionary<string, object> tasksData = data.GetData("tasks");
+					foreach (QuestTask questTask in Tasks)
 					{
 						IStorable storable = questTask as IStorable;
 						if (storable != null)
 						{
-							string key = questTask.ItemData.m_itemId.ToString();
-							Dictionary<string, object> data3 = data2.GetData(key);
-							storable.Restore(data3);
+							storable.Restore(tasksData.GetData(questTask.ItemData.m_itemId.ToString()));
 						}
 					}
-					QuestTask[] tasks2 = Tasks;
-					foreach (QuestTask questTask2 in tasks2)
+					foreach (QuestTask questTask in Tasks)
 					{
-						questTask2.Initialize();
+						questTask.Initialize();
 					}
-					bool num2 = data.GetInt("completed") != 0;
-					if (num2)
+					if (data.GetInt("completed") != 0)
 					{
 						State = QuestState.Completed;
 					}
@@ -97,17 +92,15 @@ public sealed class Quest : IComparable<Quest>
 			else
 			{
 				Tasks = QuestTaskBuilder.Build(ItemData.m_TaskItemIds).ToArray();
-				QuestTask[] tasks3 = Tasks;
-				foreach (QuestTask questTask3 in tasks3)
+				foreach (QuestTask questTask in Tasks)
 				{
-					questTask3.Initialize();
+					questTask.Initialize();
 				}
 				State = QuestState.Inactive;
 			}
-			QuestTask[] tasks4 = Tasks;
-			foreach (QuestTask questTask4 in tasks4)
+			foreach (QuestTask questTask in Tasks)
 			{
-				questTask4.Quest = this;
+				questTask.Quest = this;
 			}
 			return true;
 		}
@@ -243,20 +236,18 @@ public sealed class Quest : IComparable<Quest>
 			data["closed"] = 1;
 			return;
 		}
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
-		QuestTask[] tasks = Tasks;
-		foreach (QuestTask questTask in tasks)
+		Dictionary<string, object> tasksData = new Dictionary<string, object>();
+		foreach (QuestTask questTask in Tasks)
 		{
 			IStorable storable = questTask as IStorable;
 			if (storable != null)
 			{
-				Dictionary<string, object> dictionary2 = new Dictionary<string, object>();
-				storable.Store(dictionary2);
-				string key = questTask.ItemData.m_itemId.ToString();
-				dictionary[key] = dictionary2;
+				Dictionary<string, object> taskData = new Dictionary<string, object>();
+				storable.Store(taskData);
+				tasksData[questTask.ItemData.m_itemId.ToString()] = taskData;
 			}
 		}
-		data["tasks"] = dictionary;
+		data["tasks"] = tasksData;
 		data["timestamp"] = Timestamp;
 		if (State == QuestState.Completed)
 		{

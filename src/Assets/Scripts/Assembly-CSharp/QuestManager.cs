@@ -240,10 +240,9 @@ public sealed class QuestManager : BaseManager, IStorable, ITickable
 			Quest[] parentQuests = quest.ParentQuests;
 			if (parentQuests != null)
 			{
-				Quest[] array = parentQuests;
-				foreach (Quest quest2 in array)
+				foreach (Quest parentQuest in parentQuests)
 				{
-					if (quest2.State != QuestState.Closed)
+					if (parentQuest.State != QuestState.Closed)
 					{
 						return false;
 					}

@@ -157,12 +157,11 @@ public class UICrateOpenWindow : UIBaseWindow, ITestScriptEntity
     {
         foreach (UIItemView itemView in m_itemViewList)
         {
-            TweenAlpha[] componentsInChildren = itemView.GetComponentsInChildren<TweenAlpha>();
-            componentsInChildren[0].onFinished = OnAnimationEnd;
-            TweenAlpha[] array = componentsInChildren;
-            for (int i = 0; i < array.Length; i++)
+            TweenAlpha[] tweens = itemView.GetComponentsInChildren<TweenAlpha>();
+            tweens[0].onFinished = OnAnimationEnd;
+            for (int i = 0; i < tweens.Length; i++)
             {
-                array[i].enabled = true;
+                tweens[i].enabled = true;
             }
         }
     }

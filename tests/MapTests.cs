@@ -144,6 +144,10 @@ public class MapTests : System.IDisposable
 		Assert.Equal(MapQuarterState.Upgrading, quarter.State);
 		Game.Run(121); // the upgrade's timer runs down (3512's delivery time: 120 s)
 		Assert.Equal(3512, quarter.ItemData.m_itemId);
+		GameManager.Instance.LoadLocation(Location.DEFAULT_ITEM_ID); // saved, and the game loaded again
+		LocationTests.WaitForLocation(Location.DEFAULT_ITEM_ID);
+		quarter = MapQuartersManager.Instance.GetMapQuarter(22);
+		Assert.Equal(3512, quarter.ItemData.m_itemId);
 
 		MapPlay.CloseWindows();
 		MapPlay.Click(quarter.GetComponent<MapQuarterView>());

@@ -45,6 +45,16 @@ public class ServerTests
 	}
 
 	[Fact]
+	public void ACommandWhoseCompletedHandlerThrowsLeavesTheNextCommandsSent()
+	{
+		Game.Boot();
+		var first = new LoadProfileCommand(Guid.NewGuid().ToString());
+		first.Completed += c => { throw new InvalidOperationException("a listener's fault"); };
+		ServerCommandTransport.Instance.EnqueueCommand(first);
+		Assert.Null(Send(new LoadProfileCommand(Guid.NewGuid().ToString())).Profile);
+	}
+
+	[Fact]
 	public void TheBankHasSixGoldAndSixSilverServices()
 	{
 		Game.Boot();

@@ -58,6 +58,21 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void AGoldPriceThePlayerLacksIsShownInTheLackColour()
+	{
+		TutorialTests.FinishTutorials();
+		SetMoney(1000, 0);
+		WindowsManager.Instance.CloseAllWindows();
+		WindowsManager.Instance.OpenWindow("UIShopWindow", new UIShopWindow.Context { m_ShopSection = ShopSection.Administrator });
+		var shop = QuarterTests.Active<UIShopWindow>();
+		Game.Run(0.2f);
+		UIShopItem item = shop.ItemPanels.Single(p => p.ItemData != null && p.ItemData.m_itemId == 602);
+		Assert.Equal(UnityEngine.Color.red, item.GetComponentsInChildren<UIPricePanelItem>().Single().m_Color);
+		WindowsManager.Instance.CloseAllWindows();
+		SetMoney(1000, 10);
+	}
+
+	[Fact]
 	public void AGoldPurchaseCancelledAtItsConfirmationTakesNothing()
 	{
 		Game.Boot();

@@ -174,28 +174,34 @@ public class GameDataManager : BaseManager
 			return;
 		}
 		m_RestoreInProgress = true;
-		GameDiagnostics.Watch watch = new GameDiagnostics.Watch("Restore");
-		watch.Start();
-		m_gameData.Clear();
-		m_gameData = m_storage.Deserialize();
-		foreach (IStorable registeredObject in m_registeredObjects)
-		{
-			Dictionary<string, object> data = m_gameData.GetData(registeredObject.GetType().ToString());
-			registeredObject.Restore(data);
-			watch.LogElapsed(registeredObject.GetType().ToString());
-		}
 		try
 		{
-			m_StatisticsData = m_StatisticsStorage.Deserialize();
-			StatisticsManager.Instance.Restore(m_StatisticsData);
+			GameDiagnostics.Watch watch = new GameDiagnostics.Watch("Restore");
+			watch.Start();
+			m_gameData.Clear();
+			m_gameData = m_storage.Deserialize();
+			foreach (IStorable registeredObject in m_registeredObjects)
+			{
+				Dictionary<string, object> data = m_gameData.GetData(registeredObject.GetType().ToString());
+				registeredObject.Restore(data);
+				watch.LogElapsed(registeredObject.GetType().ToString());
+			}
+			try
+			{
+				m_StatisticsData = m_StatisticsStorage.Deserialize();
+				StatisticsManager.Instance.Restore(m_StatisticsData);
+			}
+			catch (Exception exception)
+			{
+				Debug.LogException(exception);
+				m_StatisticsData = new Dictionary<string, object>();
+				StatisticsManager.Instance.Restore(m_StatisticsData);
+			}
 		}
-		catch (Exception exception)
+		finally
 		{
-			Debug.LogException(exception);
-			m_StatisticsData = new Dictionary<string, object>();
-			StatisticsManager.Instance.Restore(m_StatisticsData);
+			m_RestoreInProgress = false;
 		}
-		m_RestoreInProgress = false;
 	}
 
 	public void CreateBackup()

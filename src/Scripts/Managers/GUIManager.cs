@@ -199,7 +199,9 @@ public class GUIManager : BaseManager
 		GameObject windowsContainer = GameObject.Find("WindowsContainer");
 		if (windowsContainer != null)
 		{
-			m_WindowsInputLockCollider = windowsContainer.GetComponent<BoxCollider>() ?? windowsContainer.AddComponent<BoxCollider>();
+			m_WindowsInputLockCollider = windowsContainer.GetComponent<BoxCollider>();
+			if (m_WindowsInputLockCollider == null)
+				m_WindowsInputLockCollider = windowsContainer.AddComponent<BoxCollider>();
 			m_WindowsInputLockCollider.center = new Vector3(490000f, 299000f, -1000f);
 			m_WindowsInputLockCollider.size  = new Vector3(1000000f, 601000f);
 			m_WindowsInputLockCollider.enabled = false;

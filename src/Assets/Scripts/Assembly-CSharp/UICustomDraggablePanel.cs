@@ -67,9 +67,10 @@ public class UICustomDraggablePanel : UIDraggablePanel
 		ScrollTo(new Vector2(Clamp(0f, Size.x, view.x, relativePositionOnReset.x), Clamp(0f, Size.y, view.y, relativePositionOnReset.y)));
 	}
 
+	// Puts the content at the given offset, as its local position counts it: negative along x, positive along y.
 	public void MoveToPosition(float position)
 	{
-		ScrollTo(new Vector2(-position, -position));
+		ScrollTo(new Vector2(-position, position));
 	}
 
 	public void SetDragAmount(float x, float y, bool updateScrollbars)

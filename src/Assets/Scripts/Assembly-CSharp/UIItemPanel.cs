@@ -39,7 +39,9 @@ public class UIItemPanel : MonoBehaviour
 		Section = section;
 		if (m_View == null)
 		{
-			m_View = GetComponent<UIItemPanelView>() ?? gameObject.AddComponent<UIItemPanelView>();
+			m_View = GetComponent<UIItemPanelView>();
+			if (m_View == null)
+				m_View = gameObject.AddComponent<UIItemPanelView>();
 			m_View.OnMainButtonClick += OnClick;
 			m_View.OnPanelButtonClick += OnClick;
 		}

@@ -79,13 +79,13 @@ public class UIMineRecoverWindow : UIBaseWindow, IDefaultButtonContainer, ITestS
                 this.m_EngineerSlots.Add(slot);
             }
         }
-        this.m_WindowLabel.text = LocMan.GetStrFormat("restore_mine_window_text", new object[]
-                    {
-                        this.m_EngineerItems[0].m_ResorePercent * 100f,
-                        LocMan.GetStr(this.m_EngineerItems[0].m_itemNameKey)
-                    });
         if (this.m_EngineerItems.Count > 0)
         {
+            this.m_WindowLabel.text = LocMan.GetStrFormat("restore_mine_window_text", new object[]
+                        {
+                            this.m_EngineerItems[0].m_ResorePercent * 100f,
+                            LocMan.GetStr(this.m_EngineerItems[0].m_itemNameKey)
+                        });
             this.m_ItemImage.TextureId = this.m_EngineerItems[0].m_itemId;
             this.m_BuyButtonLabel.text = LocMan.GetStrFormat("bank_buy_button", new object[]
                                 {

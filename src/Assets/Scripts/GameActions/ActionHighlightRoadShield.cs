@@ -30,9 +30,9 @@ public class ActionHighlightRoadShield : BaseAction
 	{
 		base.StartAction(globalEvent, context);
 		List<Vector3> list = new List<Vector3>();
+		GUIManager.Instance.m_Pointer.RemoveAllPointers();
 		foreach (RouteLogic route in this.Routes)
 		{
-			GUIManager.Instance.m_Pointer.RemoveAllPointers();
 			RouteView component = route.GetComponent<RouteView>();
 			bool flag = component.SelectingPanel != null;
 			if (flag)

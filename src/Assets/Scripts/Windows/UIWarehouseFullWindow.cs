@@ -76,7 +76,7 @@ public class UIWarehouseFullWindow : UIBaseWindow, ITestScriptEntity
 			int extraResourceInDrops = 0;
 			foreach ( Drop drop in DropManager.Instance.DropRegistry ) {
 				ItemDrop itemDrop = drop as ItemDrop;
-				if ( itemDrop != null ) {
+				if ( itemDrop != null && itemDrop.ItemId == itemPrice.m_ItemId ) {
 					extraResourceInDrops += itemDrop.Amount;
                 }
              }

@@ -110,7 +110,7 @@ public class UIPricePanel : MonoBehaviour {
         #region Lack
         if (checkLack) {
 
-            // cycle all items, grant lack color to all you find. If you happen to find gold while looking for additional lack - grant it too
+            // cycle all items, grant lack color to all you find. If you happen to find gold or silver while looking for additional lack - grant it too
             Drameren.Pay lack = Drameren.Tools.GetWithdrawLack(price);
             foreach (ItemPrice ip in lack.m_Items) {
                 ItemPrice item = ip;
@@ -123,6 +123,13 @@ public class UIPricePanel : MonoBehaviour {
 
             if (lack.m_GameMoney > 0) {
                 UIPricePanelItem res = panels.FirstOrDefault(x => x.m_IconID == 900004);
+                if (res != null) {
+                    res.SetLackColor(true);
+                }
+            }
+
+            if (lack.m_RealMoney > 0) {
+                UIPricePanelItem res = panels.FirstOrDefault(x => x.m_IconID == 900003);
                 if (res != null) {
                     res.SetLackColor(true);
                 }

@@ -57,7 +57,9 @@ public class AirTransportLogic : IStorable
 			return;
 		GameObject prefab = Drameren.Tools.CreateTransportPrefab(Engine.ItemData.m_itemId, "Zeppelin");
 		GameObject go = prefab != null ? (GameObject)Object.Instantiate(prefab) : new GameObject("Zeppelin");
-		AirTransportView = go.GetComponent<ZeppelinController>() ?? go.AddComponent<ZeppelinController>();
+		AirTransportView = go.GetComponent<ZeppelinController>();
+		if (AirTransportView == null)
+			AirTransportView = go.AddComponent<ZeppelinController>();
 		RouteLogic route = contract.ContractData != null && RouteManager.Instance != null ? RouteManager.Instance.GetRoute(contract.ContractData.m_RouteId) : null;
 		AirTransportView.Initialize(route, contract);
 	}

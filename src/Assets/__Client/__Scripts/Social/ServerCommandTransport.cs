@@ -60,7 +60,14 @@ public class ServerCommandTransport : BaseManager
 			else
 				ApplyServerState(response);
 
-			command.Complete(response);
+			try
+			{
+				command.Complete(response);
+			}
+			catch (Exception exc)
+			{
+				Debug.LogException(exc);
+			}
 		}
 		m_Sending = false;
 	}

@@ -12,7 +12,9 @@ public class UITutorialButton : UIBaseButton
     private void LateUpdate()
     {
         Track(transform, TrackingObject, TrackingCamera, Vector2.zero);
-        BoxCollider box = GetComponent<BoxCollider>() ?? gameObject.AddComponent<BoxCollider>();
+        BoxCollider box = GetComponent<BoxCollider>();
+        if (box == null)
+            box = gameObject.AddComponent<BoxCollider>();
         box.size = new Vector3(Size, Size, 1f);
     }
 

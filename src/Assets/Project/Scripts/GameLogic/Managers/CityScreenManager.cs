@@ -238,6 +238,12 @@ public class CityScreenManager : BaseManager, IStorable, ITickable
 			return;
 		}
 		DestroyScreen(m_cityScreenNext);
+		m_cityScreenNext = null;
+		if (m_cityScreenPrev != null && m_cityScreenPrev.m_cityLogic == city)
+		{
+			DestroyScreen(m_cityScreenPrev);
+			m_cityScreenPrev = null;
+		}
 		m_cityScreenNext = CreateScreen(city, 1);
 		if (m_cityScreenNext != null)
 		{

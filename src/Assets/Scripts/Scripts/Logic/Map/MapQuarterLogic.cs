@@ -419,6 +419,7 @@ public sealed class MapQuarterLogic : MapStorageObjectLogic, IRapidObject, IUniq
     {
         base.Store(gameData);
         gameData["id"] = Id;
+        gameData["item_id"] = m_Item.m_itemId;
         gameData["state"] = (int)State;
         gameData["remaining_time"] = RemainingTime;
         if (m_ItemDynamicLockParametrContainer != null)
@@ -435,6 +436,7 @@ public sealed class MapQuarterLogic : MapStorageObjectLogic, IRapidObject, IUniq
         {
             return false;
         }
+        m_Item = PrefabData<ItemManager>.Instance.GetItem(gameData.GetInt("item_id", m_Item.m_itemId)) as MapQuarterItem;
         int state = 0;
         gameData.TryGetInt("state", out state);
         State = (MapQuarterState)state;

@@ -41,7 +41,9 @@ public class UIItemPanel : MonoBehaviour
 		{
 			m_View = GetComponent<UIItemPanelView>();
 			if (m_View == null)
+			{
 				m_View = gameObject.AddComponent<UIItemPanelView>();
+			}
 			m_View.OnMainButtonClick += OnClick;
 			m_View.OnPanelButtonClick += OnClick;
 		}

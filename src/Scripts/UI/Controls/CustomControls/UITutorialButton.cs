@@ -14,7 +14,9 @@ public class UITutorialButton : UIBaseButton
         Track(transform, TrackingObject, TrackingCamera, Vector2.zero);
         BoxCollider box = GetComponent<BoxCollider>();
         if (box == null)
+        {
             box = gameObject.AddComponent<BoxCollider>();
+        }
         box.size = new Vector3(Size, Size, 1f);
     }
 
